@@ -1,0 +1,71 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+[CreateAssetMenu (fileName = "NewBossAction", menuName = "Config/BossActions/HomingBulletsShootAction")]
+public class HomingBulletsShootAction : BossAction
+{
+	public int[] PatternBulletsCount = new int[] { 3 };
+	public PoolIds ProjectileId = PoolIds.POOLED_HOMING_BULLET;
+	public float BulletsSpeed = 6.0f;
+	public float ShootInterval = 1.0f;
+	public float BulletSpawnDistance = 4.0f;
+	public float AngularSpread = 15.0f;
+	public float BulletDamage = 6.0f;
+
+	Coroutine bulletShootCoroutine;
+	private float scaledBulletDamage;
+	
+	void generateSpreadBulletsPattern(GameObject parent, GameObject target, int count)
+	{
+		target = target == null ? parent : target;
+		AttackHandler attackHandler = parent.GetComponent<AttackHandler> ();
+		
+		for (int i = 0; i < count; i++) {
+			GameObject bullet = ListConfig<PoolSpecs, PoolIds>.getFromPool (ProjectileId);
+			bullet.GetComponent<BulletHandler> ().init (BulletsSpeed, 0, scaledBulletDamage, DamageType.TYPE_DEFAULT, attackHandler);
+			
+			float targetAngle = i * AngularSpread - (count - 1) * AngularSpread * 0.5f;
+			Vector3 dirForwardTargetVector = Quaternion.Euler (0, targetAngle, 0) * (target.transform.position - parent.transform.position);
+			
+			// Unlike the spread shot, the bullet homes on the target object, not a fixed point.
+			Vector3 targetPosition = parent.transform.position + dirForwardTargetVector.normalized * BulletSpawnDistance;
+			targetPosition.y = 0.5f;
+			bullet.transform.position = targetPosition;
+			
+			MovementHandler movementHandler = bullet.GetComponent<MovementHandler> ();
+			if (movementHandler)
+			{
+				// Passes the target object so the bullet can track it while it moves.
+				movementHandler.setTarget (target);
+			}
+		}
+	}
+	
+	public override void StartAction(GameObject parent, GameObject target = null)
+	{
+		scaledBulletDamage = BulletDamage * GameData.Instance.getDamageDifficultyMultiplier();
+		bulletShootCoroutine = LevelController.Instance.StartCoroutine (actionCoroutine (parent, target));
+	}
+	
+	IEnumerator actionCoroutine (GameObject parent, GameObject target = null)
+	{
+		int shotIndex = 0;
+		while (shotIndex < PatternBulletsCount.Length)
+		{
+			generateSpreadBulletsPattern (parent, target, PatternBulletsCount[shotIndex]);
+			yield return new WaitForSeconds (ShootInterval);
+			shotIndex++;
+		}
+		
+		callActionEnded();
+	}
+	
+	public override void StopAction()
+	{
+		if (bulletShootCoroutine != null)
+		{
+			LevelController.Instance.StopCoroutine (bulletShootCoroutine);
+		}
+	}
+}

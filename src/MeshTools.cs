@@ -1,0 +1,89 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class MeshTools : MonoBehaviour
+{
+	public Mesh mesh;
+	public float threshold;
+	public float bucketStep;
+
+	public void Start()
+	{
+	}
+			
+	/// <summary>
+	/// Merges vertices whose squared distance is below threshold, using a grid of cubes bucketStep
+	/// wide to limit comparisons.
+	/// </summary>
+	public void AutoWeld(Mesh mesh)
+	{
+		Vector3[] oldVertices = mesh.vertices;
+		// newVertices can hold every old vertex when none merge; only the first newSize entries
+		// are used.
+		Vector3[] newVertices = new Vector3[oldVertices.Length];
+		int[] old2new = new int[oldVertices.Length];
+		int newSize = 0;
+		// Find AABB
+		Vector3 min = new Vector3(float.MaxValue,float.MaxValue,float.MaxValue);
+		Vector3 max = new Vector3(float.MinValue,float.MinValue,float.MinValue);
+		for (int i=0;i<oldVertices.Length;i++)
+		{
+			if (oldVertices[i].x < min.x) min.x = oldVertices[i].x;
+			if (oldVertices[i].y < min.y) min.y = oldVertices[i].y;
+			if (oldVertices[i].z < min.z) min.z = oldVertices[i].z;
+			if (oldVertices[i].x > max.x) max.x = oldVertices[i].x;
+			if (oldVertices[i].y > max.y) max.y = oldVertices[i].y;
+			if (oldVertices[i].z > max.z) max.z = oldVertices[i].z;
+		}
+		// Make cubic buckets, each with dimensions "bucketStep"
+		int bucketSizeX = Mathf.FloorToInt((max.x - min.x) / bucketStep)+1;
+		int bucketSizeY = Mathf.FloorToInt((max.y - min.y) / bucketStep)+1;
+		int bucketSizeZ = Mathf.FloorToInt((max.z - min.z) / bucketStep)+1;
+		List<int>[,,] buckets = new List<int>[bucketSizeX,bucketSizeY,bucketSizeZ];
+		// Make new vertices
+		for (int i=0;i<oldVertices.Length;i++)
+		{
+			// Determine which bucket it belongs to
+			int x = Mathf.FloorToInt((oldVertices[i].x - min.x) / bucketStep);
+			int y = Mathf.FloorToInt((oldVertices[i].y - min.y) / bucketStep);
+			int z = Mathf.FloorToInt((oldVertices[i].z - min.z) / bucketStep);
+			// Check to see if it's already been added
+			if (buckets[x,y,z] == null)
+				buckets[x,y,z] = new List<int>(); // Make buckets lazily
+			for (int j=0;j<buckets[x,y,z].Count;j++)
+			{
+				Vector3 to = newVertices[buckets[x,y,z][j]] - oldVertices[i];
+				// threshold is compared against a squared distance, so a weld distance of 0.01
+				// needs threshold 0.0001.
+				if (Vector3.SqrMagnitude(to) < threshold)
+				{
+					old2new[i] = buckets[x,y,z][j];
+					goto skip; // Skip to next old vertex if this one is already there
+				}				
+			}
+			// Add new vertex
+			newVertices[newSize] = oldVertices[i];
+			buckets[x,y,z].Add(newSize);
+			old2new[i] = newSize;
+			newSize++;
+			skip:;
+		}
+		// Make new triangles
+		int[] oldTris = mesh.triangles;
+		int[] newTris = new int[oldTris.Length];
+		for (int i=0;i<oldTris.Length;i++)
+		{
+			// Old triangle indices are remapped to merged vertices; degenerate triangles are kept.
+			newTris[i] = old2new[oldTris[i]];
+		}
+		Vector3[] finalVertices = new Vector3[newSize];
+		for (int i=0;i<newSize;i++)
+			finalVertices[i] = newVertices[i];
+		// Clear drops UVs, colours and other channels, leaving only positions, triangles and
+		// recalculated normals.
+		mesh.Clear();
+		mesh.vertices = finalVertices;
+		mesh.triangles = newTris;
+		mesh.RecalculateNormals();
+	}
+}

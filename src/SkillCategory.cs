@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "NewSkillCategory", menuName = "Config/SkillCategory")]
+public class SkillCategory : ScriptableObject
+{
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "NewSkillUpgradeType", menuName = "Config/SkillUpgradeType")]
+public class SkillUpgradeType : ScriptableObject
+{
+}
