@@ -328,6 +328,11 @@ public abstract class AttackHandler : MonoBehaviour, IResetable
         return Time.time - _attackStamp < _attackDuration;
 	}
 
+	public virtual bool isReloading()
+	{
+		return false;
+	}
+
     public bool isFiring()
     {
         // The cooldown is firerate times the modifier, e.g. 0.8 s * 1.5 = 1.2 s between attacks.

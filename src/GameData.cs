@@ -1023,7 +1023,7 @@ public class GameData : MonoBehaviour {
 
     public void spendCoins(int coinsToSpend)
     {
-        _playerData.coins += coinsToSpend;
+        _playerData.coins -= coinsToSpend;
         savePlayerData();
     }
 
@@ -1034,7 +1034,7 @@ public class GameData : MonoBehaviour {
 
     public void spendCrystals(int crystalsToSpend)
     {
-        _playerData.crystals += crystalsToSpend;
+        _playerData.crystals -= crystalsToSpend;
         savePlayerData();
     }
 

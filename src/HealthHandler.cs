@@ -196,7 +196,7 @@ public class HealthHandler : MonoBehaviour, IResetable
 		_minHealth = minHealth;
 	}
 
-	public virtual void getHit(Vector3 force, float damage, DamageType type, GameObject attacker)
+	public virtual void getHit(Vector3 force, float damage, DamageType type, GameObject attacker = null)
 	{
         // Flash and shake are rate limited to one per 0.25 seconds; poison ticks never trigger
         // them.

@@ -26,7 +26,7 @@ public class Objective
         // created under it.
         ObjectiveGameObject = UnityEngine.Object.Instantiate(MainPrefab, MissionController.Instance.transform);
         Handler = ObjectiveGameObject.GetComponentInChildren<IObjectiveHandler>();
-        LevelController.increaseMeshBounds(ObjectiveGameObject);
+        LevelController.increaseMeshBounds(ObjectiveGameObject, 2.5f);
         // The handler's name is also used by MissionController to find objectives such as the
         // return-to-beacon one.
         ObjectiveGameObject.name = Handler.GetName();

@@ -91,7 +91,7 @@ public class ObjectiveActivateAirDrop : MonoBehaviour, IObjectiveHandler {
                         GetComponent<Collider>().enabled = false;
                     }
                     EscapePod.SetActive(true);
-                    GameObject.FindWithTag("MainCamera").GetComponent<CameraFollow>().shake(2.25f);
+                    GameObject.FindWithTag("MainCamera").GetComponent<CameraFollow>().shake(2.25f, 1f);
                     // Moves the pod to its local origin; iTween calls explode on this object when
                     // the one second move ends.
                     iTween.MoveTo(EscapePod, iTween.Hash("position", new Vector3(0, 0f, 0f), "islocal", true,

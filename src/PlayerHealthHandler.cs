@@ -158,7 +158,7 @@ public class PlayerHealthHandler : HealthHandler
 		_hitEffectIntensity = intensity;
 	}
 
-	public override void getHit(Vector3 force, float damage, DamageType type, GameObject attacker)
+	public override void getHit(Vector3 force, float damage, DamageType type, GameObject attacker = null)
 	{
 		// Damage is ignored entirely while this component is disabled.
 		if (!enabled)

@@ -238,7 +238,7 @@ public class ShootingHandler : AttackHandler {
 		}
 	}
 
-	public bool isReloading() {
+	public override bool isReloading() {
 		return _isReloading;
 	}
 

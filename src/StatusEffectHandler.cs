@@ -82,7 +82,7 @@ public class StatusEffectHandler : MonoBehaviour, IResetable {
 		return null;
 	}
 
-	public void applyStatusEffect(StatusEffectIds id, float duration, float dps, GameObject attacker = null) {
+	public void applyStatusEffect(StatusEffectIds id, float duration, float dps = 0f, GameObject attacker = null) {
 		// The last attacker is shared by all effects and is credited for every damage tick.
 		_attacker = attacker;
 		StatusEffect status = getEffect(id);

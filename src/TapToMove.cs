@@ -140,7 +140,7 @@ public class TapToMove : MovementHandler {
                             if (health.type == HealthType.TYPE_HOSTILE || health.type == HealthType.TYPE_NEUTRAL) {
                                 if (_attackHandler) {
                                     _attackHandler.setTarget(hit.collider.gameObject);
-                                    if (_attackHandler.isInAttackRange() || GameData.Instance.getControlsType() == ControlsType.Tap) {
+                                    if (_attackHandler.isInAttackRange() || GameData.Instance.getControlsType() == ControlsType.CONTROLS_TAP) {
                                         if (UnityEngine.Random.value < attackSoundChance) {
                                             AudioManager.Instance.playSound(SoundIds.SOUND_VOICE_FIRE);
                                         }
@@ -169,7 +169,7 @@ public class TapToMove : MovementHandler {
                         }
                     }
 
-                    if (GameData.Instance.getControlsType() == ControlsType.Tap) {
+                    if (GameData.Instance.getControlsType() == ControlsType.CONTROLS_TAP) {
                         if (foundTarget) {
                             // Only one finger drives movement at a time. Other fingers can still
                             // attack but cannot steer.
@@ -196,7 +196,7 @@ public class TapToMove : MovementHandler {
                     _draggingTime += Time.deltaTime;
                 }
 
-                if (GameData.Instance.getControlsType() == ControlsType.Tap) {
+                if (GameData.Instance.getControlsType() == ControlsType.CONTROLS_TAP) {
                     if (touch.id == _dragFingerId) {
                         RaycastHit hit = new RaycastHit();
                         // A held finger keeps re-targeting only after sprintDragDelay. Before
@@ -257,7 +257,7 @@ public class TapToMove : MovementHandler {
 
         // move player if tap control is enabled and target tapped
         _attackHandler.preventAttacks = false;
-        if (GameData.Instance.getControlsType() == ControlsType.Tap && movementVector != null) {
+        if (GameData.Instance.getControlsType() == ControlsType.CONTROLS_TAP && movementVector != null) {
             // parametrize movement target to remain at same height
             Vector3 move = new Vector3();
             // Only x and z are used, so the target height never tilts the movement.
@@ -297,7 +297,7 @@ public class TapToMove : MovementHandler {
         // AUTOTARGET! only if we aren't moving manually
         _shouldLookAtTarget = false;
         // Autotarget applies only in joystick mode, when no target is set and nothing is firing.
-        if (GameData.Instance.getControlsType() != ControlsType.Tap && _attackHandler.isTargetingAllowed() && _attackHandler.getTarget() == null && !_attackHandler.isFiring()) {
+        if (GameData.Instance.getControlsType() != ControlsType.CONTROLS_TAP && _attackHandler.isTargetingAllowed() && _attackHandler.getTarget() == null && !_attackHandler.isFiring()) {
             GameObject target = _attackHandler.getClosestTarget();
             if (target) {
                 if (!_headObject) {

@@ -202,7 +202,7 @@ public class WeaponMenuUpdater : MonoBehaviour
     WeaponStatBars [1].SetWeaponStat (pioneerSkills.WeaponCriticalDamage, weaponSpecs);
 
     // Weapons with an area radius show the radius stat in the third bar; others show range.
-    Skill skill = weaponSpecs.radius > 0.0f ? pioneerSkills.WeaponRadius : pioneerSkills.WeaponRange;
+    SkillUpgradeType skill = weaponSpecs.radius > 0.0f ? pioneerSkills.WeaponRadius : pioneerSkills.WeaponRange;
     WeaponStatBars [2].SetWeaponStat (skill, weaponSpecs);
 
     WeaponStatBars[3].SetWeaponStat(pioneerSkills.WeaponOverheat, weaponSpecs);

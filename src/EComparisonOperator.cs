@@ -1,0 +1,11 @@
+/// <summary>
+/// Operator of a boss action condition (see Comparison).
+/// </summary>
+public enum EComparisonOperator
+{
+    Equal,
+    Greater,
+    Less,
+    GreaterOrEqual,
+    LessOrEqual
+}

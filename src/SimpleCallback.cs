@@ -1,0 +1,4 @@
+/// <summary>
+/// A callback without arguments (death callbacks, attack callbacks).
+/// </summary>
+public delegate void SimpleCallback();

@@ -1,0 +1,79 @@
+// Stand-in for Unity's UnityEngine.Component and Behaviour (not Unity): only the members the game uses.
+using System;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject _gameObject;
+
+        public GameObject gameObject { get { return _gameObject; } }
+
+        public Transform transform { get { return _gameObject?.transform; } }
+
+        public string tag
+        {
+            get { return _gameObject.tag; }
+            set { _gameObject.tag = value; }
+        }
+
+        public bool CompareTag(string tag) { return _gameObject.tag == tag; }
+
+        public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
+
+        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
+
+        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
+
+        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+
+        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
+
+        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
+
+        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type, false); }
+
+        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
+
+        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
+
+        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
+
+        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
+
+        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            _gameObject.BroadcastMessage(methodName, parameter, options);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool _enabled = true;
+
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                if (this is MonoBehaviour mb) PlayerLoop.EnabledChanged(mb);
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
+    }
+}

@@ -1,0 +1,170 @@
+// Stand-in for Unity's UnityEngine.Bounds (not Unity): an axis-aligned box (center, extents).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Bounds
+    {
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+        public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
+        public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            extents = (max - min) * 0.5f;
+            center = min + extents;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public void Expand(float amount)
+        {
+            amount *= 0.5f;
+            extents += new Vector3(amount, amount, amount);
+        }
+
+        public void Expand(Vector3 amount)
+        {
+            extents += amount * 0.5f;
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 aMin = min;
+            Vector3 aMax = max;
+            Vector3 bMin = bounds.min;
+            Vector3 bMax = bounds.max;
+            return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 mn = min;
+            Vector3 mx = max;
+            return point.x >= mn.x && point.x <= mx.x && point.y >= mn.y && point.y <= mx.y && point.z >= mn.z && point.z <= mx.z;
+        }
+
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            Vector3 mn = min;
+            Vector3 mx = max;
+            return new Vector3(Mathf.Clamp(point.x, mn.x, mx.x), Mathf.Clamp(point.y, mn.y, mx.y), Mathf.Clamp(point.z, mn.z, mx.z));
+        }
+
+        public float SqrDistance(Vector3 point)
+        {
+            return (ClosestPoint(point) - point).sqrMagnitude;
+        }
+
+        public bool IntersectRay(Ray ray)
+        {
+            float distance;
+            return IntersectRay(ray, out distance);
+        }
+
+        // Slab test; distance is where the ray enters the box (negative when the origin is inside).
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            Vector3 o = ray.origin;
+            Vector3 d = ray.direction;
+            Vector3 mn = min;
+            Vector3 mx = max;
+            float tmin = float.NegativeInfinity;
+            float tmax = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-12f)
+                {
+                    if (o[i] < mn[i] || o[i] > mx[i])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                }
+                else
+                {
+                    float inv = 1f / d[i];
+                    float t1 = (mn[i] - o[i]) * inv;
+                    float t2 = (mx[i] - o[i]) * inv;
+                    if (t1 > t2)
+                    {
+                        float tmp = t1;
+                        t1 = t2;
+                        t2 = tmp;
+                    }
+                    if (t1 > tmin)
+                    {
+                        tmin = t1;
+                    }
+                    if (t2 < tmax)
+                    {
+                        tmax = t2;
+                    }
+                    if (tmin > tmax)
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                }
+            }
+            if (tmax < 0f)
+            {
+                distance = 0f;
+                return false;
+            }
+            distance = tmin;
+            return true;
+        }
+
+        public static bool operator ==(Bounds lhs, Bounds rhs)
+        {
+            return lhs.center == rhs.center && lhs.extents == rhs.extents;
+        }
+
+        public static bool operator !=(Bounds lhs, Bounds rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public override bool Equals(object other)
+        {
+            if (!(other is Bounds))
+            {
+                return false;
+            }
+            Bounds b = (Bounds)other;
+            return center.Equals(b.center) && extents.Equals(b.extents);
+        }
+
+        public override int GetHashCode()
+        {
+            return center.GetHashCode() ^ (extents.GetHashCode() << 2);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents);
+        }
+    }
+}

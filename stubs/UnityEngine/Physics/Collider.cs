@@ -1,0 +1,168 @@
+// Stand-in for Unity's Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider and TerrainCollider (not Unity): a collider is its world bounds.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        [SerializeField] private bool _enabled = true;
+        [SerializeField] private bool _isTrigger;
+
+        public Collider() { Physics.Track(this); }
+
+        public bool enabled { get { return _enabled; } set { _enabled = value; } }
+
+        public bool isTrigger { get { return _isTrigger; } set { _isTrigger = value; } }
+
+        /// <summary>The Rigidbody on this object or its nearest parent that has one.</summary>
+        public Rigidbody attachedRigidbody { get { return gameObject != null ? GetComponentInParent<Rigidbody>() : null; } }
+
+        /// <summary>World axis-aligned bounds; empty (zero centre and size) when disabled or inactive, as Unity.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                if (!_enabled || gameObject == null || !gameObject.activeInHierarchy) return new Bounds(Vector3.zero, Vector3.zero);
+                return WorldBounds();
+            }
+        }
+
+        public Vector3 ClosestPoint(Vector3 position) { return WorldBounds().ClosestPoint(position); }
+
+        public Vector3 ClosestPointOnBounds(Vector3 position) { return WorldBounds().ClosestPoint(position); }
+
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            return Physics.CastOne(this, ray.origin, ray.direction.normalized, 0f, Vector3.zero, maxDistance, false, out hitInfo);
+        }
+
+        internal virtual Bounds WorldBounds() { return BoxBounds(Vector3.zero, Vector3.one); }
+
+        /// <summary>True world sphere (centre, radius) when the collider is a sphere.</summary>
+        internal virtual bool IsSphere(out Vector3 center, out float radius)
+        {
+            center = Vector3.zero;
+            radius = 0f;
+            return false;
+        }
+
+        // World AABB of a local box (centre, size) through the transform, rotation and scale included.
+        internal Bounds BoxBounds(Vector3 localCenter, Vector3 localSize)
+        {
+            Transform t = transform;
+            Vector3 e = localSize * 0.5f;
+            Vector3 c = t.TransformPoint(localCenter);
+            Bounds b = new Bounds(c, Vector3.zero);
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 corner = localCenter + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
+                b.Encapsulate(t.TransformPoint(corner));
+            }
+            return b;
+        }
+
+        internal float MaxScale()
+        {
+            Vector3 s = transform.lossyScale;
+            return Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        [SerializeField] private Vector3 _center = Vector3.zero;
+        [SerializeField] private Vector3 _size = Vector3.one;
+
+        public Vector3 center { get { return _center; } set { _center = value; } }
+
+        public Vector3 size { get { return _size; } set { _size = value; } }
+
+        internal override Bounds WorldBounds() { return BoxBounds(_center, _size); }
+    }
+
+    public class SphereCollider : Collider
+    {
+        [SerializeField] private Vector3 _center = Vector3.zero;
+        [SerializeField] private float _radius = 0.5f;
+
+        public Vector3 center { get { return _center; } set { _center = value; } }
+
+        public float radius { get { return _radius; } set { _radius = value; } }
+
+        internal override Bounds WorldBounds()
+        {
+            Vector3 c;
+            float r;
+            IsSphere(out c, out r);
+            return new Bounds(c, Vector3.one * (2f * r));
+        }
+
+        internal override bool IsSphere(out Vector3 center, out float radius)
+        {
+            center = transform.TransformPoint(_center);
+            radius = Mathf.Abs(_radius) * MaxScale();
+            return true;
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        [SerializeField] private Vector3 _center = Vector3.zero;
+        [SerializeField] private float _radius = 0.5f;
+        [SerializeField] private float _height = 2f;
+        [SerializeField] private int _direction = 1;
+
+        public Vector3 center { get { return _center; } set { _center = value; } }
+
+        public float radius { get { return _radius; } set { _radius = value; } }
+
+        public float height { get { return _height; } set { _height = value; } }
+
+        /// <summary>Axis of the capsule: 0 X, 1 Y, 2 Z.</summary>
+        public int direction { get { return _direction; } set { _direction = value; } }
+
+        internal override Bounds WorldBounds()
+        {
+            float d = 2f * _radius;
+            float h = Mathf.Max(_height, d);
+            Vector3 size = _direction == 0 ? new Vector3(h, d, d) : _direction == 2 ? new Vector3(d, d, h) : new Vector3(d, h, d);
+            return BoxBounds(_center, size);
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        [SerializeField] private Mesh _sharedMesh;
+        [SerializeField] private bool _convex;
+
+        public Mesh sharedMesh { get { return _sharedMesh; } set { _sharedMesh = value; } }
+
+        public bool convex { get { return _convex; } set { _convex = value; } }
+
+        internal override Bounds WorldBounds()
+        {
+            Mesh mesh = _sharedMesh;
+            if (mesh == null)
+            {
+                MeshFilter filter = GetComponent<MeshFilter>();
+                if (filter != null) mesh = filter.sharedMesh;
+            }
+            if (mesh != null) return BoxBounds(mesh.bounds.center, mesh.bounds.size);
+            Renderer renderer = GetComponent<Renderer>();
+            if (renderer != null) return renderer.bounds;
+            return BoxBounds(Vector3.zero, Vector3.one);
+        }
+    }
+
+    public class TerrainCollider : Collider
+    {
+        [SerializeField] private TerrainData _terrainData;
+
+        public TerrainData terrainData { get { return _terrainData; } set { _terrainData = value; } }
+
+        internal override Bounds WorldBounds()
+        {
+            if (_terrainData == null) return new Bounds(transform.position, Vector3.zero);
+            Vector3 size = _terrainData.size;
+            return new Bounds(transform.position + size * 0.5f, size);
+        }
+    }
+}
