@@ -162,6 +162,15 @@ namespace Host
             text("Text", handler.PlayButton.transform, "PLAY");
             handler.BackButton = button("BackButton", handler.SystemViewPanel.transform);
 
+            // The zoom button (SectorViewLogicToken sets its alpha every frame) with its lock image.
+            Button zoom = button("ZoomButton", handler.SectorViewPanel.transform);
+            ZoomButton zoomButton = zoom.gameObject.AddComponent<ZoomButton>();
+            zoom.gameObject.AddComponent<AlphaAnimator>();
+            zoomButton.ButtonObject = zoom;
+            zoomButton.Lock = image("Lock", zoom.transform);
+            zoomButton.Lock.gameObject.AddComponent<AlphaAnimator>();
+            handler.ZoomButton = zoom.gameObject;
+
             LeaderboardsMiniPanel mini = ui<LeaderboardsMiniPanel>("LeaderboardsMiniPanel", panel);
             Transform m = mini.transform;
             mini.leagueInfo = text("LeagueInfo", m);
@@ -190,6 +199,7 @@ namespace Host
             for (int i = 0; i < 2; i++)
             {
                 Button chestButton = button("FreeChest" + (i + 1), chestsObject.transform);
+                chestButton.gameObject.AddComponent<CanvasGroup>();
                 FreeChest chest = chestButton.gameObject.AddComponent<FreeChest>();
                 chestButton.onClick.AddListener(chest.OnClick);
                 chest.FreeChestsHandler = chests;
@@ -255,7 +265,7 @@ namespace Host
             foreach (string section in _sections)
             {
                 MenuPanel panel = menu.PanelByName[section == "Play" ? "ChooseMissionPanel" : section + "Panel"];
-                Button btn = button(section + "Button", barObject.transform);
+                Button btn = button(section + "SectionButton", barObject.transform);
                 btn.transform.localPosition = new Vector3(0f, y, 0f);
                 y -= 120f;
                 NavigationButton navigation = btn.gameObject.AddComponent<NavigationButton>();

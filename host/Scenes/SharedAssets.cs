@@ -35,6 +35,9 @@ namespace Host
                 planet("Planet" + type + "HighPoly", "Prefabs/Galaxy/Planet" + type + "HighPoly");
             }
 
+            // SoundConfig's pooled sources (every SoundSpecs names this prefab): one AudioSource.
+            prefab("SoundSource", "Prefabs/Audio/SoundSource", typeof(AudioSource));
+
             // Chest assets (TokenChestLottery instantiates Chest.Prefab); the Game scene may register its own.
             GameObject chest = prefab("Chest", "Prefabs/Chests/Chest");
             Animation chestAnimation = chest.AddComponent<Animation>();
