@@ -14,6 +14,20 @@ namespace Host
         /// </summary>
         public static bool Tap(string path)
         {
+            try
+            {
+                return press(path);
+            }
+            catch (System.Exception e)
+            {
+                // Unity's event system logs an exception thrown by a handler and carries on.
+                Debug.Log("Exception: " + e);
+                return false;
+            }
+        }
+
+        static bool press(string path)
+        {
             GameObject target = GameObject.Find(path);
             if (target == null)
             {

@@ -71,6 +71,10 @@ namespace Host
                     Pointer.Tap(argument(line));
                     EngineHost.Step();
                     return;
+                case "type":
+                    typeText(argument(line));
+                    EngineHost.Step();
+                    return;
                 case "drag":
                     Pointer.Drag(words[1], number(words, 2, 0f), number(words, 3, 0f), number(words, 4, 0f));
                     return;
@@ -106,6 +110,13 @@ namespace Host
             }
             EngineHost.SetKey(key, false);
             EngineHost.Step();
+        }
+
+        /// <summary>"type PATH TEXT": the text is the rest of the line after the path (it may hold spaces).</summary>
+        static void typeText(string rest)
+        {
+            int space = rest.IndexOf(' ');
+            Keyboard.Type(space < 0 ? rest : rest.Substring(0, space), space < 0 ? string.Empty : rest.Substring(space + 1));
         }
 
         static string argument(string line)

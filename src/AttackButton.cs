@@ -53,8 +53,15 @@ public class AttackButton : MonoBehaviour
         if (held && !_pressed)
         {
             _clickCount++;
+            GameData.Instance.countAttackButtonUse();
         }
         _pressed = held;
+        // While held, the pioneer's gun takes the closest enemy in range when it has no target.
+        AttackHandler gun = held && LevelController.Instance != null ? LevelController.Instance.player.GetComponent<AttackHandler>() : null;
+        if (gun != null && gun.getTarget() == null && gun.isTargetingAllowed())
+        {
+            gun.setClosestTarget();
+        }
     }
 
     public bool isPressed()

@@ -86,7 +86,7 @@ public class BossEnemyHandler : MonoBehaviour {
         _healthHandler.healthBarRoot.SetActive(false);
         _healthHandler.deathEffect = _initialDeathEffect;
         _healthHandler.deathEffectScale = _initialDeathEffectScale;
-        GetComponentInChildren<Renderer>().material = _initialMaterial;
+        GetComponentInChildren<Renderer>(true).material = _initialMaterial;
         Destroy(_bossAuraEfect);
         Destroy(_collectibleSource);
         Destroy(_ticketSource);

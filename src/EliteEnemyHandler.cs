@@ -58,7 +58,7 @@ public class EliteEnemyHandler : MonoBehaviour {
         // Dividing by the factor applied in OnEnable restores the attack's original damage
         // modifier.
         _attackHandler.dmgModifier /= _damageMultiplier;
-        GetComponentInChildren<Renderer>().material = _initialMaterial;
+        GetComponentInChildren<Renderer>(true).material = _initialMaterial;
         Destroy(_eliteEfect);
         Destroy(_skullSprite);
         Destroy(_collectibleSource);

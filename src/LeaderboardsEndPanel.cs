@@ -182,7 +182,7 @@ public class LeaderboardsEndPanel : MonoBehaviour {
         chestContainer.SetActive(true);
         scaleUp(chestContainer);
         nextButton.SetActive(false);
-        nextButton.GetComponentInChildren<Text>().text = Localizer.text("OPEN_CHEST");
+        nextButton.GetComponentInChildren<Text>(true).text = Localizer.text("OPEN_CHEST");
         StartCoroutine(showOpenButton());
     }
     

@@ -202,7 +202,7 @@ public class MenuActiveSkillSelector : MonoBehaviour
 					_selectorButtons[j].backgroundCircle.material = inactiveMaterial;
 					_selectorButtons[j].icon.color = disactiveIconColor;
 					// Locked skills show their unlock level; this needs a spec for the skill.
-					_selectorButtons[j].lockObject.GetComponentInChildren<Text>().text = Localizer.Instance.getLocalizedText("LEVEL_PREFIX") + " " + ListConfig<SkillSpecs, SkillIds>.getSpecs(skillsDefinitions[i].skillId).levelLock;
+					_selectorButtons[j].lockObject.GetComponentInChildren<Text>(true).text = Localizer.Instance.getLocalizedText("LEVEL_PREFIX") + " " + ListConfig<SkillSpecs, SkillIds>.getSpecs(skillsDefinitions[i].skillId).levelLock;
 					_selectorButtons[j].lockObject.SetActive(true);
 				}
 				

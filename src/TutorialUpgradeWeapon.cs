@@ -64,7 +64,7 @@ public class TutorialUpgradeWeapon : MonoBehaviour
 
             TutorialManager.Instance.RemoveAllUIElementsFromHightlight();
             StartCoroutine(delayedHandMovement(WeaponSkillButton));
-            TutorialManager.Instance.HighlightUIElement(WeaponSkillButton);
+            StartCoroutine(delayedHighlight(WeaponSkillButton));
             TutorialManager.Instance.FadeBackgroundOutIn();
             StartCoroutine(delayedTextHint(WeaponSkillButton, new Vector2(0, -1.5f)));
             TutorialManager.Instance.TutorialHint.gameObject.SetActive(true);
@@ -172,6 +172,17 @@ public class TutorialUpgradeWeapon : MonoBehaviour
         // Waits for end of frame so the target's RectTransform has its laid-out position.
         yield return new WaitForEndOfFrame();
         TutorialManager.Instance.SetTutorialHintRelativePosition(target.GetComponent<RectTransform>(), relativeOffset);
+    }
+
+    /// <summary>
+    /// Highlights on the next frame: the Weapons panel has just been shown, and its
+    /// WeaponMenuUpdater collects the tiles among its children in Start, before the highlight
+    /// lifts the tile out of the panel.
+    /// </summary>
+    private IEnumerator delayedHighlight(GameObject target)
+    {
+        yield return null;
+        TutorialManager.Instance.HighlightUIElement(target);
     }
 
     private IEnumerator delayedHandMovement(GameObject target)

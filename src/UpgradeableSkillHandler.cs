@@ -197,7 +197,7 @@ public class UpgradeableSkillHandler : MonoBehaviour {
     if (isSelected && priceText) {
       upgradeButton.SetActive(showArrow);
       // Level 0 means the skill is not owned yet, so the button reads unlock instead of upgrade.
-      upgradeButton.GetComponentInChildren<Text>().text = currentSkillLevel == 0 ? Localizer.text("BUTTON_UNLOCK") : Localizer.text("BUTTON_UPGRADE");
+      upgradeButton.GetComponentInChildren<Text>(true).text = currentSkillLevel == 0 ? Localizer.text("BUTTON_UNLOCK") : Localizer.text("BUTTON_UPGRADE");
       if (showArrow) {
         tokenText.gameObject.SetActive(false);
         priceText.gameObject.SetActive(true);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Host;
 using Xunit;
 
@@ -18,12 +19,37 @@ namespace Tests
 
         public string SaveFolder { get; }
 
-        public GameSession()
+        public GameSession() : this(null)
         {
-            SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>A session on an earlier session's save folder: the app started again.</summary>
+        public GameSession(string saveFolder)
+        {
+            SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(SaveFolder);
             Console.SetOut(_log);
+            ResetProcessStatics();
             Player.Boot(SaveFolder);
+        }
+
+        /// <summary>
+        /// A session stands for a fresh start of the app, but statics outlive EngineHost.Reset: the
+        /// singletons' "created" flags in src (never reset there), the Facebook stand-in's initialised
+        /// state and the scheduled notifications. Without this, a second session's SocialManager and
+        /// FBHandler act as duplicates (no sign-in, no FB.Init).
+        /// </summary>
+        public static void ResetProcessStatics()
+        {
+            const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+            typeof(SocialManager).GetField("created", statics).SetValue(null, false);
+            typeof(SocialManager).GetField("instance", statics).SetValue(null, null);
+            typeof(FBHandler).GetField("created", statics).SetValue(null, false);
+            typeof(FBHandler).GetField("instance", statics).SetValue(null, null);
+            typeof(Facebook.Unity.FB).GetProperty("IsInitialized", statics).GetSetMethod(true).Invoke(null, new object[] { false });
+            Type notifications = typeof(Assets.SimpleAndroidNotifications.NotificationManager);
+            ((System.Collections.IList)notifications.GetField("_scheduled", statics).GetValue(null)).Clear();
+            notifications.GetField("_lastId", statics).SetValue(null, 0);
         }
 
         /// <summary>Runs host command lines, as typed on standard input.</summary>

@@ -9,7 +9,8 @@ namespace Host
     /// The boot scene (J01): LoadSceneChange waits for the connection check (probing the host's
     /// loopback responder) and the Swrve SDK, then loads MainMenu. It also holds the singletons the
     /// game keeps across scenes (GameData with its config components, Localizer, AudioManager,
-    /// ConsoleManager, TransitionManager, SocialManager, FBHandler, LevelInfo, WorkInProgressText).
+    /// ConsoleManager with the FPS counter's container, TransitionManager, SocialManager, FBHandler, LevelInfo,
+    /// WorkInProgressText).
     /// </summary>
     internal static class LoadingScene
     {
@@ -22,7 +23,10 @@ namespace Host
             ConfigAssets.BuildGameData();
             obj<Localizer>("Localizer", null);
             obj<AudioManager>("AudioManager", null);
-            obj<ConsoleManager>("ConsoleManager", null);
+            ConsoleManager console = obj<ConsoleManager>("ConsoleManager", null);
+            // Under the persistent console object, so the FPS counter its Start parents under it
+            // (and the `stats` command) lives across scenes (J43).
+            obj<AFPSCounterContainer>("AFPSCounterContainer", console.transform);
             transitionManager();
             obj<SocialManager>("SocialManager", null);
             obj<FBHandler>("FBHandler", null);

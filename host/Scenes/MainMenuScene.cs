@@ -32,6 +32,9 @@ namespace Host
             public FreeChestsHandler FreeChests;
             public LeaderboardsMiniPanel MiniLeaderboard;
             public Camera UICamera;
+            public GearsPanelHandler Gear;
+            public UpgradeableSkillHandler[] WeaponSkillTiles;
+            public LeaderboardsMainPanel Leaderboard;
         }
 
         public static void Build()
@@ -47,9 +50,11 @@ namespace Host
             CheckInternetConnection check = manager.AddComponent<CheckInternetConnection>();
             menu.State = manager.AddComponent<MenuStateManager>();
 
+            menuAssets();
             topBar(menu);
             panels(menu);
             navigationBar(menu);
+            fillPanels(menu);
             settings(menu);
 
             PopupHandler popup = LoadingScene.Popup(menu.Canvas, true);
@@ -60,7 +65,8 @@ namespace Host
             menu.State.playButton = menu.ButtonByName["Play"];
             menu.State.FreeChestsHandler = menu.FreeChests;
             menu.State.galaxyUIHandler = menu.GalaxyUI;
-            menu.State.endOfSeasonPanel = inactive(ui("EndOfSeasonPanel", menu.Canvas));
+            menu.State.endOfSeasonPanel = endOfSeasonPanel(menu);
+            menu.Leaderboard.endOfSeasonPanel = menu.State.endOfSeasonPanel;
 
             tutorials(menu);
             intro(menu);
@@ -141,11 +147,17 @@ namespace Host
             playPanel(menu, menu.PanelByName["ChooseMissionPanel"].transform);
             storePanel(menu, menu.PanelByName["StorePanel"].transform);
             profilePanel(menu, menu.PanelByName["ProfilePanel"].transform);
-            PanelHook(menu.PanelByName);
         }
 
-        /// <summary>Fills the other panels (Gear, Weapons, Skills, Tournament) where a file of this partial class does.</summary>
-        static partial void PanelHook(Dictionary<string, MenuPanel> panels);
+        /// <summary>The panels that refer to the navigation bar (MainMenuPanels.cs): Gear, Weapons, Skills, Tournament, the shop.</summary>
+        private static void fillPanels(Menu menu)
+        {
+            gearPanel(menu, menu.PanelByName["GearPanel"].transform);
+            weaponsPanel(menu, menu.PanelByName["WeaponsPanel"].transform);
+            skillsPanel(menu, menu.PanelByName["SkillsPanel"].transform);
+            tournamentPanel(menu, menu.PanelByName["TournamentPanel"].transform);
+            shop(menu, menu.PanelByName["StorePanel"].transform);
+        }
 
         /// <summary>The Play panel over the galaxy map: GalaxyUIHandler with its buttons, names and the mini leaderboard.</summary>
         private static void playPanel(Menu menu, Transform panel)
@@ -185,6 +197,7 @@ namespace Host
             mini.playerScore = text("Score", player);
             handler.leaderboardsPanel = mini;
             menu.MiniLeaderboard = mini;
+            handler.PlanetProgressIndicator = planetProgress(handler.SystemViewPanel.transform);
         }
 
         /// <summary>The Store panel: the two free chests (FreeChestsHandler) and their buttons.</summary>
@@ -240,7 +253,8 @@ namespace Host
             handler.levelProgressFill = image("LevelProgressFill", panel);
             handler.xpText = text("Xp", panel);
             handler.target = obj("PioneerModel", panel);
-            handler.creditsPanel = inactive(ui("CreditsPanel", panel));
+            handler.creditsPanel = inactive(ui("CreditsPanel", panel, typeof(CreditsPanel)));
+            text("Text", handler.creditsPanel.transform, "CREDITS");
             button("CreditsButton", panel, handler.creditsPressed);
             button("TermsOfServiceButton", panel, handler.termsOfServicePressed);
         }
@@ -344,13 +358,17 @@ namespace Host
             ability.PlaySectionButton = menu.ButtonByName["Play"].gameObject;
             ability.PlayBigButton = play.gameObject;
             ability.UpgradedSkill = skill("HealthPackIncreaseHeal");
-            TutorialTargets(menu.PanelByName, ability);
+            ability.GearPanel = menu.Gear;
+            ability.AbilitySelectButton = menu.Gear.skillTreeElements[0];
+            ability.AbilityUpgradeButton = menu.Gear.skillTreeElements[0].GetComponent<UpgradeableSkillHandler>().upgradeButton;
 
             TutorialUpgradeWeapon weapon = inactive(ui<TutorialUpgradeWeapon>("TutorialUpgradeWeapon", canvas));
             weapon.WeaponsSectionButton = menu.ButtonByName["Weapons"].gameObject;
             weapon.PlaySectionButton = menu.ButtonByName["Play"].gameObject;
             weapon.PlayBigButton = play.gameObject;
-            TutorialTargets(menu.PanelByName, weapon);
+            weapon.WeaponSkillButton = menu.WeaponSkillTiles[0].gameObject;
+            weapon.WeaponUpgradeButton = menu.WeaponSkillTiles[0].upgradeButton;
+            weapon.UpgradedSkill = skill("AssaultRifleBarrel");
 
             TutorialDailyReward daily = inactive(ui<TutorialDailyReward>("TutorialDailyReward", canvas));
             daily.StoreNavigationButton = menu.ButtonByName["Store"].gameObject;
@@ -364,12 +382,6 @@ namespace Host
             menu.State.TutorialUpgradeWeapon = weapon;
             menu.State.TutorialDailyReward = daily;
         }
-
-        /// <summary>Wires the tutorial targets inside the Gear panel (set by the file that builds that panel).</summary>
-        static partial void TutorialTargets(Dictionary<string, MenuPanel> panels, TutorialAbilityUpgrade tutorial);
-
-        /// <summary>Wires the tutorial targets inside the Weapons panel (set by the file that builds that panel).</summary>
-        static partial void TutorialTargets(Dictionary<string, MenuPanel> panels, TutorialUpgradeWeapon tutorial);
 
         /// <summary>A Skill asset of GameData's PioneerSkills by its asset name (null when absent).</summary>
         private static Skill skill(string name)

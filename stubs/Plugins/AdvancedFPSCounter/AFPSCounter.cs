@@ -1,7 +1,8 @@
 // Stand-in for Code Stage's Advanced FPS Counter (not the asset): AFPSCounter counts the frames of each second of real
-// game time while its OperationMode is not Disabled; nothing is drawn.
+// game time while its OperationMode is not Disabled; its labels are child Texts (FPS, device), shown while it counts.
 using CodeStage.AdvancedFPSCounter.CountersData;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace CodeStage.AdvancedFPSCounter
 {
@@ -16,7 +17,8 @@ namespace CodeStage.AdvancedFPSCounter
         private static AFPSCounter _instance;
         private int _frames;
         private float _elapsed;
-        private int _fps;
+        private Text _fpsLabel;
+        private Text _deviceLabel;
 
         public static AFPSCounter Instance
         {
@@ -52,22 +54,36 @@ namespace CodeStage.AdvancedFPSCounter
             {
                 _instance = this;
             }
+            _fpsLabel = label("FPS");
+            _deviceLabel = label("DeviceInfo");
         }
 
         void Update()
         {
-            if (OperationMode == OperationMode.Disabled)
+            bool counting = OperationMode != OperationMode.Disabled;
+            if (counting)
             {
-                return;
+                _frames++;
+                _elapsed += Time.unscaledDeltaTime;
+                if (_elapsed >= 1f)
+                {
+                    fpsCounter.LastValue = (int)System.MathF.Round(_frames / _elapsed);
+                    _frames = 0;
+                    _elapsed = 0f;
+                }
             }
-            _frames++;
-            _elapsed += Time.unscaledDeltaTime;
-            if (_elapsed >= 1f)
-            {
-                _fps = (int)System.MathF.Round(_frames / _elapsed);
-                _frames = 0;
-                _elapsed = 0f;
-            }
+            _fpsLabel.gameObject.SetActive(counting && fpsCounter.Render);
+            _fpsLabel.text = "FPS: " + fpsCounter.LastValue;
+            _deviceLabel.gameObject.SetActive(counting && deviceInfoCounter.Enabled);
+            _deviceLabel.text = "GPU: " + SystemInfo.graphicsDeviceName;
+        }
+
+        private Text label(string name)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform), typeof(Text));
+            go.transform.SetParent(transform, false);
+            go.SetActive(false);
+            return go.GetComponent<Text>();
         }
     }
 }
@@ -77,6 +93,9 @@ namespace CodeStage.AdvancedFPSCounter.CountersData
     public class FPSCounterData
     {
         public bool Render { get; set; } = true;
+
+        /// <summary>The frames counted in the last whole second.</summary>
+        public int LastValue { get; internal set; }
     }
 
     public class DeviceInfoCounterData

@@ -514,7 +514,9 @@ namespace UnityEngine
 
         static void RunMessage(string message, bool startFirst)
         {
-            foreach (MonoBehaviour mb in Live(message))
+            // A pass runs over the behaviours enabled when it begins, as Unity's: one enabled during
+            // the pass (e.g. a popup shown by another's Update) gets the message from the next pass.
+            foreach (MonoBehaviour mb in Array.FindAll(Live(message), Runs))
             {
                 if (!Runs(mb)) continue;
                 if (startFirst) StartIfNeeded(mb);
