@@ -174,14 +174,23 @@ namespace Tests
             }
         }
 
-        /// <summary>J42: in a debug build the pause menu shows the debug button.</summary>
+        /// <summary>J42: in a debug build the pause menu shows the debug button; its canvas adds coins and wins the level.</summary>
         [Fact]
-        public void PauseMenuShowsTheDebugButton()
+        public void PauseMenuDebugCanvas()
         {
             using (GameSession game = new GameSession())
             {
                 game.Run("skiptut", "wait 10", "tap PlayButton", "wait 12", "tap PauseButton", "wait 1");
                 Assert.Contains("[button] IngameCanvas/PauseScreen/Buttons/DebugButton", game.Screen);
+
+                int coins = GameData.Instance.getCoins();
+                game.Run("tap DebugButton", "tap DebugCanvas/AddCoinsButton");
+                Assert.Equal(coins + 1000, GameData.Instance.getCoins());
+
+                game.Run("tap DebugCanvas/WinButton", "wait 5");
+                Assert.Equal(1f, Time.timeScale);
+                Assert.False(GameObject.Find("DebugCanvas"));
+                Assert.Contains("result=success", game.Log);
             }
         }
 

@@ -101,7 +101,8 @@ namespace Host
                     throw new InvalidOperationException("Config asset '" + name + "': '" + typeName + "' is not a ScriptableObject type.");
                 }
 
-                asset = ScriptableObject.CreateInstance(type);
+                // A loaded asset wakes once, with its fields set: constructed without CreateInstance's messages.
+                asset = (ScriptableObject)Activator.CreateInstance(type, true);
                 asset.name = Path.GetFileName(name);
                 _assets[name] = asset;
                 Fill(asset, json);

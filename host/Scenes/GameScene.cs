@@ -213,8 +213,9 @@ namespace Host
             }
             GameWiring.Fill(shooting, "targetingIndicatorPrefab", "FlamethrowerViewfinder");
             OverheatHandler overheat = go.GetComponent<OverheatHandler>();
+            overheat.OverheatEffectPath = GamePrefabs.OverheatEffectPath;
             GameWiring.Fill(overheat);
-            GameWiring.Fill(go.GetComponent<SpecialShootingHandler>());
+            GameWiring.Fill(go.GetComponent<SpecialShootingHandler>()).SpecialShootEffectPath = GamePrefabs.SpecialShootEffectPath;
 
             TapToMove move = go.AddComponent<TapToMove>();
             move.speed = 4f;
@@ -371,9 +372,31 @@ namespace Host
             pause.musicDisabledImage = image("Disabled", music.transform);
             button("ExitButton", buttons, pause.exitGame);
             pause.debugButton = inactive(button("DebugButton", buttons).gameObject);
+            debugCanvas(level, pause);
             pause.dimmerImage = image("Dimmer", go.transform);
             level.Controller.pauseScreen = pause;
             level.PauseButton.onClick.AddListener(pause.togglePause);
+        }
+
+        /// <summary>
+        /// The pause menu's debug canvas (DebugCanvasHandler): the debug button opens it; its buttons
+        /// call the handler with the arguments an inspector would give them.
+        /// </summary>
+        private static void debugCanvas(Level level, PauseScreenHandler pause)
+        {
+            GameObject canvasObject = level.Controller.debugCanvas;
+            DebugCanvasHandler debug = canvasObject.AddComponent<DebugCanvasHandler>();
+            debug.pauseScreen = pause;
+            pause.debugButton.GetComponent<Button>().onClick.AddListener(() => canvasObject.SetActive(true));
+            Transform panel = canvasObject.transform;
+            button("ResetProgressButton", panel, debug.resetProgress);
+            button("UnlockLevelButton", panel, () => debug.unlockLevels(1));
+            button("UnlockItemsButton", panel, debug.unlockItems);
+            button("AddCoinsButton", panel, () => debug.addCoins(1000));
+            button("LevelUpButton", panel, debug.levelUp);
+            button("WinButton", panel, () => debug.debugEndGame(true));
+            button("LoseButton", panel, () => debug.debugEndGame(false));
+            button("CompleteMissionsButton", panel, debug.completeMissions);
         }
 
         /// <summary>
