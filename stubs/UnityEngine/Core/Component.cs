@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component and Behaviour (not Unity): only the members the game uses.
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -17,46 +15,21 @@ namespace UnityEngine
             set { _gameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag) { return _gameObject.tag == tag; }
-
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-
-        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
 
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 
-        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type, false); }
-
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
-
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 
-        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
-
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-
         public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            _gameObject.BroadcastMessage(methodName, parameter, options);
-        }
     }
 
     public class Behaviour : Component

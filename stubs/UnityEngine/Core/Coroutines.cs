@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour _owner;
         internal IEnumerator _root;
-        internal string _methodName;
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         internal readonly List<Coroutine> _waiters = new List<Coroutine>();
         internal bool _done;
@@ -21,7 +20,6 @@ namespace UnityEngine
         internal object _waitObject;
         internal float _resumeTime;
         internal int _waitFrame;
-        internal long _serial;
 
         internal Coroutine() { }
     }
@@ -65,16 +63,12 @@ namespace UnityEngine
     {
         readonly Func<bool> _predicate;
 
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-
         public override bool keepWaiting { get { return !_predicate(); } }
     }
 
     public sealed class WaitWhile : CustomYieldInstruction
     {
         readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
 
         public override bool keepWaiting { get { return _predicate(); } }
     }
@@ -84,9 +78,5 @@ namespace UnityEngine
         internal bool _isDone;
 
         public bool isDone { get { return _isDone; } }
-
-        public float progress { get { return _isDone ? 1f : 0f; } }
-
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

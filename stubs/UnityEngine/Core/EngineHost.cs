@@ -69,11 +69,6 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool held) { Input.SetKey(key, held); }
 
-        public static void SetMouse(Vector3 position, bool leftHeld) { Input.SetMouse(position, leftHeld); }
-
         public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
-
-        // Beyond the contract: sends OnApplicationPause(paused) to the active behaviours, as Android does on backgrounding.
-        public static void SetApplicationPaused(bool paused) { PlayerLoop.SendToAll("OnApplicationPause", paused); }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> _components = new List<Component>();
-        internal readonly long _serial = PlayerLoop.NextSerial();
         internal bool _activeSelf = true;
         internal bool _assetRoot;
         internal bool _dontDestroyOnLoad;
@@ -79,8 +78,6 @@ namespace UnityEngine
                 return t._gameObject._assetRoot;
             }
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SetActive(bool value)
         {
@@ -162,8 +159,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() { return Collect<T>(new List<GameObject> { this }); }
 
-        public Component[] GetComponents(Type type) { return Collect<Component>(new List<GameObject> { this }, type); }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
@@ -189,12 +184,6 @@ namespace UnityEngine
             return Collect<T>(Subtree(!includeInactive));
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            if (!includeInactive && !activeInHierarchy) return new Component[0];
-            return Collect<Component>(Subtree(!includeInactive), type);
-        }
-
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
         public Component GetComponentInParent(Type type)
@@ -206,13 +195,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var chain = new List<GameObject>();
-            for (Transform t = transform; t != null; t = t._parent) if (includeInactive || t._gameObject.activeInHierarchy) chain.Add(t._gameObject);
-            return Collect<T>(chain);
         }
 
         static T[] Collect<T>(List<GameObject> objects, Type type = null)
@@ -230,8 +212,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -243,11 +223,6 @@ namespace UnityEngine
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject go in Subtree(true)) go.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -278,13 +253,6 @@ namespace UnityEngine
         {
             foreach (GameObject go in PlayerLoop.SceneObjects()) if (go.tag == tag && go.activeInHierarchy) return go;
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in PlayerLoop.SceneObjects()) if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type)

@@ -113,12 +113,6 @@ namespace UnityEngine
             else s_wanted.Remove(key);
         }
 
-        internal static void SetMouse(Vector3 position, bool leftHeld)
-        {
-            s_wantedMouse = position;
-            s_wantedMouseHeld = leftHeld;
-        }
-
         internal static void SetTouches(Touch[] touches) { s_wantedTouches = touches ?? new Touch[0]; }
 
         // Touches drive the mouse as on Android (Input.simulateMouseWithTouches).

@@ -12,38 +12,10 @@ namespace UnityEngine
             { 14, "Controlpoint" }, { 15, "Proximity" }
         };
 
-        int m_Mask;
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
         public static int NameToLayer(string layerName)
         {
             foreach (KeyValuePair<int, string> layer in s_layers) if (layer.Value == layerName) return layer.Key;
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return s_layers.TryGetValue(layer, out string name) ? name : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
 
         const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        static long s_serial;
         static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
@@ -41,8 +40,6 @@ namespace UnityEngine
         // The frame that code runs in: between two steps (host code) counts as the end of the last frame.
         static int CurrentFrame { get { return s_inStep ? Time.frameCount : Time.frameCount - 1; } }
         static bool s_objectsDirty;
-
-        internal static long NextSerial() { return ++s_serial; }
 
         internal static void Register(GameObject go)
         {
@@ -320,7 +317,7 @@ namespace UnityEngine
 
         // ---- Coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (owner._destroyed || owner._gameObject == null || owner._gameObject.IsAsset || !owner._gameObject.activeInHierarchy)
@@ -328,7 +325,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { _owner = owner, _root = routine, _methodName = methodName, _serial = NextSerial() };
+            var c = new Coroutine { _owner = owner, _root = routine };
             c._stack.Push(routine);
             owner._coroutines.Add(c);
             s_coroutines.Add(c);
@@ -509,7 +506,7 @@ namespace UnityEngine
         {
             if (mb._started || DestroyPending(mb)) return;
             mb._started = true;
-            if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine, "Start");
+            if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine);
         }
 
         static void RunMessage(string message, bool startFirst)
@@ -558,14 +555,6 @@ namespace UnityEngine
             ProcessDestroys();
             if (s_objectsDirty) SceneObjects();
             Time.Advance();
-        }
-
-        internal static void SendToAll(string message, object arg)
-        {
-            foreach (MonoBehaviour mb in Live(null))
-            {
-                if (Runs(mb) && !mb._gameObject.IsAsset && FindMethod(mb.GetType(), message, 1) != null) Call(mb, message, arg);
-            }
         }
 
         // Scene change: destroys every root object not kept by DontDestroyOnLoad.

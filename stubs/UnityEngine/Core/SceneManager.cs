@@ -14,23 +14,12 @@ namespace UnityEngine.SceneManagement
     {
         internal int _handle;
         internal string _name;
-        internal int _buildIndex;
 
         public string name { get { return _name; } }
-
-        public int buildIndex { get { return _handle == 0 ? -1 : _buildIndex; } }
-
-        public bool isLoaded { get { return _handle != 0 && _handle == SceneManager.s_active._handle; } }
-
-        public bool IsValid() { return _handle != 0; }
 
         public override bool Equals(object other) { return other is Scene s && s._handle == _handle; }
 
         public override int GetHashCode() { return _handle; }
-
-        public static bool operator ==(Scene lhs, Scene rhs) { return lhs._handle == rhs._handle; }
-
-        public static bool operator !=(Scene lhs, Scene rhs) { return lhs._handle != rhs._handle; }
     }
 
     public static class SceneManager
@@ -79,7 +68,7 @@ namespace UnityEngine.SceneManagement
             int index = IndexOf(sceneName);
             PlayerLoop.DestroySceneObjects();
             Scene previous = s_active;
-            s_active = new Scene { _handle = ++s_nextHandle, _name = sceneName, _buildIndex = index };
+            s_active = new Scene { _handle = ++s_nextHandle, _name = sceneName };
             PlayerLoop.BeginDefer();
             try
             {

@@ -139,11 +139,6 @@ namespace UnityEngine
 
         static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray()) child.SetParent(null, true);
-        }
-
         public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
 
         public void SetSiblingIndex(int index)
@@ -152,10 +147,6 @@ namespace UnityEngine
             _parent._children.Remove(this);
             _parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
         }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public Transform Find(string name)
         {
@@ -191,8 +182,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.WWW (not Unity): a real HTTP GET in the background.
 using System;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -40,17 +39,7 @@ namespace UnityEngine
 
         public string url { get; private set; }
 
-        public bool isDone { get { return _isDone; } }
-
-        public string error { get { return _isDone ? _error : null; } }
-
-        public byte[] bytes { get { return _isDone ? _bytes : new byte[0]; } }
-
-        public string text { get { return _isDone ? Encoding.UTF8.GetString(_bytes) : ""; } }
-
         public int bytesDownloaded { get { return _isDone ? _bytes.Length : 0; } }
-
-        public float progress { get { return _isDone ? 1f : 0f; } }
 
         public override bool keepWaiting { get { return !_isDone; } }
 

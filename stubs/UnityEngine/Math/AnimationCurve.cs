@@ -22,15 +22,6 @@ namespace UnityEngine
             m_TangentMode = 0;
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
-            m_TangentMode = 0;
-        }
-
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
         public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
@@ -42,15 +33,6 @@ namespace UnityEngine
     public class AnimationCurve
     {
         [SerializeField] private List<Keyframe> m_Curve = new List<Keyframe>();
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            if (keys != null)
-            {
-                m_Curve.AddRange(keys);
-                Sort();
-            }
-        }
 
         public AnimationCurve()
         {
@@ -68,11 +50,6 @@ namespace UnityEngine
                     Sort();
                 }
             }
-        }
-
-        public Keyframe this[int index]
-        {
-            get { return m_Curve[index]; }
         }
 
         public int length { get { return m_Curve.Count; } }
@@ -159,23 +136,6 @@ namespace UnityEngine
             return index;
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Curve.RemoveAt(index);
-            int newIndex = AddKey(key);
-            return newIndex;
-        }
-
-        public void RemoveKey(int index)
-        {
-            m_Curve.RemoveAt(index);
-        }
-
-        public void SmoothTangents(int index, float weight)
-        {
-            RecalculateSmoothTangent(index);
-        }
-
         private void RecalculateSmoothTangent(int index)
         {
             int count = m_Curve.Count;
@@ -207,22 +167,6 @@ namespace UnityEngine
         private static float SafeDiv(float y, float x)
         {
             return Math.Abs(x) > 1e-6f ? y / x : 0f;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
         }
     }
 }

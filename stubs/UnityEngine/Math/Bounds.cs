@@ -44,11 +44,6 @@ namespace UnityEngine
             extents += new Vector3(amount, amount, amount);
         }
 
-        public void Expand(Vector3 amount)
-        {
-            extents += amount * 0.5f;
-        }
-
         public bool Intersects(Bounds bounds)
         {
             Vector3 aMin = min;
@@ -75,76 +70,6 @@ namespace UnityEngine
         public float SqrDistance(Vector3 point)
         {
             return (ClosestPoint(point) - point).sqrMagnitude;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        // Slab test; distance is where the ray enters the box (negative when the origin is inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 o = ray.origin;
-            Vector3 d = ray.direction;
-            Vector3 mn = min;
-            Vector3 mx = max;
-            float tmin = float.NegativeInfinity;
-            float tmax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12f)
-                {
-                    if (o[i] < mn[i] || o[i] > mx[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                }
-                else
-                {
-                    float inv = 1f / d[i];
-                    float t1 = (mn[i] - o[i]) * inv;
-                    float t2 = (mx[i] - o[i]) * inv;
-                    if (t1 > t2)
-                    {
-                        float tmp = t1;
-                        t1 = t2;
-                        t2 = tmp;
-                    }
-                    if (t1 > tmin)
-                    {
-                        tmin = t1;
-                    }
-                    if (t2 < tmax)
-                    {
-                        tmax = t2;
-                    }
-                    if (tmin > tmax)
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                }
-            }
-            if (tmax < 0f)
-            {
-                distance = 0f;
-                return false;
-            }
-            distance = tmin;
-            return true;
-        }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs)
-        {
-            return lhs.center == rhs.center && lhs.extents == rhs.extents;
-        }
-
-        public static bool operator !=(Bounds lhs, Bounds rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public override bool Equals(object other)

@@ -27,32 +27,6 @@ namespace UnityEngine
             a = 1f;
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return r;
-                    case 1: return g;
-                    case 2: return b;
-                    case 3: return a;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: r = value; break;
-                    case 1: g = value; break;
-                    case 2: b = value; break;
-                    case 3: a = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-                }
-            }
-        }
-
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
@@ -62,11 +36,7 @@ namespace UnityEngine
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
         public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-        public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-        public float maxColorComponent { get { return Mathf.Max(Mathf.Max(r, g), b); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -74,121 +44,10 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
-        public static Color LerpUnclamped(Color a, Color b, float t)
-        {
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-
-        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
         public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-        public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
-        public static Color operator *(float b, Color a) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
-        public static Color operator /(Color a, float b) { return new Color(a.r / b, a.g / b, a.b / b, a.a / b); }
-
-        public static bool operator ==(Color lhs, Color rhs) { return (Vector4)lhs == (Vector4)rhs; }
-        public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 
         public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
         public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-        {
-            if (rgbColor.b > rgbColor.g && rgbColor.b > rgbColor.r)
-            {
-                RGBToHSVHelper(4f, rgbColor.b, rgbColor.r, rgbColor.g, out H, out S, out V);
-            }
-            else if (rgbColor.g > rgbColor.r)
-            {
-                RGBToHSVHelper(2f, rgbColor.g, rgbColor.b, rgbColor.r, out H, out S, out V);
-            }
-            else
-            {
-                RGBToHSVHelper(0f, rgbColor.r, rgbColor.g, rgbColor.b, out H, out S, out V);
-            }
-        }
-
-        private static void RGBToHSVHelper(float offset, float dominantcolor, float colorone, float colortwo, out float H, out float S, out float V)
-        {
-            V = dominantcolor;
-            if (V != 0f)
-            {
-                float small = colorone > colortwo ? colortwo : colorone;
-                float diff = V - small;
-                if (diff != 0f)
-                {
-                    S = diff / V;
-                    H = offset + (colorone - colortwo) / diff;
-                }
-                else
-                {
-                    S = 0f;
-                    H = offset + (colorone - colortwo);
-                }
-                H /= 6f;
-                if (H < 0f)
-                {
-                    H += 1f;
-                }
-            }
-            else
-            {
-                S = 0f;
-                H = 0f;
-            }
-        }
-
-        public static Color HSVToRGB(float H, float S, float V)
-        {
-            return HSVToRGB(H, S, V, true);
-        }
-
-        public static Color HSVToRGB(float H, float S, float V, bool hdr)
-        {
-            Color white = Color.white;
-            if (S == 0f)
-            {
-                white.r = V;
-                white.g = V;
-                white.b = V;
-            }
-            else if (V == 0f)
-            {
-                white.r = 0f;
-                white.g = 0f;
-                white.b = 0f;
-            }
-            else
-            {
-                white.r = 0f;
-                white.g = 0f;
-                white.b = 0f;
-                float t = H * 6f;
-                int sector = (int)Math.Floor(t);
-                float f = t - sector;
-                float p = V * (1f - S);
-                float q = V * (1f - S * f);
-                float u = V * (1f - S * (1f - f));
-                switch (sector)
-                {
-                    case -1: white.r = V; white.g = p; white.b = q; break;
-                    case 0: white.r = V; white.g = u; white.b = p; break;
-                    case 1: white.r = q; white.g = V; white.b = p; break;
-                    case 2: white.r = p; white.g = V; white.b = u; break;
-                    case 3: white.r = p; white.g = q; white.b = V; break;
-                    case 4: white.r = u; white.g = p; white.b = V; break;
-                    case 5: white.r = V; white.g = p; white.b = q; break;
-                    case 6: white.r = V; white.g = u; white.b = p; break;
-                }
-                if (!hdr)
-                {
-                    white.r = Mathf.Clamp(white.r, 0f, 1f);
-                    white.g = Mathf.Clamp(white.g, 0f, 1f);
-                    white.b = Mathf.Clamp(white.b, 0f, 1f);
-                }
-            }
-            return white;
-        }
 
         public override bool Equals(object other)
         {
@@ -208,11 +67,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format("RGBA({0}, {1}, {2}, {3})", MathFormat.F(r, "F3"), MathFormat.F(g, "F3"), MathFormat.F(b, "F3"), MathFormat.F(a, "F3"));
-        }
-
-        public string ToString(string format)
-        {
-            return string.Format("RGBA({0}, {1}, {2}, {3})", MathFormat.F(r, format), MathFormat.F(g, format), MathFormat.F(b, format), MathFormat.F(a, format));
         }
     }
 
@@ -235,17 +89,6 @@ namespace UnityEngine
         public static implicit operator Color32(Color c)
         {
             return new Color32((byte)(Mathf.Clamp01(c.r) * 255f), (byte)(Mathf.Clamp01(c.g) * 255f), (byte)(Mathf.Clamp01(c.b) * 255f), (byte)(Mathf.Clamp01(c.a) * 255f));
-        }
-
-        public static implicit operator Color(Color32 c)
-        {
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        }
-
-        public static Color32 Lerp(Color32 a, Color32 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
         }
 
         public override string ToString()

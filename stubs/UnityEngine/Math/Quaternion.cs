@@ -21,46 +21,12 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
-
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
         public Vector3 eulerAngles
         {
             get { return MakePositive(ToEulerRad(this) * Mathf.Rad2Deg); }
             set { this = FromEulerRad(value * Mathf.Deg2Rad); }
-        }
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -93,29 +59,9 @@ namespace UnityEngine
             return result;
         }
 
-        public static bool operator ==(Quaternion lhs, Quaternion rhs)
-        {
-            return Dot(lhs, rhs) > 0.999999f;
-        }
-
-        public static bool operator !=(Quaternion lhs, Quaternion rhs)
-        {
-            return !(lhs == rhs);
-        }
-
         public static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        }
-
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Dot(a, b);
-            if (dot > 0.999999f)
-            {
-                return 0f;
-            }
-            return (float)Math.Acos(Math.Min(Math.Abs(dot), 1f)) * 2f * Mathf.Rad2Deg;
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -129,22 +75,6 @@ namespace UnityEngine
             float half = angle * Mathf.Deg2Rad * 0.5f;
             float s = (float)Math.Sin(half);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
-        }
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f));
-            float s = (float)Math.Sqrt(Math.Max(0f, 1f - q.w * q.w));
-            if (s > 0.00001f)
-            {
-                axis = new Vector3(q.x / s, q.y / s, q.z / s);
-            }
-            else
-            {
-                axis = new Vector3(1f, 0f, 0f);
-            }
-            angle *= Mathf.Rad2Deg;
         }
 
         public static Quaternion Euler(float x, float y, float z)
@@ -161,12 +91,6 @@ namespace UnityEngine
         public static Quaternion EulerAngles(float x, float y, float z)
         {
             return FromEulerRad(new Vector3(x, y, z));
-        }
-
-        [Obsolete("Use Quaternion.Euler instead. This function was deprecated because it uses radians instead of degrees")]
-        public static Quaternion EulerAngles(Vector3 euler)
-        {
-            return FromEulerRad(euler);
         }
 
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
@@ -191,11 +115,6 @@ namespace UnityEngine
             Vector3 axis = Vector3.Cross(from, to);
             float angle = (float)Math.Acos(Mathf.Clamp(dot, -1f, 1f)) * Mathf.Rad2Deg;
             return AngleAxis(angle, axis);
-        }
-
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            this = FromToRotation(fromDirection, toDirection);
         }
 
         public static Quaternion LookRotation(Vector3 forward)
@@ -224,76 +143,6 @@ namespace UnityEngine
             return FromBasis(xAxis, yAxis, zAxis);
         }
 
-        public void SetLookRotation(Vector3 view)
-        {
-            this = LookRotation(view);
-        }
-
-        public void SetLookRotation(Vector3 view, Vector3 up)
-        {
-            this = LookRotation(view, up);
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                dot = -dot;
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            float s0;
-            float s1;
-            if (dot < 0.95f)
-            {
-                float angle = (float)Math.Acos(dot);
-                float sinAngle = (float)Math.Sin(angle);
-                float invSin = 1f / sinAngle;
-                s0 = (float)Math.Sin((1f - t) * angle) * invSin;
-                s1 = (float)Math.Sin(t * angle) * invSin;
-                return new Quaternion(a.x * s0 + b.x * s1, a.y * s0 + b.y * s1, a.z * s0 + b.z * s1, a.w * s0 + b.w * s1);
-            }
-            // Nearly the same rotation: normalised linear interpolation.
-            s0 = 1f - t;
-            s1 = t;
-            return Normalize(new Quaternion(a.x * s0 + b.x * s1, a.y * s0 + b.y * s1, a.z * s0 + b.z * s1, a.w * s0 + b.w * s1));
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            Quaternion r;
-            if (Dot(a, b) < 0f)
-            {
-                r = new Quaternion(a.x + t * (-b.x - a.x), a.y + t * (-b.y - a.y), a.z + t * (-b.z - a.z), a.w + t * (-b.w - a.w));
-            }
-            else
-            {
-                r = new Quaternion(a.x + t * (b.x - a.x), a.y + t * (b.y - a.y), a.z + t * (b.z - a.z), a.w + t * (b.w - a.w));
-            }
-            return Normalize(r);
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-            {
-                return to;
-            }
-            float t = Math.Min(1f, maxDegreesDelta / angle);
-            return SlerpUnclamped(from, to, t);
-        }
-
         public static Quaternion Inverse(Quaternion rotation)
         {
             return new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
@@ -308,13 +157,6 @@ namespace UnityEngine
             }
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
         }
-
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
-        public Quaternion normalized { get { return Normalize(this); } }
 
         // Unity's Euler order: the rotation about Z is applied first, then X, then Y (q = qy * qx * qz).
         internal static Quaternion FromEulerRad(Vector3 euler)
@@ -474,11 +316,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format("({0}, {1}, {2}, {3})", MathFormat.F(x, "F1"), MathFormat.F(y, "F1"), MathFormat.F(z, "F1"), MathFormat.F(w, "F1"));
-        }
-
-        public string ToString(string format)
-        {
-            return string.Format("({0}, {1}, {2}, {3})", MathFormat.F(x, format), MathFormat.F(y, format), MathFormat.F(z, format), MathFormat.F(w, format));
         }
     }
 }

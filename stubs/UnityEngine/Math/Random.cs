@@ -5,28 +5,6 @@ namespace UnityEngine
 {
     public sealed class Random
     {
-        [Serializable]
-        public struct State
-        {
-            [SerializeField] private int s0;
-            [SerializeField] private int s1;
-            [SerializeField] private int s2;
-            [SerializeField] private int s3;
-
-            internal State(uint a, uint b, uint c, uint d)
-            {
-                s0 = (int)a;
-                s1 = (int)b;
-                s2 = (int)c;
-                s3 = (int)d;
-            }
-
-            internal uint A { get { return (uint)s0; } }
-            internal uint B { get { return (uint)s1; } }
-            internal uint C { get { return (uint)s2; } }
-            internal uint D { get { return (uint)s3; } }
-        }
-
         private static readonly object _lock = new object();
         private static uint _x;
         private static uint _y;
@@ -51,34 +29,6 @@ namespace UnityEngine
                     _y = _x * 1812433253u + 1u;
                     _z = _y * 1812433253u + 1u;
                     _w = _z * 1812433253u + 1u;
-                }
-            }
-        }
-
-        [Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
-        public static int seed
-        {
-            get { return _seed; }
-            set { InitState(value); }
-        }
-
-        public static State state
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return new State(_x, _y, _z, _w);
-                }
-            }
-            set
-            {
-                lock (_lock)
-                {
-                    _x = value.A;
-                    _y = value.B;
-                    _z = value.C;
-                    _w = value.D;
                 }
             }
         }
@@ -154,39 +104,6 @@ namespace UnityEngine
                 float radius = (float)Math.Pow(value, 1.0 / 3.0);
                 return onUnitSphere * radius;
             }
-        }
-
-        public static Quaternion rotation
-        {
-            get { return rotationUniform; }
-        }
-
-        public static Quaternion rotationUniform
-        {
-            get
-            {
-                float u1 = value;
-                float u2 = value * 2f * Mathf.PI;
-                float u3 = value * 2f * Mathf.PI;
-                float a = Mathf.Sqrt(1f - u1);
-                float b = Mathf.Sqrt(u1);
-                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-            }
-        }
-
-        public static Color ColorHSV()
-        {
-            return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-        }
-
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-        {
-            float h = Mathf.Lerp(hueMin, hueMax, value);
-            float s = Mathf.Lerp(saturationMin, saturationMax, value);
-            float v = Mathf.Lerp(valueMin, valueMax, value);
-            Color c = Color.HSVToRGB(h, s, v, true);
-            c.a = Mathf.Lerp(alphaMin, alphaMax, value);
-            return c;
         }
     }
 }

@@ -56,19 +56,11 @@ namespace UnityEngine
         public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 
         public Vector3 normalized { get { return Normalize(this); } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
-
-        public void Set(float newX, float newY, float newZ)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-        }
 
         public void Scale(Vector3 scale)
         {
@@ -93,11 +85,6 @@ namespace UnityEngine
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
             t = Mathf.Clamp01(t);
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
@@ -143,42 +130,6 @@ namespace UnityEngine
             return MoveTowards(current, target, maxMagnitudeDelta);
         }
 
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
-            float lhsMag = a.magnitude;
-            float rhsMag = b.magnitude;
-            if (lhsMag < kEpsilon || rhsMag < kEpsilon)
-            {
-                return LerpUnclamped(a, b, t);
-            }
-            float lerpedMagnitude = lhsMag + (rhsMag - lhsMag) * t;
-            Vector3 lhsNorm = a / lhsMag;
-            Vector3 rhsNorm = b / rhsMag;
-            float dot = Dot(lhsNorm, rhsNorm);
-            if (dot > 1f - kEpsilon)
-            {
-                return LerpUnclamped(a, b, t);
-            }
-            Vector3 axis;
-            float angle;
-            if (dot < -1f + kEpsilon)
-            {
-                axis = OrthoNormalVectorFast(lhsNorm);
-                angle = (float)Math.PI * t;
-            }
-            else
-            {
-                axis = Normalize(Cross(lhsNorm, rhsNorm));
-                angle = (float)Math.Acos(dot) * t;
-            }
-            return Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * lhsNorm * lerpedMagnitude;
-        }
-
         private static float ClampedMove(float lhs, float rhs, float clampedDelta)
         {
             float delta = rhs - lhs;
@@ -200,19 +151,6 @@ namespace UnityEngine
             return new Vector3(-n.y * k2, n.x * k2, 0f);
         }
 
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            float vx = currentVelocity.x;
-            float vy = currentVelocity.y;
-            float vz = currentVelocity.z;
-            Vector3 result = new Vector3(
-                Mathf.SmoothDamp(current.x, target.x, ref vx, smoothTime, maxSpeed, deltaTime),
-                Mathf.SmoothDamp(current.y, target.y, ref vy, smoothTime, maxSpeed, deltaTime),
-                Mathf.SmoothDamp(current.z, target.z, ref vz, smoothTime, maxSpeed, deltaTime));
-            currentVelocity = new Vector3(vx, vy, vz);
-            return result;
-        }
-
         public static Vector3 Scale(Vector3 a, Vector3 b)
         {
             return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
@@ -221,11 +159,6 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
         {
             return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
-        }
-
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
         }
 
         public static Vector3 Normalize(Vector3 value)
@@ -243,21 +176,6 @@ namespace UnityEngine
             return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z;
         }
 
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float num = Dot(onNormal, onNormal);
-            if (num < Mathf.Epsilon)
-            {
-                return zero;
-            }
-            return onNormal * Dot(vector, onNormal) / num;
-        }
-
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            return vector - Project(vector, planeNormal);
-        }
-
         public static float Angle(Vector3 from, Vector3 to)
         {
             return (float)Math.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
@@ -267,15 +185,6 @@ namespace UnityEngine
         {
             Vector3 v = new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
             return (float)Math.Sqrt(v.x * v.x + v.y * v.y + v.z * v.z);
-        }
-
-        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-        {
-            if (vector.sqrMagnitude > maxLength * maxLength)
-            {
-                return vector.normalized * maxLength;
-            }
-            return vector;
         }
 
         public static float Magnitude(Vector3 a) { return (float)Math.Sqrt(a.x * a.x + a.y * a.y + a.z * a.z); }
@@ -326,11 +235,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format("({0}, {1}, {2})", MathFormat.F(x, "F1"), MathFormat.F(y, "F1"), MathFormat.F(z, "F1"));
-        }
-
-        public string ToString(string format)
-        {
-            return string.Format("({0}, {1}, {2})", MathFormat.F(x, format), MathFormat.F(y, format), MathFormat.F(z, format));
         }
     }
 }

@@ -25,15 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 ClosestPoint(Vector3 position) { return WorldBounds().ClosestPoint(position); }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position) { return WorldBounds().ClosestPoint(position); }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Physics.CastOne(this, ray.origin, ray.direction.normalized, 0f, Vector3.zero, maxDistance, false, out hitInfo);
-        }
-
         internal virtual Bounds WorldBounds() { return BoxBounds(Vector3.zero, Vector3.one); }
 
         /// <summary>True world sphere (centre, radius) when the collider is a sphere.</summary>
@@ -83,8 +74,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 _center = Vector3.zero;
         [SerializeField] private float _radius = 0.5f;
 
-        public Vector3 center { get { return _center; } set { _center = value; } }
-
         public float radius { get { return _radius; } set { _radius = value; } }
 
         internal override Bounds WorldBounds()
@@ -116,9 +105,6 @@ namespace UnityEngine
 
         public float height { get { return _height; } set { _height = value; } }
 
-        /// <summary>Axis of the capsule: 0 X, 1 Y, 2 Z.</summary>
-        public int direction { get { return _direction; } set { _direction = value; } }
-
         internal override Bounds WorldBounds()
         {
             float d = 2f * _radius;
@@ -131,11 +117,8 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         [SerializeField] private Mesh _sharedMesh;
-        [SerializeField] private bool _convex;
 
         public Mesh sharedMesh { get { return _sharedMesh; } set { _sharedMesh = value; } }
-
-        public bool convex { get { return _convex; } set { _convex = value; } }
 
         internal override Bounds WorldBounds()
         {

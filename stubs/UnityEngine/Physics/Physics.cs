@@ -71,13 +71,6 @@ namespace UnityEngine
             return layer1 >= 0 && layer1 < 32 && layer2 >= 0 && layer2 < 32 && (s_ignoreLayers[layer1] & (1 << layer2)) != 0;
         }
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            var pair = new ColliderPair(collider1, collider2);
-            if (ignore) s_ignorePairs.Add(pair);
-            else s_ignorePairs.Remove(pair);
-        }
-
         // ---- Queries ----
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -102,23 +95,6 @@ namespace UnityEngine
             return Closest(ray.origin, ray.direction, 0f, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Linecast(start, end, out hit, layerMask, queryTriggerInteraction);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            Vector3 d = end - start;
-            return Closest(start, d, 0f, Vector3.zero, d.magnitude, layerMask, queryTriggerInteraction, out hitInfo);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return All(ray.origin, ray.direction, 0f, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction, false);
-        }
-
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return All(origin, direction, 0f, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction, false);
@@ -127,12 +103,6 @@ namespace UnityEngine
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Closest(origin, direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        }
-
-        public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Closest(ray.origin, ray.direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction, out hit);
         }
 
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -145,25 +115,10 @@ namespace UnityEngine
             return All(ray.origin, ray.direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction, true);
         }
 
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return All(origin, direction, radius, Vector3.zero, maxDistance, layerMask, queryTriggerInteraction, true);
-        }
-
         /// <summary>The box keeps its axes (orientation is not applied).</summary>
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction)
         {
             return All(center, direction, 0f, Abs(halfExtents), Mathf.Infinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal, true);
-        }
-
-        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return All(center, direction, 0f, Abs(halfExtents), maxDistance, layerMask, queryTriggerInteraction, true);
-        }
-
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo)
-        {
-            return Closest(center, direction, 0f, Abs(halfExtents), Mathf.Infinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal, out hitInfo);
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -173,26 +128,6 @@ namespace UnityEngine
             {
                 if (!Accepts(c, layerMask, queryTriggerInteraction)) continue;
                 if (SphereTouches(c, position, radius)) found.Add(c);
-            }
-            return found.ToArray();
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            foreach (Collider c in LiveColliders())
-            {
-                if (Accepts(c, layerMask, queryTriggerInteraction) && SphereTouches(c, position, radius)) return true;
-            }
-            return false;
-        }
-
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default(Quaternion), int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var box = new Bounds(center, Abs(halfExtents) * 2f);
-            var found = new List<Collider>();
-            foreach (Collider c in LiveColliders())
-            {
-                if (Accepts(c, layerMask, queryTriggerInteraction) && Overlaps(c, c.WorldBounds(), box)) found.Add(c);
             }
             return found.ToArray();
         }
@@ -259,11 +194,6 @@ namespace UnityEngine
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
-        }
-
-        internal static bool CastOne(Collider c, Vector3 origin, Vector3 dir, float radius, Vector3 half, float maxDistance, bool includeStartOverlap, out RaycastHit hit)
-        {
-            return Cast(c, origin, dir, radius, half, maxDistance, includeStartOverlap, out hit);
         }
 
         // Sweeps a point (radius 0, half 0), a sphere (radius) or an axis-aligned box (half) along dir against one collider.
@@ -354,14 +284,6 @@ namespace UnityEngine
             float sr;
             if (c.IsSphere(out sc, out sr)) return (sc - position).sqrMagnitude <= (sr + radius) * (sr + radius);
             return c.WorldBounds().SqrDistance(position) <= radius * radius;
-        }
-
-        private static bool Overlaps(Collider a, Bounds ab, Bounds bb)
-        {
-            Vector3 sc;
-            float sr;
-            if (a.IsSphere(out sc, out sr)) return bb.SqrDistance(sc) <= sr * sr;
-            return ab.Intersects(bb);
         }
 
         private static bool Overlaps(Collider a, Bounds ab, Collider b, Bounds bb)
@@ -493,13 +415,8 @@ namespace UnityEngine
 
         private static Collision MakeCollision(Collider self, Collider other)
         {
-            Rigidbody mine = self.attachedRigidbody, theirs = other.attachedRigidbody;
-            Vector3 v = (theirs != null ? theirs.velocity : Vector3.zero) - (mine != null ? mine.velocity : Vector3.zero);
-            Bounds ob = other.WorldBounds();
-            Vector3 point = ob.ClosestPoint(self.WorldBounds().center);
-            Vector3 normal = (self.WorldBounds().center - point).normalized;
-            var contact = new ContactPoint { _point = point, _normal = normal, _thisCollider = self, _otherCollider = other };
-            return new Collision { _collider = other, _rigidbody = theirs, _relativeVelocity = v, _contacts = new[] { contact } };
+            Rigidbody theirs = other.attachedRigidbody;
+            return new Collision { _collider = other, _rigidbody = theirs };
         }
 
         // The message goes to the collider's object and, if different, to its Rigidbody's object.

@@ -1,4 +1,4 @@
-// Stand-in for Unity's RaycastHit, Collision, ContactPoint and QueryTriggerInteraction (not Unity): query and contact results.
+// Stand-in for Unity's RaycastHit, Collision and QueryTriggerInteraction (not Unity): query and contact results.
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction
@@ -24,48 +24,14 @@ namespace UnityEngine
         public float distance { get { return _distance; } set { _distance = value; } }
 
         public Transform transform { get { return _collider != null ? _collider.transform : null; } }
-
-        public Rigidbody rigidbody { get { return _collider != null ? _collider.attachedRigidbody : null; } }
-    }
-
-    public struct ContactPoint
-    {
-        internal Vector3 _point;
-        internal Vector3 _normal;
-        internal Collider _thisCollider;
-        internal Collider _otherCollider;
-
-        public Vector3 point { get { return _point; } }
-
-        public Vector3 normal { get { return _normal; } }
-
-        public Collider thisCollider { get { return _thisCollider; } }
-
-        public Collider otherCollider { get { return _otherCollider; } }
-
-        public float separation { get { return 0f; } }
     }
 
     public class Collision
     {
         internal Collider _collider;
         internal Rigidbody _rigidbody;
-        internal Vector3 _relativeVelocity;
-        internal ContactPoint[] _contacts = new ContactPoint[0];
-
-        public Collider collider { get { return _collider; } }
-
-        public Rigidbody rigidbody { get { return _rigidbody; } }
 
         /// <summary>The other body's object: its Rigidbody's object if it has one, else its collider's (as Unity 5).</summary>
         public GameObject gameObject { get { return _rigidbody != null ? _rigidbody.gameObject : _collider != null ? _collider.gameObject : null; } }
-
-        public Transform transform { get { return _rigidbody != null ? _rigidbody.transform : _collider != null ? _collider.transform : null; } }
-
-        public Vector3 relativeVelocity { get { return _relativeVelocity; } }
-
-        public ContactPoint[] contacts { get { return _contacts; } }
-
-        public Vector3 impulse { get { return Vector3.zero; } }
     }
 }

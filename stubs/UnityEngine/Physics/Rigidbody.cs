@@ -42,8 +42,6 @@ namespace UnityEngine
         private Vector3 _acceleration;
         private bool _hasMove;
         private Vector3 _movePosition;
-        private bool _hasRotate;
-        private Quaternion _moveRotation;
 
         public Rigidbody() { Physics.Track(this); }
 
@@ -55,8 +53,6 @@ namespace UnityEngine
 
         public float drag { get { return _drag; } set { _drag = value; } }
 
-        public float angularDrag { get { return _angularDrag; } set { _angularDrag = value; } }
-
         public bool useGravity { get { return _useGravity; } set { _useGravity = value; } }
 
         public bool isKinematic { get { return _isKinematic; } set { _isKinematic = value; } }
@@ -65,17 +61,7 @@ namespace UnityEngine
 
         public RigidbodyConstraints constraints { get { return _constraints; } set { _constraints = value; } }
 
-        public bool freezeRotation
-        {
-            get { return (_constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-            set { _constraints = value ? _constraints | RigidbodyConstraints.FreezeRotation : _constraints & ~RigidbodyConstraints.FreezeRotation; }
-        }
-
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-        public Vector3 worldCenterOfMass { get { return transform.position; } }
 
         /// <summary>Moves the body to the position at the next physics step.</summary>
         public void MovePosition(Vector3 position)
@@ -84,17 +70,7 @@ namespace UnityEngine
             _movePosition = position;
         }
 
-        public void MoveRotation(Quaternion rot)
-        {
-            _hasRotate = true;
-            _moveRotation = rot;
-        }
-
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-
-        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
@@ -108,33 +84,7 @@ namespace UnityEngine
             }
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (_isKinematic) return;
-            if (mode == ForceMode.Impulse || mode == ForceMode.VelocityChange) _angularVelocity += mode == ForceMode.Impulse ? torque / _mass : torque;
-            else _angularVelocity += (mode == ForceMode.Force ? torque / _mass : torque) * Time.fixedDeltaTime;
-        }
-
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
-        {
-            Vector3 dir = transform.position - explosionPosition;
-            float dist = dir.magnitude;
-            if (explosionRadius > 0f && dist > explosionRadius) return;
-            float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-            Vector3 n = dist > 1e-5f ? dir / dist : Vector3.up;
-            n = (n + Vector3.up * upwardsModifier).normalized;
-            AddForce(n * (explosionForce * falloff), mode);
-        }
-
-        public void Sleep() { _velocity = Vector3.zero; _angularVelocity = Vector3.zero; }
-
-        public void WakeUp() { }
-
-        public bool IsSleeping() { return !_isKinematic && _velocity.sqrMagnitude < 1e-6f && _angularVelocity.sqrMagnitude < 1e-6f; }
-
-        // One physics step: pending MovePosition/MoveRotation, then gravity, forces, drag and constraints, then velocity moves the body.
+        // One physics step: pending MovePosition, then gravity, forces, drag and constraints, then velocity moves the body.
         internal Vector3 Integrate(float dt)
         {
             Vector3 start = transform.position;
@@ -142,11 +92,6 @@ namespace UnityEngine
             {
                 transform.position = _movePosition;
                 _hasMove = false;
-            }
-            if (_hasRotate)
-            {
-                transform.rotation = _moveRotation;
-                _hasRotate = false;
             }
             if (_isKinematic)
             {

@@ -3,15 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public class Camera : Behaviour
     {
         private static readonly List<Camera> s_cameras = new List<Camera>();
@@ -20,11 +11,6 @@ namespace UnityEngine
         [SerializeField] private bool _orthographic;
         [SerializeField] private float _orthographicSize = 5f;
         [SerializeField] private float _nearClipPlane = 0.3f;
-        [SerializeField] private float _farClipPlane = 1000f;
-        [SerializeField] private float _depth;
-        [SerializeField] private int _cullingMask = -1;
-        [SerializeField] private CameraClearFlags _clearFlags = CameraClearFlags.Skybox;
-        [SerializeField] private Color _backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         [SerializeField] private Rect _rect = new Rect(0f, 0f, 1f, 1f);
         [SerializeField] private RenderTexture _targetTexture;
 
@@ -42,20 +28,6 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        public static Camera current { get { return null; } }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new List<Camera>();
-                foreach (Camera c in Live()) if (c.enabled) list.Add(c);
-                return list.ToArray();
-            }
-        }
-
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         private static List<Camera> Live()
         {
@@ -79,35 +51,13 @@ namespace UnityEngine
 
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
 
-        public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }
-
-        public float farClipPlane { get { return _farClipPlane; } set { _farClipPlane = value; } }
-
-        public float depth { get { return _depth; } set { _depth = value; } }
-
-        public int cullingMask { get { return _cullingMask; } set { _cullingMask = value; } }
-
-        public CameraClearFlags clearFlags { get { return _clearFlags; } set { _clearFlags = value; } }
-
-        public Color backgroundColor { get { return _backgroundColor; } set { _backgroundColor = value; } }
-
-        public Rect rect { get { return _rect; } set { _rect = value; } }
-
         public RenderTexture targetTexture { get { return _targetTexture; } set { _targetTexture = value; } }
 
         public int pixelWidth { get { return Mathf.Max(1, Mathf.RoundToInt((_targetTexture != null ? _targetTexture.width : Screen.width) * _rect.width)); } }
 
         public int pixelHeight { get { return Mathf.Max(1, Mathf.RoundToInt((_targetTexture != null ? _targetTexture.height : Screen.height) * _rect.height)); } }
 
-        public Rect pixelRect { get { return new Rect(0f, 0f, pixelWidth, pixelHeight); } }
-
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
-
-        public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * transform.worldToLocalMatrix; } }
-
-        public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
-
-        public void Render() { }
 
         // Camera space: x right, y up, z forward (distance in front of the camera).
         private Vector3 ToCamera(Vector3 world)
@@ -145,8 +95,6 @@ namespace UnityEngine
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z); }
 

@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         public Mesh mesh { get; set; }
 
-        public int subMeshIndex { get; set; }
-
         public Matrix4x4 transform { get; set; }
     }
 
@@ -24,10 +22,6 @@ namespace UnityEngine
         [SerializeField] private Bounds _bounds;
 
         public Mesh() { name = ""; }
-
-        public int vertexCount { get { return _vertices.Length; } }
-
-        public int subMeshCount { get { return 1; } set { } }
 
         public Vector3[] vertices
         {
@@ -66,26 +60,6 @@ namespace UnityEngine
         public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = value != null ? (Color[])value.Clone() : new Color[0]; } }
 
         public Bounds bounds { get { return _bounds; } set { _bounds = value; } }
-
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices != null ? inVertices.ToArray() : null; }
-
-        public void SetTriangles(int[] tris, int submesh) { triangles = tris; }
-
-        public void SetTriangles(List<int> tris, int submesh) { triangles = tris != null ? tris.ToArray() : null; }
-
-        public int[] GetTriangles(int submesh) { return triangles; }
-
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0) uv = uvs != null ? uvs.ToArray() : null;
-            else if (channel == 1) uv2 = uvs != null ? uvs.ToArray() : null;
-        }
-
-        public void MarkDynamic() { }
-
-        public void UploadMeshData(bool markNoLogerReadable) { }
-
-        public void Optimize() { }
 
         public void Clear() { Clear(true); }
 
@@ -129,11 +103,7 @@ namespace UnityEngine
             _normals = n;
         }
 
-        public void RecalculateTangents() { }
-
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 
         /// <summary>Replaces this mesh with the given meshes, each moved by its matrix when useMatrices.</summary>
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)

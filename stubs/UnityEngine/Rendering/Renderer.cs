@@ -1,25 +1,14 @@
-// Stand-in for Unity's Renderer, MeshRenderer, SkinnedMeshRenderer, LineRenderer and TrailRenderer (not Unity): data holders; nothing is drawn.
+// Stand-in for Unity's Renderer, MeshRenderer, SkinnedMeshRenderer and LineRenderer (not Unity): data holders; nothing is drawn.
 namespace UnityEngine
 {
     public class Renderer : Component
     {
         [SerializeField] private bool _enabled = true;
         [SerializeField] private Material[] _sharedMaterials = new Material[0];
-        [SerializeField] private int _sortingOrder;
-        [SerializeField] private string _sortingLayerName = "Default";
-        [SerializeField] private bool _receiveShadows = true;
         private bool[] _owned;
         private MaterialPropertyBlock _block;
 
         public bool enabled { get { return _enabled; } set { _enabled = value; } }
-
-        public bool isVisible { get { return _enabled && gameObject != null && gameObject.activeInHierarchy; } }
-
-        public int sortingOrder { get { return _sortingOrder; } set { _sortingOrder = value; } }
-
-        public string sortingLayerName { get { return _sortingLayerName; } set { _sortingLayerName = value; } }
-
-        public bool receiveShadows { get { return _receiveShadows; } set { _receiveShadows = value; } }
 
         public Material sharedMaterial
         {
@@ -55,22 +44,6 @@ namespace UnityEngine
                 if (_sharedMaterials.Length == 0) _sharedMaterials = new Material[1];
                 _sharedMaterials[0] = value;
                 Owned()[0] = true;
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                var result = new Material[_sharedMaterials.Length];
-                for (int i = 0; i < result.Length; i++) result[i] = Instance(i);
-                return result;
-            }
-            set
-            {
-                _sharedMaterials = value != null ? (Material[])value.Clone() : new Material[0];
-                _owned = new bool[_sharedMaterials.Length];
-                for (int i = 0; i < _owned.Length; i++) _owned[i] = true;
             }
         }
 
@@ -134,11 +107,6 @@ namespace UnityEngine
             if (_block == null) _block = new MaterialPropertyBlock();
             _block.CopyFrom(properties);
         }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (dest != null) dest.CopyFrom(_block);
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -148,14 +116,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         [SerializeField] private Mesh _sharedMesh;
-        [SerializeField] private Transform[] _bones = new Transform[0];
-        [SerializeField] private Transform _rootBone;
-
-        public Mesh sharedMesh { get { return _sharedMesh; } set { _sharedMesh = value; } }
-
-        public Transform[] bones { get { return _bones; } set { _bones = value ?? new Transform[0]; } }
-
-        public Transform rootBone { get { return _rootBone; } set { _rootBone = value; } }
 
         internal override Mesh LocalMesh() { return _sharedMesh; }
     }
@@ -169,9 +129,6 @@ namespace UnityEngine
         [SerializeField] private Color _startColor = Color.white;
         [SerializeField] private Color _endColor = Color.white;
         [SerializeField] private bool _useWorldSpace = true;
-        [SerializeField] private bool _loop;
-        [SerializeField] private int _numCapVertices;
-        [SerializeField] private int _numCornerVertices;
 
         /// <summary>Unity 5.5's count of positions; growing keeps the existing ones.</summary>
         public int numPositions
@@ -186,10 +143,6 @@ namespace UnityEngine
                 _positions = positions;
             }
         }
-
-        public int positionCount { get { return numPositions; } set { numPositions = value; } }
-
-        public void SetVertexCount(int count) { numPositions = count; }
 
         public void SetPosition(int index, Vector3 position)
         {
@@ -218,24 +171,10 @@ namespace UnityEngine
             System.Array.Copy(positions, _positions, Mathf.Min(positions.Length, _positions.Length));
         }
 
-        public int GetPositions(Vector3[] positions)
-        {
-            if (positions == null) return 0;
-            int n = Mathf.Min(positions.Length, _positions.Length);
-            System.Array.Copy(_positions, positions, n);
-            return n;
-        }
-
         public void SetWidth(float start, float end)
         {
             _startWidth = start;
             _endWidth = end;
-        }
-
-        public void SetColors(Color start, Color end)
-        {
-            _startColor = start;
-            _endColor = end;
         }
 
         public float startWidth { get { return _startWidth; } set { _startWidth = value; } }
@@ -249,38 +188,5 @@ namespace UnityEngine
         public Color endColor { get { return _endColor; } set { _endColor = value; } }
 
         public bool useWorldSpace { get { return _useWorldSpace; } set { _useWorldSpace = value; } }
-
-        public bool loop { get { return _loop; } set { _loop = value; } }
-
-        public int numCapVertices { get { return _numCapVertices; } set { _numCapVertices = value; } }
-
-        public int numCornerVertices { get { return _numCornerVertices; } set { _numCornerVertices = value; } }
-    }
-
-    public class TrailRenderer : Renderer
-    {
-        [SerializeField] private float _time = 5f;
-        [SerializeField] private float _startWidth = 1f;
-        [SerializeField] private float _endWidth = 1f;
-        [SerializeField] private Color _startColor = Color.white;
-        [SerializeField] private Color _endColor = Color.white;
-        [SerializeField] private bool _autodestruct;
-        [SerializeField] private float _minVertexDistance = 0.1f;
-
-        public float time { get { return _time; } set { _time = value; } }
-
-        public float startWidth { get { return _startWidth; } set { _startWidth = value; } }
-
-        public float endWidth { get { return _endWidth; } set { _endWidth = value; } }
-
-        public Color startColor { get { return _startColor; } set { _startColor = value; } }
-
-        public Color endColor { get { return _endColor; } set { _endColor = value; } }
-
-        public bool autodestruct { get { return _autodestruct; } set { _autodestruct = value; } }
-
-        public float minVertexDistance { get { return _minVertexDistance; } set { _minVertexDistance = value; } }
-
-        public void Clear() { }
     }
 }

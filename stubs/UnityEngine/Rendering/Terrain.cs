@@ -11,33 +11,13 @@ namespace UnityEngine
     public sealed class SplatPrototype
     {
         public Texture2D texture { get; set; }
-
-        public Texture2D normalMap { get; set; }
-
-        public Vector2 tileSize { get; set; } = new Vector2(15f, 15f);
-
-        public Vector2 tileOffset { get; set; }
     }
 
     public sealed class DetailPrototype
     {
-        public GameObject prototype { get; set; }
-
         public Texture2D prototypeTexture { get; set; }
 
         public DetailRenderMode renderMode { get; set; } = DetailRenderMode.Grass;
-
-        public float minWidth { get; set; } = 1f;
-
-        public float maxWidth { get; set; } = 2f;
-
-        public float minHeight { get; set; } = 1f;
-
-        public float maxHeight { get; set; } = 2f;
-
-        public Color healthyColor { get; set; } = Color.white;
-
-        public Color dryColor { get; set; } = Color.white;
     }
 
     public sealed class TerrainData : Object
@@ -69,10 +49,6 @@ namespace UnityEngine
 
         public int heightmapHeight { get { return _heightmapResolution; } }
 
-        public Vector3 heightmapScale { get { return new Vector3(_size.x / Mathf.Max(1, _heightmapResolution - 1), _size.y, _size.z / Mathf.Max(1, _heightmapResolution - 1)); } }
-
-        public int alphamapResolution { get { return _alphamapResolution; } set { _alphamapResolution = Mathf.Clamp(value, 16, 2048); _alphamaps = null; } }
-
         public int alphamapWidth { get { return _alphamapResolution; } }
 
         public int alphamapHeight { get { return _alphamapResolution; } }
@@ -100,25 +76,10 @@ namespace UnityEngine
             }
         }
 
-        public float[,] GetHeights(int xBase, int yBase, int width, int height)
-        {
-            var result = new float[height, width];
-            for (int y = 0; y < height; y++)
-            {
-                for (int x = 0; x < width; x++) result[y, x] = _heights[Mathf.Clamp(yBase + y, 0, _heightmapResolution - 1), Mathf.Clamp(xBase + x, 0, _heightmapResolution - 1)];
-            }
-            return result;
-        }
-
         /// <summary>World height of the sample (x, y), clamped to the heightmap.</summary>
         public float GetHeight(int x, int y)
         {
             return _heights[Mathf.Clamp(y, 0, _heightmapResolution - 1), Mathf.Clamp(x, 0, _heightmapResolution - 1)] * _size.y;
-        }
-
-        public float GetInterpolatedHeight(float x, float y)
-        {
-            return GetHeight(Mathf.RoundToInt(x * (_heightmapResolution - 1)), Mathf.RoundToInt(y * (_heightmapResolution - 1)));
         }
 
         public void SetAlphamaps(int x, int y, float[,,] map)
@@ -136,20 +97,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public float[,,] GetAlphamaps(int x, int y, int width, int height)
-        {
-            var result = new float[height, width, alphamapLayers];
-            if (_alphamaps == null) return result;
-            for (int j = 0; j < height; j++)
-            {
-                for (int i = 0; i < width; i++)
-                {
-                    for (int l = 0; l < alphamapLayers; l++) result[j, i, l] = _alphamaps[Mathf.Clamp(y + j, 0, _alphamapResolution - 1), Mathf.Clamp(x + i, 0, _alphamapResolution - 1), l];
-                }
-            }
-            return result;
-        }
     }
 
     public sealed class Terrain : Behaviour
@@ -158,8 +105,6 @@ namespace UnityEngine
 
         public TerrainData terrainData { get { return _terrainData; } set { _terrainData = value; } }
 
-        public static Terrain activeTerrain { get { return Object.FindObjectOfType<Terrain>(); } }
-
         /// <summary>A new "Terrain" object with a Terrain and a TerrainCollider over the data.</summary>
         public static GameObject CreateTerrainGameObject(TerrainData assignTerrain)
         {
@@ -167,17 +112,6 @@ namespace UnityEngine
             go.AddComponent<Terrain>().terrainData = assignTerrain;
             go.AddComponent<TerrainCollider>().terrainData = assignTerrain;
             return go;
-        }
-
-        /// <summary>World height of the terrain surface below the position.</summary>
-        public float SampleHeight(Vector3 worldPosition)
-        {
-            if (_terrainData == null) return 0f;
-            Vector3 local = worldPosition - transform.position;
-            Vector3 size = _terrainData.size;
-            float u = size.x > 0f ? Mathf.Clamp01(local.x / size.x) : 0f;
-            float v = size.z > 0f ? Mathf.Clamp01(local.z / size.z) : 0f;
-            return _terrainData.GetInterpolatedHeight(u, v);
         }
     }
 }

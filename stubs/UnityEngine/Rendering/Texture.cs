@@ -21,13 +21,6 @@ namespace UnityEngine
         Default = 7
     }
 
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
     public enum TextureWrapMode
     {
         Repeat = 0,
@@ -38,7 +31,6 @@ namespace UnityEngine
     {
         [SerializeField] internal int _width;
         [SerializeField] internal int _height;
-        [SerializeField] private FilterMode _filterMode = FilterMode.Bilinear;
         [SerializeField] private TextureWrapMode _wrapMode = TextureWrapMode.Repeat;
 
         protected Texture() { name = ""; }
@@ -47,15 +39,12 @@ namespace UnityEngine
 
         public virtual int height { get { return _height; } set { _height = value; } }
 
-        public FilterMode filterMode { get { return _filterMode; } set { _filterMode = value; } }
-
         public TextureWrapMode wrapMode { get { return _wrapMode; } set { _wrapMode = value; } }
     }
 
     public class Texture2D : Texture
     {
         private static Texture2D s_white;
-        private static Texture2D s_black;
 
         [SerializeField] private Color[] _pixels;
         [SerializeField] private TextureFormat _format;
@@ -75,18 +64,12 @@ namespace UnityEngine
 
         public static Texture2D whiteTexture { get { return s_white ?? (s_white = Filled(Color.white, "UnityWhite")); } }
 
-        public static Texture2D blackTexture { get { return s_black ?? (s_black = Filled(Color.black, "UnityBlack")); } }
-
         private static Texture2D Filled(Color c, string name)
         {
             var t = new Texture2D(4, 4) { name = name };
             for (int i = 0; i < t._pixels.Length; i++) t._pixels[i] = c;
             return t;
         }
-
-        public TextureFormat format { get { return _format; } }
-
-        public int mipmapCount { get { return 1; } }
 
         private int Index(int x, int y)
         {
@@ -110,54 +93,12 @@ namespace UnityEngine
             if (x < 0 || y < 0 || x >= _width || y >= _height) return;
             _pixels[y * _width + x] = color;
         }
-
-        public Color GetPixelBilinear(float u, float v) { return GetPixel(Mathf.FloorToInt(u * _width), Mathf.FloorToInt(v * _height)); }
-
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != _pixels.Length)
-            {
-                Debug.LogError("SetPixels: size of data to be filled was larger than the texture size.");
-                return;
-            }
-            System.Array.Copy(colors, _pixels, colors.Length);
-        }
-
-        public Color32[] GetPixels32()
-        {
-            var result = new Color32[_pixels.Length];
-            for (int i = 0; i < result.Length; i++) result[i] = _pixels[i];
-            return result;
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != _pixels.Length) return;
-            for (int i = 0; i < colors.Length; i++) _pixels[i] = colors[i];
-        }
-
-        public void Apply() { }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-
-        public bool Resize(int width, int height)
-        {
-            _width = Mathf.Max(1, width);
-            _height = Mathf.Max(1, height);
-            _pixels = new Color[_width * _height];
-            return true;
-        }
     }
 
     public class RenderTexture : Texture
     {
-        private static RenderTexture s_active;
-
         [SerializeField] private int _depth;
         [SerializeField] private RenderTextureFormat _format;
-        private bool _created;
 
         internal RenderTexture() : this(256, 256, 24) { }
 
@@ -170,55 +111,14 @@ namespace UnityEngine
             _depth = depth;
             _format = format;
         }
-
-        public static RenderTexture active { get { return s_active; } set { s_active = value; } }
-
-        public int depth { get { return _depth; } set { _depth = value; } }
-
-        public RenderTextureFormat format { get { return _format; } set { _format = value; } }
-
-        public bool Create() { _created = true; return true; }
-
-        public void Release() { _created = false; }
-
-        public bool IsCreated() { return _created; }
-
-        public void DiscardContents() { }
     }
 
     public sealed class Sprite : Object
     {
-        [SerializeField] private Texture2D _texture;
         [SerializeField] private Rect _rect;
-        [SerializeField] private Vector2 _pivot;
-        [SerializeField] private float _pixelsPerUnit = 100f;
 
         private Sprite() { name = ""; }
 
-        /// <summary>A sprite over the rectangle of the texture (pivot in 0..1 of the rectangle).</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite { _texture = texture, _rect = rect, _pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), _pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
-        }
-
-        public Texture2D texture { get { return _texture; } }
-
         public Rect rect { get { return _rect; } }
-
-        public Rect textureRect { get { return _rect; } }
-
-        public Vector2 pivot { get { return _pivot; } }
-
-        public float pixelsPerUnit { get { return _pixelsPerUnit; } }
-
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = _rect.size / _pixelsPerUnit;
-                Vector2 center = (_rect.size * 0.5f - _pivot) / _pixelsPerUnit;
-                return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
-            }
-        }
     }
 }

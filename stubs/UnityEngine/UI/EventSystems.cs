@@ -16,18 +16,11 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
 
         public virtual bool IsActive() { return isActiveAndEnabled; }
-
-        public bool IsDestroyed() { return this == null; }
     }
 
     public class EventSystem : UIBehaviour
     {
         private static readonly List<EventSystem> s_systems = new List<EventSystem>();
-
-        [SerializeField] private GameObject _firstSelected;
-        [SerializeField] private bool _sendNavigationEvents = true;
-        [SerializeField] private int _dragThreshold = 5;
-        private GameObject _selected;
 
         /// <summary>The first enabled EventSystem (null when the scene has none, as in Unity).</summary>
         public static EventSystem current
@@ -45,16 +38,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject firstSelectedGameObject { get { return _firstSelected; } set { _firstSelected = value; } }
-
-        public GameObject currentSelectedGameObject { get { return _selected; } }
-
-        public bool sendNavigationEvents { get { return _sendNavigationEvents; } set { _sendNavigationEvents = value; } }
-
-        public int pixelDragThreshold { get { return _dragThreshold; } set { _dragThreshold = value; } }
-
-        public bool alreadySelecting { get { return false; } }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -67,10 +50,6 @@ namespace UnityEngine.EventSystems
             base.OnDisable();
         }
 
-        public void SetSelectedGameObject(GameObject selected) { _selected = selected; }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { _selected = selected; }
-
         /// <summary>Whether the pointer is over UI: the stand-in does no UI raycasting, so never.</summary>
         public bool IsPointerOverGameObject() { return false; }
 
@@ -79,13 +58,6 @@ namespace UnityEngine.EventSystems
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
-
-        public virtual bool used { get { return m_Used; } }
-
-        public virtual void Use() { m_Used = true; }
-
-        public virtual void Reset() { m_Used = false; }
     }
 
     public class BaseEventData : AbstractEventData
@@ -93,12 +65,6 @@ namespace UnityEngine.EventSystems
         private readonly EventSystem _eventSystem;
 
         public BaseEventData(EventSystem eventSystem) { _eventSystem = eventSystem; }
-
-        public GameObject selectedObject
-        {
-            get { return _eventSystem != null ? _eventSystem.currentSelectedGameObject : null; }
-            set { if (_eventSystem != null) _eventSystem.SetSelectedGameObject(value, this); }
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -110,31 +76,7 @@ namespace UnityEngine.EventSystems
             Middle = 2
         }
 
-        public enum FramePressState
-        {
-            Pressed = 0,
-            Released = 1,
-            PressedAndReleased = 2,
-            NotChanged = 3
-        }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public GameObject pointerEnter { get; set; }
-
-        public GameObject lastPress { get; private set; }
-
-        public GameObject rawPointerPress { get; set; }
-
-        public GameObject pointerDrag { get; set; }
-
-        public GameObject pointerPress { get; set; }
-
-        public List<GameObject> hovered { get; } = new List<GameObject>();
-
-        public bool eligibleForClick { get; set; }
-
-        public int pointerId { get; set; } = -1;
 
         public Vector2 position { get; set; }
 
@@ -142,21 +84,7 @@ namespace UnityEngine.EventSystems
 
         public Vector2 pressPosition { get; set; }
 
-        public float clickTime { get; set; }
-
-        public int clickCount { get; set; }
-
-        public Vector2 scrollDelta { get; set; }
-
-        public bool useDragThreshold { get; set; } = true;
-
-        public bool dragging { get; set; }
-
         public InputButton button { get; set; }
-
-        public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
-
-        public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0f; }
     }
 
     public interface IEventSystemHandler
@@ -193,11 +121,6 @@ namespace UnityEngine.EventSystems
         void OnBeginDrag(PointerEventData eventData);
     }
 
-    public interface IInitializePotentialDragHandler : IEventSystemHandler
-    {
-        void OnInitializePotentialDrag(PointerEventData eventData);
-    }
-
     public interface IDragHandler : IEventSystemHandler
     {
         void OnDrag(PointerEventData eventData);
@@ -208,14 +131,8 @@ namespace UnityEngine.EventSystems
         void OnEndDrag(PointerEventData eventData);
     }
 
-    public interface IDropHandler : IEventSystemHandler
-    {
-        void OnDrop(PointerEventData eventData);
-    }
-
     public interface IScrollHandler : IEventSystemHandler
     {
-        void OnScroll(PointerEventData eventData);
     }
 
     public interface ISelectHandler : IEventSystemHandler
@@ -231,10 +148,5 @@ namespace UnityEngine.EventSystems
     public interface ISubmitHandler : IEventSystemHandler
     {
         void OnSubmit(BaseEventData eventData);
-    }
-
-    public interface ICancelHandler : IEventSystemHandler
-    {
-        void OnCancel(BaseEventData eventData);
     }
 }

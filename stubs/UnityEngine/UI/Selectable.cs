@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar and InputField (not Unity): values and events without drawing.
+// Stand-in for Unity's UnityEngine.UI Selectable, Button, Toggle, ToggleGroup and InputField (not Unity): values and events without drawing.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -9,13 +9,8 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         [SerializeField] private bool _interactable = true;
-        [SerializeField] private Graphic _targetGraphic;
 
         public bool interactable { get { return _interactable; } set { _interactable = value; } }
-
-        public Graphic targetGraphic { get { return _targetGraphic; } set { _targetGraphic = value; } }
-
-        public Image image { get { return _targetGraphic as Image; } set { _targetGraphic = value; } }
 
         /// <summary>Interactable and not blocked by a parent CanvasGroup that is not interactable.</summary>
         public virtual bool IsInteractable()
@@ -29,12 +24,6 @@ namespace UnityEngine.UI
                 if (g.ignoreParentGroups) break;
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            EventSystem es = EventSystem.current;
-            if (es != null) es.SetSelectedGameObject(gameObject);
         }
 
         public virtual void OnPointerDown(PointerEventData eventData) { }
@@ -90,23 +79,6 @@ namespace UnityEngine.UI
         [SerializeField] private ToggleEvent _onValueChanged = new ToggleEvent();
 
         public ToggleEvent onValueChanged { get { return _onValueChanged ?? (_onValueChanged = new ToggleEvent()); } set { _onValueChanged = value; } }
-
-        public Graphic graphic { get { return _graphic; } set { _graphic = value; } }
-
-        public ToggleGroup group
-        {
-            get { return _group; }
-            set
-            {
-                if (_group != null) _group.UnregisterToggle(this);
-                _group = value;
-                if (_group != null && IsActive())
-                {
-                    _group.RegisterToggle(this);
-                    if (_isOn) _group.NotifyToggleOn(this);
-                }
-            }
-        }
 
         /// <summary>Setting a new value turns off the others of the group and invokes onValueChanged.</summary>
         public bool isOn
@@ -182,151 +154,10 @@ namespace UnityEngine.UI
             foreach (Toggle t in Toggles) if (t != null && t.isOn) return true;
             return false;
         }
-
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            var on = new List<Toggle>();
-            foreach (Toggle t in Toggles) if (t != null && t.isOn) on.Add(t);
-            return on;
-        }
-
-        public void SetAllTogglesOff()
-        {
-            bool old = _allowSwitchOff;
-            _allowSwitchOff = true;
-            foreach (Toggle t in Toggles.ToArray()) t.isOn = false;
-            _allowSwitchOff = old;
-        }
-    }
-
-    public class Slider : Selectable
-    {
-        public enum Direction
-        {
-            LeftToRight = 0,
-            RightToLeft = 1,
-            BottomToTop = 2,
-            TopToBottom = 3
-        }
-
-        [Serializable]
-        public class SliderEvent : UnityEvent<float>
-        {
-        }
-
-        [SerializeField] private float _minValue;
-        [SerializeField] private float _maxValue = 1f;
-        [SerializeField] private bool _wholeNumbers;
-        [SerializeField] private float _value;
-        [SerializeField] private Direction _direction;
-        [SerializeField] private RectTransform _fillRect;
-        [SerializeField] private RectTransform _handleRect;
-        [SerializeField] private SliderEvent _onValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged { get { return _onValueChanged ?? (_onValueChanged = new SliderEvent()); } set { _onValueChanged = value; } }
-
-        public float minValue { get { return _minValue; } set { _minValue = value; Set(_value, false); } }
-
-        public float maxValue { get { return _maxValue; } set { _maxValue = value; Set(_value, false); } }
-
-        public bool wholeNumbers { get { return _wholeNumbers; } set { _wholeNumbers = value; Set(_value, false); } }
-
-        public Direction direction { get { return _direction; } set { _direction = value; } }
-
-        public RectTransform fillRect { get { return _fillRect; } set { _fillRect = value; } }
-
-        public RectTransform handleRect { get { return _handleRect; } set { _handleRect = value; } }
-
-        /// <summary>The value, clamped to min..max (rounded for whole numbers); a change invokes onValueChanged.</summary>
-        public float value
-        {
-            get { return _wholeNumbers ? Mathf.Round(_value) : _value; }
-            set { Set(value, true); }
-        }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(_minValue, _maxValue) ? 0f : Mathf.InverseLerp(_minValue, _maxValue, value); }
-            set { this.value = Mathf.Lerp(_minValue, _maxValue, value); }
-        }
-
-        protected virtual void Set(float input, bool sendCallback)
-        {
-            float v = Mathf.Clamp(input, Mathf.Min(_minValue, _maxValue), Mathf.Max(_minValue, _maxValue));
-            if (_wholeNumbers) v = Mathf.Round(v);
-            if (_value == v) return;
-            _value = v;
-            if (sendCallback) onValueChanged.Invoke(v);
-        }
-    }
-
-    public class Scrollbar : Selectable
-    {
-        public enum Direction
-        {
-            LeftToRight = 0,
-            RightToLeft = 1,
-            BottomToTop = 2,
-            TopToBottom = 3
-        }
-
-        [Serializable]
-        public class ScrollEvent : UnityEvent<float>
-        {
-        }
-
-        [SerializeField] private float _value;
-        [SerializeField] private float _size = 0.2f;
-        [SerializeField] private int _numberOfSteps;
-        [SerializeField] private Direction _direction;
-        [SerializeField] private RectTransform _handleRect;
-        [SerializeField] private ScrollEvent _onValueChanged = new ScrollEvent();
-
-        public ScrollEvent onValueChanged { get { return _onValueChanged ?? (_onValueChanged = new ScrollEvent()); } set { _onValueChanged = value; } }
-
-        public float size { get { return _size; } set { _size = Mathf.Clamp01(value); } }
-
-        public int numberOfSteps { get { return _numberOfSteps; } set { _numberOfSteps = value; } }
-
-        public Direction direction { get { return _direction; } set { _direction = value; } }
-
-        public RectTransform handleRect { get { return _handleRect; } set { _handleRect = value; } }
-
-        /// <summary>The position in 0..1 (stepped when numberOfSteps > 1); a change invokes onValueChanged.</summary>
-        public float value
-        {
-            get
-            {
-                float v = _value;
-                if (_numberOfSteps > 1) v = Mathf.Round(v * (_numberOfSteps - 1)) / (_numberOfSteps - 1);
-                return v;
-            }
-            set
-            {
-                float v = Mathf.Clamp01(value);
-                if (_value == v) return;
-                _value = v;
-                onValueChanged.Invoke(this.value);
-            }
-        }
     }
 
     public class InputField : Selectable, ISubmitHandler
     {
-        public enum ContentType
-        {
-            Standard = 0,
-            Autocorrected = 1,
-            IntegerNumber = 2,
-            DecimalNumber = 3,
-            Alphanumeric = 4,
-            Name = 5,
-            EmailAddress = 6,
-            Password = 7,
-            Pin = 8,
-            Custom = 9
-        }
-
         public enum LineType
         {
             SingleLine = 0,
@@ -346,11 +177,8 @@ namespace UnityEngine.UI
 
         [SerializeField] private string _text = "";
         [SerializeField] private int _characterLimit;
-        [SerializeField] private ContentType _contentType;
         [SerializeField] private LineType _lineType;
         [SerializeField] private Text _textComponent;
-        [SerializeField] private Graphic _placeholder;
-        [SerializeField] private bool _readOnly;
         [SerializeField] private SubmitEvent _onEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent _onValueChanged = new OnChangeEvent();
         private bool _focused;
@@ -360,20 +188,6 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get { return _onValueChanged ?? (_onValueChanged = new OnChangeEvent()); } set { _onValueChanged = value; } }
 
         public int characterLimit { get { return _characterLimit; } set { _characterLimit = Mathf.Max(0, value); text = _text; } }
-
-        public ContentType contentType { get { return _contentType; } set { _contentType = value; } }
-
-        public LineType lineType { get { return _lineType; } set { _lineType = value; } }
-
-        public Text textComponent { get { return _textComponent; } set { _textComponent = value; } }
-
-        public Graphic placeholder { get { return _placeholder; } set { _placeholder = value; } }
-
-        public bool readOnly { get { return _readOnly; } set { _readOnly = value; } }
-
-        public bool isFocused { get { return _focused; } }
-
-        public bool multiLine { get { return _lineType != LineType.SingleLine; } }
 
         /// <summary>The text, cut to characterLimit (single-line fields drop line breaks); a change invokes onValueChanged and updates the label.</summary>
         public string text
