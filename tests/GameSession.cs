@@ -35,7 +35,7 @@ namespace Tests
 
         /// <summary>
         /// A session stands for a fresh start of the app, but statics outlive EngineHost.Reset: the
-        /// singletons' "created" flags in src (never reset there), the Facebook stand-in's initialised
+        /// singletons' "created" flags in src (never reset there), the galaxy map's after-level flags, the Facebook stand-in's initialised
         /// state and the scheduled notifications. Without this, a second session's SocialManager and
         /// FBHandler act as duplicates (no sign-in, no FB.Init).
         /// </summary>
@@ -50,6 +50,9 @@ namespace Tests
             Type notifications = typeof(Assets.SimpleAndroidNotifications.NotificationManager);
             ((System.Collections.IList)notifications.GetField("_scheduled", statics).GetValue(null)).Clear();
             notifications.GetField("_lastId", statics).SetValue(null, 0);
+            GalaxyManager.PerformAnimationAfterSystemComplete = false;
+            GalaxyManager.PerformAnimationAfterPlanetComplete = false;
+            GalaxyManager.cachedIndicesToPlayCalculated = false;
         }
 
         /// <summary>Runs host command lines, as typed on standard input.</summary>

@@ -18,6 +18,10 @@ namespace Host
         /// <summary>World size of one map tile (LevelGenerator.pieceSize, Pathfinder.pieceSize).</summary>
         public const int PieceSize = 10;
 
+        /// <summary>Resources paths of the gun effects (OverheatHandler.OverheatEffectPath, SpecialShootingHandler.SpecialShootEffectPath).</summary>
+        public const string OverheatEffectPath = "Effects/Particles/VFX_Weapon_Overheat";
+        public const string SpecialShootEffectPath = "Effects/Particles/VFX_Special_Shoot";
+
         /// <summary>The objective prefabs' own spawners: GameScene gives them GameData's wave curves.</summary>
         public static readonly System.Collections.Generic.List<EnemySpawner> Spawners = new System.Collections.Generic.List<EnemySpawner>();
 
@@ -503,6 +507,9 @@ namespace Host
             prefab("ScaleableExplosion", "Prefabs/Particles/ScaleableExplosion").AddComponent<TimedDisable>().seconds = 1f;
             prefab("VFX_Elite_MagicAura_A", "Effects/Particles/VFX_Elite_MagicAura_A");
             prefab("VFX_Boss_MagicAura_A", "Effects/Particles/VFX_Boss_MagicAura_A");
+            // The weapon effects the player's gun loads by path (OverheatHandler, SpecialShootingHandler).
+            prefab("VFX_Weapon_Overheat", OverheatEffectPath);
+            prefab("VFX_Special_Shoot", SpecialShootEffectPath).AddComponent<TimedDisable>().seconds = 1f;
 
             // The chest of the chest lottery: an Animation with its "Open" clip and a skinned mesh.
             GameObject chest = prefab("Chest", "Prefabs/Chests/Chest");
