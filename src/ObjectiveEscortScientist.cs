@@ -107,7 +107,7 @@ public class ObjectiveEscortScientist : MonoBehaviour, IObjectiveHandler
     // Update is called once per frame
     private void Update()
     {
-        if (isObjectiveActive && !IsFinished())
+        if (isObjectiveActive && !finishedPlay)
         {
             if (!isObjectiveStarted && ObjectiveCircle.isActivated())
             {
@@ -153,6 +153,7 @@ public class ObjectiveEscortScientist : MonoBehaviour, IObjectiveHandler
 						if(distance < 50)
 						{
 							TargetChaseHandler.setTarget(beaconGameObject);
+							isObjectiveFinished = distance < 4;
 						}
 					}
 					else if(startDistance - distance >= ((stopsReached + 1f)/StopsCount) * startDistance)

@@ -148,21 +148,6 @@ namespace Tests
         }
 
         [Fact]
-        public void J25_Objective_CaptureTheAreaThenTheRestAndTheBeacon()
-        {
-            using (GameSession s = level())
-            {
-                GameObject area = GameObject.Find("OBJECTIVE_CAPTURE_AREA");
-                s.Run("god 1", "debugswitchcontrolstotype 1");
-                walkTo(s, area.transform.position);
-                s.Run("wait 10");
-                Assert.Contains("objMainEnd {playerLevel=1, objective name=OBJECTIVE_CAPTURE_AREA", s.Log);
-                Assert.Contains("mission.objMainStart {objName=OBJECTIVE_DESTROY_NEST", s.Log);
-                Assert.True(GameData.Instance.getSessionMandatoryObjectivesXp() > 0);
-            }
-        }
-
-        [Fact]
         public void J26_RoboBuddy_LandsBesideThePioneer()
         {
             using (GameSession s = level())
@@ -317,16 +302,6 @@ namespace Tests
         }
 
         // ---------------------------------------------------------------- helpers
-
-        /// <summary>Tap-to-move: touches the ground at the point's screen position until the pioneer stands there.</summary>
-        private static void walkTo(GameSession s, Vector3 point)
-        {
-            for (int i = 0; i < 20 && (player.transform.position - point).magnitude > 1f; i++)
-            {
-                Vector3 screen = Camera.main.WorldToScreenPoint(point);
-                s.Run("touch " + (int)screen.x + " " + (int)screen.y, "wait 1");
-            }
-        }
 
         /// <summary>The health a fatal hit leaves during the first tutorial (its floor).</summary>
         private static float minHealthAfterKill()

@@ -139,6 +139,8 @@ namespace Host
             chase.speed = kind == "SCOUT" ? 3.5f : kind == "TANK" ? 1.5f : 2.5f;
             chase.maxAngleDelta = 360f;
             chase.minMovementTime = 0.5f;
+            // Enemies close in to a distance within their gun's range (WEAPON_ENEMY_DEFAULT: 8) and hold it.
+            chase.maxDistance = 5f;
 
             AIHandler ai = go.AddComponent<AIHandler>();
             ai.enemyId = (EnemyIds)System.Enum.Parse(typeof(EnemyIds), id);
@@ -306,7 +308,7 @@ namespace Host
         private static void gun(ShootingHandler handler, GameObject go, WeaponIds weapon)
         {
             // The player's weapons have a special attack, which needs its handler beside the gun.
-            GameWiring.Fill(go.AddComponent<SpecialShootingHandler>());
+            GameWiring.Fill(go.AddComponent<SpecialShootingHandler>()).SpecialShootEffectPath = SpecialShootEffectPath;
             handler.weaponId = weapon;
             handler.damageBase = 1f;
             handler.dmgModifier = 1f;
@@ -340,6 +342,10 @@ namespace Host
             destroySwarm.bombPlantingTime = 3f;
             destroySwarm.nestPrefab = obj("Nest", swarm.transform);
             destroySwarm.nestColapsedPrefab = inactive(obj("NestCollapsed", swarm.transform));
+            // The nest's swarm: two waves to kill before the bomb can be planted (progress needs a wave count).
+            EnemySpawner swarmSpawner = swarm.GetComponent<EnemySpawner>();
+            swarmSpawner.numberOfWaves = 2;
+            swarmSpawner.showSkullIcon = true;
             rewards(destroySwarm, 100, 10);
             GameWiring.Fill(destroySwarm);
 
@@ -351,7 +357,7 @@ namespace Host
             GameWiring.Fill(defendHealth, "hitAnimationBone", "affectedBody");
             defend.AddComponent<AttackTarget>().defaultPriority = 1;
             ObjectiveDefendTarget defendTarget = defend.AddComponent<ObjectiveDefendTarget>();
-            defendTarget.defendTime = 20f;
+            defendTarget.defendTime = 10f;
             defendTarget.displayedText = "OBJECTIVE_DEFEND";
             rewards(defendTarget, 100, 10);
             GameWiring.Fill(defendTarget);
@@ -366,10 +372,11 @@ namespace Host
             disableShield.objectToDestroy = obj("Factory", shield.transform);
             rewards(disableShield, 100, 10);
             GameWiring.Fill(disableShield);
-            for (int i = 0; i < 2; i++)
+            // Three disablers around the factory: ObjectiveDisableShield.GetProgress counts each as a third.
+            for (int i = 0; i < 3; i++)
             {
                 GameObject disablerObject = obj("ShieldDisabler" + i, shield.transform);
-                disablerObject.transform.localPosition = new Vector3(i == 0 ? 5f : -5f, 0f, 0f);
+                disablerObject.transform.localPosition = Quaternion.AngleAxis(120f * i, Vector3.up) * new Vector3(5f, 0f, 0f);
                 obj("Circle", disablerObject.transform, typeof(LineRenderer), typeof(ObjectiveCircle)).GetComponent<ObjectiveCircle>().Radius = 2f;
                 ShieldDisabler disabler = disablerObject.AddComponent<ShieldDisabler>();
                 disabler.captureTimeSeconds = 3f;
@@ -427,7 +434,7 @@ namespace Host
             escort.AddComponent<StatusEffectHandler>().effects = new StatusEffect[0];
             HealthHandler scientistHealth = escort.AddComponent<HealthHandler>();
             scientistHealth.type = HealthType.TYPE_FRIENDLY;
-            scientistHealth.healthBase = 150f;
+            scientistHealth.healthBase = 300f;
             GameWiring.Fill(scientistHealth, "hitAnimationBone", "affectedBody");
             ObjectiveEscortScientist scientist = escort.AddComponent<ObjectiveEscortScientist>();
             scientist.PioneerHealthHandler = scientistHealth;
@@ -436,7 +443,8 @@ namespace Host
             scientist.ObjectiveCircle = escort.GetComponentInChildren<ObjectiveCircle>();
             scientist.IngameTextHandler = escort.GetComponent<IngameTextHandler>();
             scientist.TargetChaseHandler = escort.AddComponent<TargetChaseHandler>();
-            scientist.TargetChaseHandler.speed = 2f;
+            scientist.TargetChaseHandler.speed = 3.5f;
+            scientist.TargetChaseHandler.maxAngleDelta = 360f;
             scientist.DisplayedText = "OBJECTIVE_ESCORT_SCIENTIST";
             scientist.ExpCurve = new AnimationCurve();
             scientist.ObjectiveExp = 150;

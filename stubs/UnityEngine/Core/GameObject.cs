@@ -251,8 +251,7 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
-            foreach (GameObject go in PlayerLoop.SceneObjects()) if (go.tag == tag && go.activeInHierarchy) return go;
-            return null;
+            return PlayerLoop.FindSceneObject(go => go.tag == tag && go.activeInHierarchy);
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type)

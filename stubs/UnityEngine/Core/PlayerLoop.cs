@@ -63,6 +63,13 @@ namespace UnityEngine
             return list;
         }
 
+        // The first live scene object (not an asset) that matches, in creation order, without a copy of the list.
+        internal static GameObject FindSceneObject(Func<GameObject, bool> match)
+        {
+            foreach (GameObject go in s_objects) if (!go._destroyed && match(go) && !go.IsAsset) return go;
+            return null;
+        }
+
         // ---- Reflection over message methods ----
 
         internal static MethodInfo FindMethod(Type type, string name, int paramCount)

@@ -6,11 +6,27 @@ namespace UnityEngine
 {
     public class Transform : Component, IEnumerable
     {
-        internal Transform _parent;
+        /// <summary>Counts the changes of local positions, rotations, scales and parents; a transform's stamp is the count at its last change.</summary>
+        internal static int Version;
+        internal int _stamp;
+
+        private Transform m_parent;
+        private Vector3 m_localPosition = Vector3.zero;
+        private Quaternion m_localRotation = Quaternion.identity;
+        private Vector3 m_localScale = Vector3.one;
         internal readonly List<Transform> _children = new List<Transform>();
-        internal Vector3 _localPosition = Vector3.zero;
-        internal Quaternion _localRotation = Quaternion.identity;
-        internal Vector3 _localScale = Vector3.one;
+
+        internal Transform _parent { get { return m_parent; } set { m_parent = value; _stamp = ++Version; } }
+        internal Vector3 _localPosition { get { return m_localPosition; } set { m_localPosition = value; _stamp = ++Version; } }
+        internal Quaternion _localRotation { get { return m_localRotation; } set { m_localRotation = value; _stamp = ++Version; } }
+        internal Vector3 _localScale { get { return m_localScale; } set { m_localScale = value; _stamp = ++Version; } }
+
+        /// <summary>True when neither this transform nor a parent changed after the count <paramref name="version"/>.</summary>
+        internal bool UnchangedSince(int version)
+        {
+            for (Transform t = this; t != null; t = t.m_parent) if (t._stamp > version) return false;
+            return true;
+        }
 
         internal Transform() { }
 

@@ -35,19 +35,34 @@ namespace UnityEngine
             return false;
         }
 
-        // World AABB of a local box (centre, size) through the transform, rotation and scale included.
+        // The world bounds, kept while neither the transforms above nor the collider's shape change.
+        private Bounds m_bounds;
+        private int m_boundsVersion;
+
+        internal void ShapeChanged() { m_boundsVersion = 0; }
+
+        internal Bounds CachedWorldBounds()
+        {
+            if (m_boundsVersion == 0 || !transform.UnchangedSince(m_boundsVersion))
+            {
+                m_bounds = WorldBounds();
+                m_boundsVersion = ++Transform.Version;
+            }
+            return m_bounds;
+        }
+
+        // World AABB of a local box (centre, size) through the transform, rotation and scale included:
+        // the centre and the box's three half-axes in the world, their absolute sums the extents.
         internal Bounds BoxBounds(Vector3 localCenter, Vector3 localSize)
         {
             Transform t = transform;
             Vector3 e = localSize * 0.5f;
             Vector3 c = t.TransformPoint(localCenter);
-            Bounds b = new Bounds(c, Vector3.zero);
-            for (int i = 0; i < 8; i++)
-            {
-                Vector3 corner = localCenter + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
-                b.Encapsulate(t.TransformPoint(corner));
-            }
-            return b;
+            Vector3 x = t.TransformPoint(localCenter + new Vector3(e.x, 0f, 0f)) - c;
+            Vector3 y = t.TransformPoint(localCenter + new Vector3(0f, e.y, 0f)) - c;
+            Vector3 z = t.TransformPoint(localCenter + new Vector3(0f, 0f, e.z)) - c;
+            Vector3 extents = new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y), Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+            return new Bounds(c, extents * 2f);
         }
 
         internal float MaxScale()
@@ -62,9 +77,9 @@ namespace UnityEngine
         [SerializeField] private Vector3 _center = Vector3.zero;
         [SerializeField] private Vector3 _size = Vector3.one;
 
-        public Vector3 center { get { return _center; } set { _center = value; } }
+        public Vector3 center { get { return _center; } set { _center = value; ShapeChanged(); } }
 
-        public Vector3 size { get { return _size; } set { _size = value; } }
+        public Vector3 size { get { return _size; } set { _size = value; ShapeChanged(); } }
 
         internal override Bounds WorldBounds() { return BoxBounds(_center, _size); }
     }
@@ -74,7 +89,7 @@ namespace UnityEngine
         [SerializeField] private Vector3 _center = Vector3.zero;
         [SerializeField] private float _radius = 0.5f;
 
-        public float radius { get { return _radius; } set { _radius = value; } }
+        public float radius { get { return _radius; } set { _radius = value; ShapeChanged(); } }
 
         internal override Bounds WorldBounds()
         {
@@ -99,11 +114,11 @@ namespace UnityEngine
         [SerializeField] private float _height = 2f;
         [SerializeField] private int _direction = 1;
 
-        public Vector3 center { get { return _center; } set { _center = value; } }
+        public Vector3 center { get { return _center; } set { _center = value; ShapeChanged(); } }
 
-        public float radius { get { return _radius; } set { _radius = value; } }
+        public float radius { get { return _radius; } set { _radius = value; ShapeChanged(); } }
 
-        public float height { get { return _height; } set { _height = value; } }
+        public float height { get { return _height; } set { _height = value; ShapeChanged(); } }
 
         internal override Bounds WorldBounds()
         {
@@ -118,7 +133,7 @@ namespace UnityEngine
     {
         [SerializeField] private Mesh _sharedMesh;
 
-        public Mesh sharedMesh { get { return _sharedMesh; } set { _sharedMesh = value; } }
+        public Mesh sharedMesh { get { return _sharedMesh; } set { _sharedMesh = value; ShapeChanged(); } }
 
         internal override Bounds WorldBounds()
         {

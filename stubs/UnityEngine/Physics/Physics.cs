@@ -206,7 +206,7 @@ namespace UnityEngine
             Vector3 sc;
             float sr;
             bool sphere = c.IsSphere(out sc, out sr) && half == Vector3.zero;
-            Bounds b = c.WorldBounds();
+            Bounds b = c.CachedWorldBounds();
             if (sphere)
             {
                 float R = sr + radius;
@@ -283,13 +283,14 @@ namespace UnityEngine
             Vector3 sc;
             float sr;
             if (c.IsSphere(out sc, out sr)) return (sc - position).sqrMagnitude <= (sr + radius) * (sr + radius);
-            return c.WorldBounds().SqrDistance(position) <= radius * radius;
+            return c.CachedWorldBounds().SqrDistance(position) <= radius * radius;
         }
 
         private static bool Overlaps(Collider a, Bounds ab, Collider b, Bounds bb)
         {
             Vector3 ac, bc;
             float ar, br;
+            if (!ab.Intersects(bb)) return false;
             bool aSphere = a.IsSphere(out ac, out ar), bSphere = b.IsSphere(out bc, out br);
             if (aSphere && bSphere) return (ac - bc).sqrMagnitude <= (ar + br) * (ar + br);
             if (aSphere) return bb.SqrDistance(ac) <= ar * ar;
@@ -330,13 +331,15 @@ namespace UnityEngine
             s_bodies.RemoveRange(write, s_bodies.Count - write);
 
             var bounds = new Bounds[n];
-            for (int i = 0; i < n; i++) bounds[i] = cols[i].WorldBounds();
+            for (int i = 0; i < n; i++) bounds[i] = cols[i].CachedWorldBounds();
 
             var current = new Dictionary<ColliderPair, bool>();
             for (int i = 0; i < n; i++)
             {
                 Rigidbody ri = bodyOf[i];
                 if (ri == null || !ri.detectCollisions) continue;
+                Bounds ab = bounds[i];
+                ab.Expand(1e-3f);
                 for (int j = 0; j < n; j++)
                 {
                     if (j == i) continue;
@@ -346,9 +349,7 @@ namespace UnityEngine
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && ri.isKinematic && (rj == null || rj.isKinematic)) continue;
                     if (Ignored(a, b)) continue;
-                    Bounds ab = bounds[i], bb = bounds[j];
-                    ab.Expand(1e-3f);
-                    if (Overlaps(a, ab, b, bb)) current[new ColliderPair(a, b)] = trigger;
+                    if (Overlaps(a, ab, b, bounds[j])) current[new ColliderPair(a, b)] = trigger;
                 }
             }
 
@@ -375,7 +376,7 @@ namespace UnityEngine
             for (int i = 0; i < cols.Count; i++)
             {
                 if (bodyOf[i] != body || cols[i].isTrigger) continue;
-                Bounds b = cols[i].WorldBounds();
+                Bounds b = cols[i].CachedWorldBounds();
                 if (!any) after = b;
                 else after.Encapsulate(b);
                 any = true;
@@ -388,7 +389,7 @@ namespace UnityEngine
                 Collider c = cols[i];
                 if (bodyOf[i] != null || c.isTrigger) continue;
                 if (GetIgnoreLayerCollision(c._gameObject.layer, body._gameObject.layer)) continue;
-                Bounds b = c.WorldBounds();
+                Bounds b = c.CachedWorldBounds();
                 float top = b.max.y;
                 if (after.min.x >= b.max.x || after.max.x <= b.min.x || after.min.z >= b.max.z || after.max.z <= b.min.z) continue;
                 if (beforeMinY >= top - 1e-3f && after.min.y < top) lift = Mathf.Max(lift, top - after.min.y);
