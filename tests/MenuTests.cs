@@ -104,7 +104,7 @@ namespace Tests
                 Assert.True(shown("TutorialDailyReward"));
                 int coins = GameData.Instance.getCoins();
                 game.Run("tap StoreSectionButton");
-                Thread.Sleep(600); // the first chest opens at the whole second after it was made (real time)
+                Thread.Sleep(600); // the first chest opens at the whole second nearest its making (real time)
                 game.Run("tap FreeChest1", "wait 5", "tap OkButton", "tap PlaySectionButton");
 
                 Assert.InRange(GameData.Instance.getCoins() - coins, 100, 150);
@@ -282,12 +282,15 @@ namespace Tests
         [Fact]
         public void OpensAFreeChest()
         {
-            using (GameSession game = menu().Run("tap StoreSectionButton", "wait 1"))
+            using (GameSession game = menu())
             {
+                Thread.Sleep(600); // the first chest opens at the whole second nearest its making (real time)
+                game.Run("tap StoreSectionButton", "wait 1");
                 Assert.Equal("Ready!", label("FreeChest1/TopText"));
                 Assert.Equal("Available in", label("FreeChest2/TopText"));
-                Thread.Sleep(600); // the first chest opens at the whole second after it was made (real time)
                 game.Run("tap FreeChest2", "tap FreeChest1", "wait 8");
+                Thread.Sleep(600); // past the whole second the new chest's time was rounded to
+                game.Run("wait 1");
 
                 int coins = GameData.Instance.getCoins();
                 Assert.InRange(coins, 100, 150);
@@ -491,8 +494,8 @@ namespace Tests
                     game.Run("tap FreeChest1", "wait 8");
                     double now = Utils.getSystemTimestamp();
                     Assert.Equal(7, GameData.Instance.getCoins());
-                    Assert.InRange(GameData.Instance.GetFreeChests()[0].openTime - now, 2 * 60, 3 * 60);
-                    Assert.InRange(GameData.Instance.GetFreeChests()[1].openTime - now, 1 * 60, 2 * 60);
+                    Assert.InRange(GameData.Instance.GetFreeChests()[0].openTime - now, 2 * 60, 3 * 60 + 0.5);
+                    Assert.InRange(GameData.Instance.GetFreeChests()[1].openTime - now, 1 * 60, 2 * 60 + 0.5);
                     Assert.Equal(3, GameData.Instance.GetTotalFreeChests());
                 }
             }

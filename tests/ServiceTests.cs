@@ -103,6 +103,7 @@ namespace Tests
                 GameData.Instance.savePlayerData();
                 folder = game.SaveFolder;
             }
+            System.Threading.Thread.Sleep(600); // the first chest opens at the whole second nearest its making (real time)
             using (GameSession game = new GameSession(folder))
             {
                 game.Run("wait 10", "push", "tap StoreSectionButton", "wait 2", "tap FreeChest1", "wait 6");
