@@ -84,7 +84,7 @@ public abstract class ListConfig<TSpecs, TIds> : MonoBehaviour where TSpecs : IL
     }
 
     /// <summary>
-    /// Hands out a free copy of the id, switched on; when all are in use the pool grows by one.
+    /// Hands out a free copy of the id, switched on and reset; when all are in use the pool grows by one.
     /// Returns null when the id has no pool (not among the ids given to createPools) or no prefab.
     /// </summary>
     public static GameObject getFromPool(TIds id)
@@ -157,6 +157,7 @@ public abstract class ListConfig<TSpecs, TIds> : MonoBehaviour where TSpecs : IL
             if (!copies[i].activeSelf)
             {
                 copies[i].SetActive(true);
+                resetCopy(copies[i]);
                 return copies[i];
             }
         }
@@ -171,6 +172,17 @@ public abstract class ListConfig<TSpecs, TIds> : MonoBehaviour where TSpecs : IL
         pool[id] = copies;
         added.SetActive(true);
         return added;
+    }
+
+    /// <summary>
+    /// A copy handed out again starts from its initial state (a killed enemy at full health).
+    /// </summary>
+    private static void resetCopy(GameObject copy)
+    {
+        foreach (IResetable resetable in copy.GetComponentsInChildren<IResetable>())
+        {
+            resetable.reset();
+        }
     }
 
     private void destroyPools()

@@ -23,6 +23,8 @@ namespace Tests
 
         private static string text(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
+        private static int hostilesAlive() => Object.FindObjectsOfType<HealthHandler>().Count(h => h.type == HealthType.TYPE_HOSTILE && !h.isDead());
+
         // ---------------------------------------------------------------- jobs
 
         [Fact]
@@ -102,15 +104,31 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_Shoot_TheAttackButtonKillsOverheatsAndTheConsoleTunesIt()
+        public void J22_Shoot_TheAttackButtonKillsOverheatsChargesTheSpecialAttackAutoAttackAndTheConsoleTunesIt()
         {
             using (GameSession s = level())
             {
-                s.Run("god 1", "mobs 15", "drag AttackButton 0 0 5");
+                OverheatHandler heat = player.GetComponent<OverheatHandler>();
+                SpecialShootingHandler special = player.GetComponent<SpecialShootingHandler>();
+                bool hot = false, charged = false;
+                s.Run("god 1", "mobs 15");
+                for (int i = 0; i < 25; i++)
+                {
+                    // Hits charge the special attack; its shots don't heat the gun.
+                    s.Run("drag AttackButton 0 0 0.2");
+                    hot |= heat.IsOverheat || heat.WeaponTemperature > heat.Overheat / 2f;
+                    charged |= special.IsWeaponInSpecialMode;
+                }
                 Assert.True(GameData.Instance.getSessionKillCount() >= 3);
                 Assert.True(GameData.Instance.getAttackButtonUse() > 0);
-                OverheatHandler heat = player.GetComponent<OverheatHandler>();
-                Assert.True(heat.IsOverheat || heat.WeaponTemperature > heat.Overheat / 2f);
+                Assert.True(hot && charged);
+                // Auto-attack shoots by itself; the pooled enemies come back alive.
+                int kills = GameData.Instance.getSessionKillCount();
+                s.Run("debugswitchcontrolstotype 3", "mobs 3", "wait 0.5");
+                Assert.True(hostilesAlive() >= 3);
+                s.Run("wait 6");
+                Assert.Equal(0, hostilesAlive());
+                Assert.True(GameData.Instance.getSessionKillCount() >= kills + 3);
                 s.Run("dmg 50", "dmg");
                 Assert.Contains("Player minDamage=50 maxDamage=50", s.Log);
                 s.Run("reload 1");

@@ -117,11 +117,12 @@ namespace Tests
             using (GameSession s = enter(3))
             {
                 ObjectiveActivateAirDrop drop = Object.FindObjectOfType<ObjectiveActivateAirDrop>();
-                int robots = Object.FindObjectsOfType<RobotFriendController>().Length;
+                // The buddy is one of the pool's robots; the drop's robots are new ones.
+                System.Collections.Generic.HashSet<RobotFriendController> robots = new System.Collections.Generic.HashSet<RobotFriendController>(Object.FindObjectsOfType<RobotFriendController>());
                 walkTo(s, drop.transform.position);
                 s.Run("wait 6");
                 Assert.True(drop.IsFinished());
-                Assert.Equal(robots + drop.RobotsToSpawn, Object.FindObjectsOfType<RobotFriendController>().Length);
+                Assert.Equal(drop.RobotsToSpawn, Object.FindObjectsOfType<RobotFriendController>().Count(r => !robots.Contains(r)));
                 Assert.Contains("objective name=OBJECTIVE_ACTIVATE_AIRDROP", s.Log);
             }
         }
@@ -179,6 +180,7 @@ namespace Tests
                 }
                 Assert.False(scientist.isFailed());
                 Assert.True(scientist.IsFinished());
+                s.Run("wait 0.5");
                 Assert.Contains("objective name=OBJECTIVE_ESCORT_SCIENTIST", s.Log);
             }
         }

@@ -47,7 +47,12 @@ namespace Host
             }
             foreach (string weapon in _weapons)
             {
-                bullet(weapon, "Prefabs/Weapons/" + weapon, weapon.StartsWith("WEAPON_PLAYER") ? HealthType.TYPE_FRIENDLY : HealthType.TYPE_HOSTILE);
+                GameObject shot = bullet(weapon, "Prefabs/Weapons/" + weapon, weapon.StartsWith("WEAPON_PLAYER") ? HealthType.TYPE_FRIENDLY : HealthType.TYPE_HOSTILE);
+                if (weapon.StartsWith("WEAPON_PLAYER"))
+                {
+                    // A hit reaction (here one with no effect) tells the shooter of each hit: it charges the special attack.
+                    shot.AddComponent<TargetStatusEffect>().status = StatusEffectIds.STATUS_NONE;
+                }
             }
             pooled();
             skills();
