@@ -166,13 +166,16 @@ namespace Tests
         }
 
         [Fact]
-        public void J26_RoboBuddy_LandsBesideThePioneer()
+        public void J26_RoboBuddy_LandsBesideThePioneerAndFights()
         {
             using (GameSession s = level())
             {
                 GameObject buddy = GameObject.Find("RobotFriend1(Clone)");
                 Assert.NotNull(buddy);
                 Assert.True((buddy.transform.position - player.transform.position).magnitude < 10f);
+                // It fights on its own: the pioneer holds fire (attack-button controls, no press).
+                s.Run("god 1", "debugswitchcontrolstotype 2", "mobs 4", "wait 3");
+                Assert.Contains(Object.FindObjectsOfType<HealthHandler>(), h => h.type == HealthType.TYPE_HOSTILE && h.hasTakenDamage());
                 s.Run("rgod 0");
                 Assert.False(ConsoleManager.Instance.godModeRobo);
             }

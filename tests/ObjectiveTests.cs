@@ -180,7 +180,7 @@ namespace Tests
                 }
                 Assert.False(scientist.isFailed());
                 Assert.True(scientist.IsFinished());
-                s.Run("wait 0.5");
+                s.Run("wait 1"); // the main objective's event goes out half a second later
                 Assert.Contains("objective name=OBJECTIVE_ESCORT_SCIENTIST", s.Log);
             }
         }

@@ -125,6 +125,8 @@ namespace Tests
             {
                 game.Run("skiptut", "wait 10");
                 EngineHost.RegisterPrefab("Localization/fr", new TextAsset("KEY;fr\nYES;Oui\n"));
+                // The store's badge, a localized label, shows once the first free chest is ready (real time).
+                System.Threading.Thread.Sleep(600);
 
                 game.Run("setLang fr", "wait 1");
                 Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);

@@ -319,6 +319,8 @@ namespace Host
             handler.dmgModifier = 1f;
             handler.allowAttack = true;
             handler.maxAngleDelta = 360f;
+            // Turns to its target before the first shot too: a ranged shot needs it within 2.5 degrees.
+            handler.keepRotated = true;
             handler.bulletSpawn = obj("BulletSpawn", go.transform).transform;
             handler.bulletSpawn.localPosition = new Vector3(0f, 1f, 0.6f);
             handler.bulletSpawnShort = handler.bulletSpawn;
