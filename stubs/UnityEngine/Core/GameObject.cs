@@ -243,8 +243,7 @@ namespace UnityEngine
                 }
                 return null;
             }
-            foreach (GameObject go in PlayerLoop.SceneObjects()) if (go.name == name && go.activeInHierarchy) return go;
-            return null;
+            return PlayerLoop.FindSceneObject(go => go.name == name && go.activeInHierarchy);
         }
 
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }

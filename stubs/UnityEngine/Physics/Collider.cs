@@ -21,7 +21,7 @@ namespace UnityEngine
             get
             {
                 if (!_enabled || gameObject == null || !gameObject.activeInHierarchy) return new Bounds(Vector3.zero, Vector3.zero);
-                return WorldBounds();
+                return CachedWorldBounds();
             }
         }
 
