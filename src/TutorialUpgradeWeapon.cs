@@ -70,7 +70,7 @@ public class TutorialUpgradeWeapon : MonoBehaviour
             TutorialManager.Instance.TutorialHint.gameObject.SetActive(true);
             StartCoroutine(TutorialManager.FadeIn(TutorialManager.Instance.TutorialHint.gameObject, 0.5f));
             TutorialManager.Instance.UpperHintArrow.gameObject.SetActive(true);
-            TutorialManager.Instance.SetHintText(Localizer.Instance.getLocalizedText("TUTORIAL_UPG"));
+            TutorialManager.Instance.SetHintText(Localizer.Instance.getLocalizedText("TUTORIAL_UPG_WEAPON"));
         });
 
         // The tile shows its own upgrade button once selected; the hand moves there.

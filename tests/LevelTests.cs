@@ -82,7 +82,7 @@ namespace Tests
                 Assert.Contains("mission.end {result=success", s.Log);
                 Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
                 Assert.Equal(LevelEndState.STATE_SUCCESS, GameData.Instance.getReturningFromLevelState());
-                Assert.Contains("VictoryPanel/VictoryText: VICTORY", s.Screen);
+                Assert.Contains("VictoryPanel/VictoryText: Victory", s.Screen);
             }
         }
 

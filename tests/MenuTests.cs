@@ -76,7 +76,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J04: after level 1 the weapon tutorial gives the rifle barrel's token and upgrades it.</summary>
+        /// <summary>J04: after level 1 the weapon tutorial gives the rifle barrel's token and upgrades it; its hint speaks of the weapon.</summary>
         [Fact]
         public void WeaponTutorialUpgradesTheRifleBarrel()
         {
@@ -84,7 +84,9 @@ namespace Tests
             {
                 reachMenuTutorial(game, true, false);
                 Assert.True(shown("TutorialUpgradeWeapon"));
-                game.Run("tap WeaponsSectionButton", "tap WeaponSkill1", "tap WeaponSkill1/UpgradeButton", "tap PlaySectionButton", "tap PlayButton");
+                game.Run("tap WeaponsSectionButton", "wait 1");
+                Assert.Equal("Upgrade your weapon", label("TutorialHint/HintText"));
+                game.Run("tap WeaponSkill1", "tap WeaponSkill1/UpgradeButton", "tap PlaySectionButton", "tap PlayButton");
 
                 Assert.Equal(1, GameData.Instance.getSkillLevel("ASSAULT_RIFLE_BARREL"));
                 Assert.Equal(0, GameData.Instance.getCoins());
@@ -303,12 +305,15 @@ namespace Tests
             }
         }
 
-        /// <summary>J14: a pack selects and shows Buy; Buy sells nothing (no store); the tabs switch.</summary>
+        /// <summary>J14: no pack shows Buy until selected, then the selected one only; Buy sells nothing (no store); the tabs switch.</summary>
         [Fact]
         public void StoreSelectsPacksButSellsNothing()
         {
-            using (GameSession game = menu().Run("tap StoreSectionButton", "tap IapCoinsPackSmall"))
+            using (GameSession game = menu().Run("tap StoreSectionButton"))
             {
+                Assert.DoesNotContain("BuyButton", game.Screen);
+                game.Run("tap IapCoinsPackSmall");
+                Assert.Single(game.Screen.Split('\n'), line => line.Contains("BuyButton/Text: Buy"));
                 Assert.Equal("1,000", label("IapCoinsPackSmall/Credits"));
                 Assert.Equal("...", label("IapCoinsPackSmall/Price"));
                 Assert.Equal("Watch a video", label("IapVideoAdPack/Price"));
@@ -328,7 +333,10 @@ namespace Tests
         // J15, J16: the tournament
         // ------------------------------------------------------------------------
 
-        /// <summary>J15: the board lists the player and nine simulated rivals, whose scores are played and saved.</summary>
+        /// <summary>
+        /// J15: the board lists the player and nine simulated rivals, whose scores are played and saved;
+        /// Back hides the board, and the Tournament section shows it again.
+        /// </summary>
         [Fact]
         public void TournamentBoardShowsTheRivalsScores()
         {
@@ -342,10 +350,19 @@ namespace Tests
                 Assert.Equal(50, LeaderboardsManager.Instance.getPlayerScore(0));
                 Assert.True(Enumerable.Range(1, 9).Sum(i => LeaderboardsManager.Instance.getPlayerScore(i)) > 0);
                 Assert.Contains("menu.enterTournament", game.Log);
+
+                game.Run("key Escape", "wait 1");
+                Assert.False(shown("Leaderboard"));
+                game.Run("tap PlaySectionButton", "tap TournamentSectionButton", "wait 1");
+                Assert.True(shown("Leaderboard/Ranking/Row10"));
             }
         }
 
-        /// <summary>J16: with EndOfTournaments on, a first place at the season's end pays 600 coins and promotes to Silver.</summary>
+        /// <summary>
+        /// J16: with EndOfTournaments on, a first place at the season's end pays 600 coins and promotes to Silver;
+        /// three more seasons won in the same run, each ended from the board (which shows again after each),
+        /// climb to Platinum and stay there, each new league with nine rivals.
+        /// </summary>
         [Fact]
         public void EndOfSeasonPaysTheRewardAndPromotes()
         {
@@ -366,6 +383,17 @@ namespace Tests
                     Assert.Equal(1, LeaderboardsManager.Instance.getPlayerLeague());
                     Assert.False(shown("EndOfSeasonPanel"));
                     Assert.Contains("menu.openTournamentChest", game.Log);
+
+                    for (int season = 2; season <= 4; season++)
+                    {
+                        game.Run("tap PlaySectionButton", "tap TournamentSectionButton", "wait 1");
+                        Assert.True(shown("Leaderboard/Ranking/Row10"));
+                        game.Run("addScore 100000", "endSeason", "wait 2", "tap NextButton", "wait 1", "tap NextButton", "wait 5", "tap NextButton", "wait 1");
+                        Assert.Equal(10, LeaderboardsManager.Instance.getScores().Count);
+                    }
+                    Assert.Equal(3, LeaderboardsManager.Instance.getPlayerLeague());
+                    Assert.Equal(600 + 1200 + 2400 + 4500, GameData.Instance.getCoins());
+                    Assert.DoesNotContain("Exception", game.Log);
                 }
             }
             finally

@@ -111,18 +111,22 @@ namespace Tests
 
                 game.Run("tap DailyRewardsNotificationsPopup/OkButton", "push", "tap PlaySectionButton", "setLang en", "wait 2");
                 Assert.True(GameData.Instance.allowedNotifications);
-                Assert.Contains("Notification 1 scheduled in 00:00:15: Outer Pioneer - This is a test notification", game.Log);
+                Assert.Matches(@"Notification 1 scheduled in 00:00:15: .+ - This is a test notification", game.Log);
                 Assert.Contains("Notifications: 1 cancelled", game.Log);
-                Assert.Matches(@"Notification 2 scheduled in 00:0\d:\d\d: Outer Pioneer - Your free chest is ready to open!", game.Log);
+                Assert.Matches(@"Notification 2 scheduled in 00:0\d:\d\d: .+ - Your free chest is ready to open!", game.Log);
             }
         }
 
-        /// <summary>J40: `setLang` with a file loads it (a missing key shows marked); without one, the device language's file.</summary>
+        /// <summary>
+        /// J40: `setLang` with a file loads it (a missing key shows marked), the scenes' fixed labels too; without
+        /// one, the device language's file; a changed value of en shows on the labels after `setLang en`.
+        /// </summary>
         [Fact]
         public void SetLangLoadsTheFileOrFallsBack()
         {
             using (GameSession game = new GameSession())
             {
+                string gearLabel() => GameObject.Find("GearSectionButton/SectionName").GetComponent<UnityEngine.UI.Text>().text;
                 game.Run("skiptut", "wait 10");
                 EngineHost.RegisterPrefab("Localization/fr", new TextAsset("KEY;fr\nYES;Oui\n"));
                 // The store's badge, a localized label, shows once the first free chest is ready (real time).
@@ -132,11 +136,17 @@ namespace Tests
                 Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
                 Assert.Equal("Oui", Localizer.text("YES"));
                 Assert.Equal("#NOTFOUND#NO", Localizer.text("NO"));
-                Assert.Contains("#NOTFOUND#", game.Screen);
+                Assert.Equal("#NOTFOUND#MENU_GEAR", gearLabel());
 
                 game.Run("setLang xx", "wait 1");
                 Assert.Equal("Yes", Localizer.text("YES"));
                 Assert.DoesNotContain("#NOTFOUND#", game.Screen);
+                Assert.Equal("Gear", gearLabel());
+
+                string en = ((TextAsset)Resources.Load("Localization/en")).text;
+                EngineHost.RegisterPrefab("Localization/en", new TextAsset(en.Replace("\nMENU_GEAR;Gear\n", "\nMENU_GEAR;Kit\n")));
+                game.Run("setLang en", "wait 1");
+                Assert.Equal("Kit", gearLabel());
             }
         }
 

@@ -191,13 +191,13 @@ namespace Host
             controller.BaseCanvas = canvasTransform.GetComponent<Canvas>();
 
             controller.BButton = button("BButton", canvasTransform, () => controller.gameObject.SendMessage("ShowBuildingsList")).gameObject;
-            text("Text", controller.BButton.transform, "Build");
+            label("Text", controller.BButton.transform, "BASE_BUILD");
             controller.UButton = button("UButton", canvasTransform, controller.ShowUpgradePanel).gameObject;
-            text("Text", controller.UButton.transform, "Upgrade");
+            label("Text", controller.UButton.transform, "BUTTON_UPGRADE");
             controller.CNButton = button("CNButton", canvasTransform, () => controller.CompleteBuildingNow()).gameObject;
-            text("Text", controller.CNButton.transform, "Complete Now");
+            label("Text", controller.CNButton.transform, "BASE_COMPLETE_NOW");
             controller.CButton = button("CButton", canvasTransform, controller.CancelBuilding).gameObject;
-            text("Text", controller.CButton.transform, "Cancel");
+            label("Text", controller.CButton.transform, "BASE_CANCEL");
 
             GameObject upgrade = buildingPanel("UpgradeBuildingPanel", canvasTransform, false);
             BaseBuildingPanel upgradePanel = upgrade.GetComponent<BaseBuildingPanel>();
@@ -215,7 +215,7 @@ namespace Host
             GameObject scroll = ui("BuildingsScroll", canvasTransform);
             controller.BuildingsScroll = scroll;
             controller.BuildingsContainer = ui("BuildingsContainer", scroll.transform);
-            controller.BuildingsContainerNoElementsText = inactive(text("NoElementsText", scroll.transform, "No buildings available"));
+            controller.BuildingsContainerNoElementsText = inactive(label("NoElementsText", scroll.transform, "BASE_NO_BUILDINGS"));
             controller.BuildingsContainerElementPrefab = _buildingElement;
             scroll.SetActive(false);
 

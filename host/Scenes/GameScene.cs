@@ -415,7 +415,7 @@ namespace Host
             results.parentCanvas = parent;
 
             FailureScreenHandler failure = inactive(ui<FailureScreenHandler>("FailureScreen", go.transform));
-            text("Title", failure.transform, "MISSION FAILED");
+            label("Title", failure.transform, "RESULTS_MISSION_FAILED");
             button("RetryButton", failure.transform, failure.restartMission);
             button("ContinueButton", failure.transform, failure.continuePressed);
             results.failureScreen = failure;
@@ -423,7 +423,7 @@ namespace Host
             results.victoryPanel = inactive(ui("VictoryPanel", go.transform, typeof(Image), typeof(Button), typeof(CanvasGroup)));
             results.victoryPanel.GetComponent<Button>().onClick.AddListener(results.displayResults);
             obj<ParticleSystem>("Fireworks", results.victoryPanel.transform);
-            results.VictoryText = text("VictoryText", results.victoryPanel.transform, "VICTORY");
+            results.VictoryText = label("VictoryText", results.victoryPanel.transform, "RESULTS_VICTORY");
 
             results.successScreen = inactive(ui("SuccessScreen", go.transform));
             Transform success = results.successScreen.transform;
@@ -465,7 +465,7 @@ namespace Host
                 lottery.ChestFrequencies.Add(new ChestFrequency { Chest = ConfigAssets.Load<Chest>("Chests/" + chest), Frequency = chest == "ChestCommon" ? 0.6f : 0.2f });
             }
             lottery.ContinueButton = button("ContinueButton", go.transform, lottery.ContinuePressed).gameObject;
-            text("Text", lottery.ContinueButton.transform, "CONTINUE");
+            label("Text", lottery.ContinueButton.transform, "RESULTS_CONTINUE");
             lottery.OpenAllButton = button("OpenAllButton", go.transform, lottery.ContinuePressed).gameObject;
             lottery.RevealAllButton = button("RevealAllButton", go.transform, lottery.OpenAllCardsPressed).gameObject;
             lottery.ChestMaterial = material("ChestMaterial");

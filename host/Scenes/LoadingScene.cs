@@ -105,7 +105,7 @@ namespace Host
         private static void workInProgressText()
         {
             GameObject root = ui("WorkInProgressText", null, typeof(Canvas));
-            text("Text", root.transform, "WORK IN PROGRESS");
+            label("Text", root.transform, "WORK_IN_PROGRESS");
             root.AddComponent<WorkInProgressText>();
         }
 

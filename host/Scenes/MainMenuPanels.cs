@@ -138,7 +138,7 @@ namespace Host
                 selector.skillSelectorButtons[i] = skillButton.gameObject;
             }
             Button equip = button("EquipButton", others, selector.equipButtonPressed);
-            text("Text", equip.transform, "EQUIP");
+            label("Text", equip.transform, "BUTTON_EQUIP");
             selector.equipButton = inactive(equip.gameObject);
         }
 
@@ -182,7 +182,7 @@ namespace Host
                 selection.Lock = inactive(ui("Lock", t));
                 selection.LockText = text("Text", selection.Lock.transform);
                 Button equip = button("EquipButton", t);
-                text("Text", equip.transform, "EQUIP");
+                label("Text", equip.transform, "BUTTON_EQUIP");
                 selection.EquipButton = inactive(equip.gameObject);
             }
 
@@ -267,6 +267,8 @@ namespace Host
             GameObject boardObject = ui("Leaderboard", panel);
             LeaderboardsMainPanel board = boardObject.AddComponent<LeaderboardsMainPanel>();
             menu.Leaderboard = board;
+            // Back and the season's handover hide the board; the panel shows it again each time it opens.
+            panel.GetComponent<MenuPanel>().ObjectsVisibleWithThisPanel.Add(boardObject);
             board.playerHighlightColor = Color.green;
             board.leagueInfo = text("LeagueInfo", boardObject.transform);
             board.endInfo = text("EndInfo", boardObject.transform);
@@ -351,7 +353,7 @@ namespace Host
             panel.leagueIcon = image("LeagueIcon", t);
             panel.leagueName = text("LeagueName", t);
             Button next = button("NextButton", t, panel.nextPressed);
-            text("Text", next.transform, "NEXT");
+            label("Text", next.transform, "NEXT");
             panel.nextButton = next.gameObject;
             panel.coinsText = inactive(ui("CoinsText", t, typeof(Text)));
             panel.chestContainer = inactive(ui("ChestContainer", t));
@@ -405,8 +407,8 @@ namespace Host
                 item.priceText = text("Price", select.transform);
                 item.creditsText = text("Credits", select.transform);
                 item.countText = text("Count", select.transform);
-                item.directBuyButton = button("BuyButton", select.transform);
-                text("Text", item.directBuyButton.transform, "BUY");
+                item.directBuyButton = inactive(button("BuyButton", select.transform));
+                label("Text", item.directBuyButton.transform, "BUTTON_BUY");
             }
         }
 
@@ -470,7 +472,7 @@ namespace Host
             tile.lockIcon = ui("Lock", t);
             tile.SelectedEffect = inactive(ui("SelectedEffect", t));
             Button upgrade = button("UpgradeButton", t);
-            text("Text", upgrade.transform, "UPGRADE");
+            label("Text", upgrade.transform, "BUTTON_UPGRADE");
             tile.upgradeButton = inactive(upgrade.gameObject);
             return tile;
         }

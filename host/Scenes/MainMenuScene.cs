@@ -171,7 +171,7 @@ namespace Host
             handler.SystemNameText = text("SystemName", handler.SystemViewPanel.transform);
             handler.LevelNameText = text("LevelName", handler.SystemViewPanel.transform);
             handler.PlayButton = button("PlayButton", handler.SystemViewPanel.transform);
-            text("Text", handler.PlayButton.transform, "PLAY");
+            label("Text", handler.PlayButton.transform, "PLAY");
             handler.BackButton = button("BackButton", handler.SystemViewPanel.transform);
 
             // The zoom button (SectorViewLogicToken sets its alpha every frame) with its lock image.
@@ -254,7 +254,7 @@ namespace Host
             handler.xpText = text("Xp", panel);
             handler.target = obj("PioneerModel", panel);
             handler.creditsPanel = inactive(ui("CreditsPanel", panel, typeof(CreditsPanel)));
-            text("Text", handler.creditsPanel.transform, "CREDITS");
+            label("Text", handler.creditsPanel.transform, "CREDITS");
             button("CreditsButton", panel, handler.creditsPressed);
             button("TermsOfServiceButton", panel, handler.termsOfServicePressed);
         }
@@ -284,7 +284,7 @@ namespace Host
                 y -= 120f;
                 NavigationButton navigation = btn.gameObject.AddComponent<NavigationButton>();
                 navigation.SectionIcon = image("SectionIcon", btn.transform);
-                navigation.SectionName = text("SectionName", btn.transform, section.ToUpperInvariant());
+                navigation.SectionName = label("SectionName", btn.transform, "MENU_" + section.ToUpperInvariant());
                 btn.onClick.AddListener(() =>
                 {
                     bar.ChangeActiveButton(navigation);
@@ -423,7 +423,7 @@ namespace Host
             Transform introCanvas = ui("IntroCanvas", sequence.transform, typeof(Canvas)).transform;
             controller.introTypewriter = ui("IntroText", introCanvas, typeof(Text)).AddComponent<Typewriter>();
             Button skip = button("SkipIntroButton", introCanvas, controller.skipIntro);
-            controller.skipIntroText = text("SkipIntroText", skip.transform, "TAP AGAIN TO SKIP");
+            controller.skipIntroText = label("SkipIntroText", skip.transform, "INTRO_SKIP");
             controller.Fader = image("Fader", introCanvas).gameObject;
             controller.Fader.GetComponent<Image>().color = Color.clear;
             sequence.SetActive(false);

@@ -71,6 +71,17 @@ namespace Host
             return label;
         }
 
+        /// <summary>
+        /// A fixed label: its text is a key of Localization/&lt;language&gt;, which its LocalizeThis
+        /// replaces with the loaded language's text when the label wakes.
+        /// </summary>
+        public static Text label(string name, Transform parent, string key)
+        {
+            Text label = text(name, parent, key);
+            label.gameObject.AddComponent<LocalizeThis>();
+            return label;
+        }
+
         public static Image image(string name, Transform parent)
         {
             return ui<Image>(name, parent);
