@@ -67,6 +67,7 @@ namespace Host
             resultsScreen(level);
             mission(level);
             tutorial(level);
+            GameWidgets.Build(level.Canvas, level.Controller);
 
             level.CameraFollow.levelGen = level.Generator;
             level.CameraFollow.player = level.Player.transform;

@@ -70,6 +70,7 @@ namespace Host
 
             tutorials(menu);
             intro(menu);
+            widgets(menu);
         }
 
         // --------------------------------------------------------------------
