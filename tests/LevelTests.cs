@@ -227,6 +227,8 @@ namespace Tests
                 Assert.Equal(xp, GameData.Instance.getPlayerXp());
                 Assert.Equal(coins, GameData.Instance.getCoins());
                 Assert.Equal("+" + xp, text("XpCol/Total"));
+                QuestResultItem main = GameObject.Find("MainObjectivesRow").GetComponent<QuestResultItem>();
+                Assert.Equal("+" + GameData.Instance.getSessionMandatoryObjectivesXp(), main.xpRewardText.text);
                 Assert.Contains("mission.summary {receivedXP=" + xp, s.Log);
                 Assert.True(GameData.Instance.getPlayerRankPoints() > 0);
             }

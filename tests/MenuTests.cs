@@ -175,6 +175,56 @@ namespace Tests
                 Assert.Contains("PlanetProgress/Content/BossElement(Clone)/Label: 3", game.Screen);
                 game.Run("drag PlanetProgress 200 0 0.1");
                 Assert.Equal("1", label("LevelName"));
+                Assert.False(shown("BossHologram/Hologram"));
+
+                // The boss level's planet: the hologram shows that system's boss, and only it.
+                game.Run("unLvl 1", "wait 3");
+                Assert.Equal("3", label("LevelName"));
+                Assert.True(shown("BossHologram/Hologram/ENEMY_DESERT_TANK"));
+                Assert.Single(GalaxyManager.Instance.bosses3D, b => b.activeInHierarchy);
+            }
+        }
+
+        /// <summary>
+        /// J05: the Profile panel opens the pioneer menu at a page (its event); its tabs and a vertical
+        /// swipe switch the pages; the XP bar shows the saved XP, the coins label follows addCoins; the
+        /// bestiary's 3D model shows with its page; Close wipes the menu out. The coming-soon Base
+        /// section shows its panel, sends its event and hides the panel again.
+        /// </summary>
+        [Fact]
+        public void PioneerMenuPagesAndTheComingSoonSection()
+        {
+            using (GameSession game = menu().Run("addXp 100", "tap ProfileSectionButton", "wait 1", "tap OpenWeapons", "wait 1"))
+            {
+                Assert.True(shown("WeaponsPage"));
+                Assert.False(shown("PioneerStatusPage"));
+                Assert.Contains("Swrve event: menu.enterWeapons", game.Log);
+                game.Run("addCoins 250");
+                Assert.Equal("250", label("WeaponsPage/Coins"));
+
+                game.Run("tap PioneerStatusTab/Button", "wait 2");   // the slide eases in under 2 s
+                Assert.True(shown("PioneerStatusPage"));
+                Assert.False(shown("WeaponsPage"));
+                Assert.Equal("1", label("XpBar/Level"));
+                Assert.Equal(GameData.Instance.getPlayerLevelProgress(100), GameObject.Find("XpBar/Fill").GetComponent<Image>().fillAmount);
+
+                game.Run("tap BestiaryTab/Button", "wait 1");
+                Assert.True(shown("BestiaryShowcase/EnemyModel"));
+                game.Run("drag PioneerMenu 0 600 0", "wait 2");
+                Assert.True(shown("PioneerSkillsPage"));
+                Assert.False(shown("BestiaryPage"));
+                Assert.False(shown("BestiaryShowcase"));
+                game.Run("drag PioneerMenu 0 -600 0", "wait 1");
+                Assert.True(shown("BestiaryPage"));
+
+                game.Run("tap CloseButton", "wait 2");
+                Assert.False(shown("PioneerMenu"));
+
+                game.Run("tap BaseSectionButton", "wait 1");
+                Assert.Equal("COMING SOON", label("BaseInfoPanel/Text"));
+                Assert.Contains("Swrve event: menu.enterBase", game.Log);
+                game.Run("wait 2");
+                Assert.False(shown("BaseInfoPanel"));
             }
         }
 

@@ -184,7 +184,9 @@ namespace Host
             Animation animation = model.AddComponent<Animation>();
             AIHandler ai = model.AddComponent<AIHandler>();
             ai.idle = clip("Idle", 1f);
+            ai.idle.wrapMode = WrapMode.Loop;
             ai.run = clip("Run", 1f);
+            ai.run.wrapMode = WrapMode.Loop;
             ai.enabled = false;
             ShootingHandler attack = model.AddComponent<ShootingHandler>();
             attack.attackAnimation = clip("Attack", 1f);
