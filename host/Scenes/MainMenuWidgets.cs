@@ -1,6 +1,7 @@
 // The host's builder of the MainMenu's smaller widgets: the boss holograms, the pioneer menu's tabbed pages, the coming-soon section and the decorations.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using static Host.SceneKit;
 
@@ -29,7 +30,7 @@ namespace Host
         }
 
         /// <summary>A button that sounds on press (ButtonSound) before its own action.</summary>
-        private static Button soundButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        private static Button soundButton(string name, Transform parent, UnityAction onClick)
         {
             Button btn = button(name, parent);
             ButtonSound sound = btn.gameObject.AddComponent<ButtonSound>();
