@@ -223,7 +223,7 @@ namespace Tests
                 Assert.False(shown("PioneerMenu"));
 
                 game.Run("tap BaseSectionButton", "wait 1");
-                Assert.Equal("COMING SOON", label("BaseInfoPanel/Text"));
+                Assert.Equal("Coming soon", label("BaseInfoPanel/Text"));
                 Assert.Contains("Swrve event: menu.enterBase", game.Log);
                 game.Run("wait 2");
                 Assert.False(shown("BaseInfoPanel"));

@@ -25,7 +25,7 @@ namespace Host
             for (int i = 0; i < rows.Length; i++)
             {
                 QuestResultItem row = ui<QuestResultItem>(rows[i] + "Row", results.successScreen.transform);
-                row.baseName = text("Name", row.transform, i == 0 ? "MAIN OBJECTIVES" : "BONUS OBJECTIVES");
+                row.baseName = label("Name", row.transform, i == 0 ? "RESULTS_MAIN_OBJECTIVES" : "RESULTS_BONUS_OBJECTIVES");
                 row.statusImage = image("Status", row.transform);
                 row.xpRewardText = i == 0 ? results.resultCols[1].mainObjectivesText : results.resultCols[1].bonusObjectivesText;
                 row.coinRewardText = i == 0 ? results.resultCols[2].mainObjectivesText : results.resultCols[2].bonusObjectivesText;

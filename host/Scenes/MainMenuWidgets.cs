@@ -19,7 +19,7 @@ namespace Host
         /// <summary>The pioneer menu's pages in TabbedMenu.moveToTab's order (its events name them).</summary>
         private static readonly string[] _pioneerPages = { "PioneerStatus", "Weapons", "Combat", "Survival", "PioneerSkills", "Bestiary" };
 
-        private static readonly string[] _pioneerPageTitles = { "PIONEER STATUS", "WEAPONS", "COMBAT", "SURVIVAL", "PIONEER SKILLS", "BESTIARY" };
+        private static readonly string[] _pioneerPageTitles = { "PIONEER_STATUS", "PIONEER_WEAPONS", "PIONEER_COMBAT", "PIONEER_SURVIVAL", "PIONEER_SKILLS", "PIONEER_BESTIARY" };
 
         private static void widgets(Menu menu)
         {
@@ -100,7 +100,7 @@ namespace Host
             for (int i = 0; i < pages.Length; i++)
             {
                 pages[i] = ui(_pioneerPages[i] + "Page", mask.MaskImage.transform);
-                text("Title", pages[i].transform, _pioneerPageTitles[i]);
+                label("Title", pages[i].transform, _pioneerPageTitles[i]);
             }
             statusPage(pages[0].transform);
             CurrencyUpdater weaponsCoins = ui<CurrencyUpdater>("Coins", pages[1].transform);
@@ -237,7 +237,7 @@ namespace Host
             GameObject panelObject = ui("BaseInfoPanel", menu.Canvas, typeof(CanvasGroup));
             MenuPanel panel = panelObject.AddComponent<MenuPanel>();
             panel.ObjectsVisibleWithThisPanel = new List<GameObject>();
-            Text info = text("Text", panelObject.transform, "COMING SOON");
+            Text info = label("Text", panelObject.transform, "COMING_SOON");
             ScalePulse pulse = info.gameObject.AddComponent<ScalePulse>();
             pulse.amount = 0.5f;
             pulse.alpha = 0.5f;
@@ -254,7 +254,7 @@ namespace Host
             section = sectionButton.gameObject.AddComponent<FakeMenuSection>();
             section.SectionInfoPanel = panel;
             sectionButton.transform.localPosition = new Vector3(0f, -120f * _sections.Length, 0f);
-            text("SectionName", sectionButton.transform, "BASE");
+            label("SectionName", sectionButton.transform, "MENU_BASE");
         }
 
         // --------------------------------------------------------------------
