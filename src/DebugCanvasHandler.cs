@@ -12,12 +12,14 @@ public class DebugCanvasHandler : MonoBehaviour {
 
     public void resetProgress()
     {
+        pauseScreen.debugResumeGame();
         GameData.Instance.resetPlayerProgress();
         SceneManager.LoadScene("MainMenu");
     }
 
     public void unlockLevels(int levels)
     {
+        pauseScreen.debugResumeGame();
         // Completed level count set to the highest plus levels plus one.
         GameData.Instance.setCompletedLevels(GameData.Instance.getHighestCompletedLevel() + levels + 1);
         SceneManager.LoadScene("MainMenu");

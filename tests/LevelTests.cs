@@ -41,8 +41,13 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// J31: a new player's first mission walks every step: the stick, the ambush's attack-button
+        /// hint, the turret at the nest, the nest, the grenade at the second ambush, the elite and the
+        /// warp; each hint stops the game and points the hand until the player does it.
+        /// </summary>
         [Fact]
-        public void J31_Tutorial_MovingTheStickAdvancesTheLesson()
+        public void J31_Tutorial_EveryStepOfTheFirstMission()
         {
             using (GameSession s = new GameSession().Run("wait 25"))
             {
@@ -52,6 +57,63 @@ namespace Tests
                 Assert.Contains("tutorial.walkingStick", s.Log);
                 Assert.True((player.transform.position - start).magnitude > 1.4f);
                 Assert.Equal(0.25f * player.GetComponent<HealthHandler>().getMaxHealth(), minHealthAfterKill());
+
+                s.Run("god 1");
+                ObjectiveTests.walkTo(s, Object.FindObjectOfType<ObjectiveCaptureArea>().transform.position);
+                s.Run("wait 2");
+                Assert.Contains("Hold the attack button to shoot", s.Screen);
+                Assert.True(GameObject.Find("InGameTutorial/HandIndicator"));
+                Assert.Equal(0f, Time.timeScale);
+                ObjectiveTests.fight(s, 3);
+                Assert.Equal(1f, Time.timeScale);
+
+                ObjectiveCaptureArea area = Object.FindObjectOfType<ObjectiveCaptureArea>();
+                ObjectiveTests.walkTo(s, area.transform.position);
+                s.Run("wait 9");
+                ObjectiveDestroySwarm nest = Object.FindObjectOfType<ObjectiveDestroySwarm>();
+                useSkillOnHint(s, nest.transform.position, 6.5f, "Tap to deploy the turret", "SkillSlot2", "tutorial.turretTap");
+
+                for (int i = 0; i < 12 && !nest.IsFinished(); i++)
+                {
+                    ObjectiveTests.walkTo(s, nest.transform.position);
+                    ObjectiveTests.fight(s, 3);
+                }
+                s.Run("wait 4");
+                ObjectiveKillElite elite = Object.FindObjectOfType<ObjectiveKillElite>();
+                useSkillOnHint(s, elite.transform.position, 5f, "Tap the grenade to throw it", "SkillSlot1", "tutorial.granadeTap");
+                for (int i = 0; i < 12 && !elite.IsFinished(); i++)
+                {
+                    ObjectiveTests.walkTo(s, elite.transform.position, 5f);
+                    ObjectiveTests.fight(s, 4);
+                }
+                s.Run("wait 1");
+                Assert.Contains("tutorial.objective2Done", s.Log);
+                ObjectiveTests.returnToBeacon(s);
+                Assert.Contains("mission.end {result=success", s.Log);
+                Assert.True(GameData.Instance.tutorialFirstGameplayCompleted);
+                Assert.DoesNotContain("TutorialHandHandler", s.Log);
+            }
+        }
+
+        /// <summary>
+        /// J31's medkit lesson, on the level after the ability tutorial (which puts the health pack in
+        /// slot 3): below 80 % health the game stops on the health pack's hint, and using it clears
+        /// the hint and resumes.
+        /// </summary>
+        [Fact]
+        public void J31_MedkitLesson_HintsBelowFourFifthsHealthAndClearsOnUse()
+        {
+            using (GameSession s = new GameSession().Run("wait 10", "unLvl 1", "wait 3"))
+            {
+                s.Run("tap GearSectionButton", "tap TreeSkill1", "tap TreeSkill1/UpgradeButton", "tap PlaySectionButton", "tap PlayButton", "wait 8");
+                Assert.Equal(1, GameData.Instance.getSessionLevel());
+                s.Run("killPlayer", "wait 3");
+                Assert.Contains("InGameTutorial/TutorialText/Text: Tap the health pack to heal", s.Screen);
+                Assert.Equal(0f, Time.timeScale);
+                s.Run("tap SkillSlot3", "wait 1");
+                Assert.DoesNotContain("Tap the health pack to heal", s.Screen);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.True(GameData.Instance.tutorialMedkitGameplayCompleted);
             }
         }
 
@@ -232,21 +294,31 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// J30: a new player's first lottery (after level 0, three keys): its tutorial points at
+        /// Continue, then the cards; the first card holds the health pack's token; back on the menu
+        /// the ability tutorial (J04) starts.
+        /// </summary>
         [Fact]
         public void J30_ChestLottery_KeysRevealCardsAndGiveTokens()
         {
-            using (GameSession s = level())
+            using (GameSession s = new GameSession().Run("wait 25", "debugcompletemissions", "wait 10"))
             {
-                s.Run("debugcompletemissions", "wait 10", "tap SuccessScreen/ContinueButton", "wait 1");
+                Assert.Contains("tutorial.chestLottery", s.Log);
+                s.Run("tap HighlightLayer/ContinueButton", "wait 1");
                 Assert.Equal("3", text("TokenChestLottery/KeysText"));
                 s.Run("tap Card1/CardButton", "wait 1");
                 Assert.Equal("2", text("TokenChestLottery/KeysText"));
-                s.Run("tap Card2/CardButton", "tap Card3/CardButton", "wait 1", "tap TokenChestLottery/ContinueButton", "wait 3");
+                Assert.True(GameData.Instance.getTokenCount("HEALTH_PACK_INCREASE_HEAL") == 0);
+                s.Run("tap Card2/CardButton", "tap Card3/CardButton", "wait 1", "tap TokenChestLottery/ContinueButton", "wait 1");
+                Assert.Equal("Open", text("TokenChestLottery/ContinueButton/Text"));
+                s.Run("tap TokenChestLottery/ContinueButton", "wait 3");
                 Assert.Contains("mission.unlockAll", s.Log);
-                int tokens = GameData.Instance.getSkills().SkillsDictionary.Keys.Sum(id => GameData.Instance.getTokenCount(id));
-                Assert.True(tokens > 0);
+                Assert.True(GameData.Instance.getTokenCount("HEALTH_PACK_INCREASE_HEAL") > 0);
                 s.Run("tap TokenChestLottery/ContinueButton", "wait 3");
                 Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+                Assert.True(GameObject.Find("TutorialAbilityUpgrade"));
+                Assert.DoesNotContain("Exception", s.Log);
             }
         }
 
@@ -306,6 +378,28 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A boss level won with five keys (the most a level holds): five of the eight cards are free,
+        /// the other three cost 100 coins each less the table's 15 % for three; the five chests open
+        /// and Continue leaves for the menu.
+        /// </summary>
+        [Fact]
+        public void Rule_FiveKeysRevealFiveOfTheEightCardsForFree()
+        {
+            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "unLvl 2", "wait 3", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
+            {
+                Assert.True(GameData.Instance.isBossLevel(GameData.Instance.getSessionLevel()));
+                s.Run("keys 5", "debugcompletemissions", "wait 10", "tap SuccessScreen/ContinueButton", "wait 1");
+                Assert.Equal("255", text("TokenChestLottery/RevealAllCostText"));
+                s.Run("tap Card1/CardButton", "tap Card2/CardButton", "tap Card3/CardButton", "tap Card4/CardButton", "tap Card5/CardButton", "wait 1");
+                Assert.Equal(0, GameData.Instance.getCoins());
+                s.Run("tap TokenChestLottery/ContinueButton", "wait 1", "tap TokenChestLottery/ContinueButton", "wait 3");
+                Assert.Equal(5, s.Log.Split("unlockedBy=key").Length - 1);
+                s.Run("tap TokenChestLottery/ContinueButton", "wait 3");
+                Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            }
+        }
+
         [Fact]
         public void Rule_KeysAreCappedAtThreeBeforeTheFirstCompletion()
         {
@@ -323,6 +417,20 @@ namespace Tests
         }
 
         // ---------------------------------------------------------------- helpers
+
+        /// <summary>
+        /// Walks towards the point until a tutorial step stops the game on a skill's hint, taps that
+        /// skill's slot, and checks that the step ended and the game runs again.
+        /// </summary>
+        private static void useSkillOnHint(GameSession s, Vector3 point, float reach, string hint, string slot, string tutorialEvent)
+        {
+            ObjectiveTests.walkTo(s, point, reach);
+            s.Run("wait 2");
+            Assert.Contains(hint, s.Screen);
+            s.Run("tap " + slot, "wait 1");
+            Assert.Contains(tutorialEvent, s.Log);
+            Assert.Equal(1f, Time.timeScale);
+        }
 
         /// <summary>The health a fatal hit leaves during the first tutorial (its floor).</summary>
         private static float minHealthAfterKill()

@@ -237,11 +237,14 @@ namespace Tests
             return s;
         }
 
-        /// <summary>Tap-to-move: touches the ground at the point's screen position until the pioneer stands within reach of it.</summary>
-        private static void walkTo(GameSession s, Vector3 point, float reach = 1f)
+        /// <summary>
+        /// Tap-to-move: touches the ground at the point's screen position until the pioneer stands
+        /// within reach of it, or a tutorial step stops the game.
+        /// </summary>
+        internal static void walkTo(GameSession s, Vector3 point, float reach = 1f)
         {
             s.Run("debugswitchcontrolstotype 1");
-            for (int i = 0; i < 100 && player != null && (player.transform.position - point).magnitude > reach; i++)
+            for (int i = 0; i < 100 && player != null && (player.transform.position - point).magnitude > reach && Time.timeScale > 0f; i++)
             {
                 // A far point is off the screen, and a touch near the screen's edges lands on the
                 // joystick or the buttons: walk in legs of a few metres around the screen's middle.
@@ -261,13 +264,13 @@ namespace Tests
         }
 
         /// <summary>Holds the attack button (stick and attack-button controls) for that many seconds.</summary>
-        private static void fight(GameSession s, float seconds)
+        internal static void fight(GameSession s, float seconds)
         {
             s.Run("debugswitchcontrolstotype 2", "drag AttackButton 0 0 " + seconds);
         }
 
         /// <summary>Walks onto the beacon once every mandatory objective is done: the pioneer warps out and the level ends.</summary>
-        private static void returnToBeacon(GameSession s)
+        internal static void returnToBeacon(GameSession s)
         {
             walkTo(s, LevelController.Instance.playerBeacon.transform.position, 0.4f);
             s.Run("wait 4");

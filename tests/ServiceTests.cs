@@ -177,7 +177,11 @@ namespace Tests
             }
         }
 
-        /// <summary>J42: in a debug build the pause menu shows the debug button; its canvas adds coins and wins the level.</summary>
+        /// <summary>
+        /// J42: in a debug build the pause menu shows the debug button; its canvas adds coins, unlocks
+        /// the next level (the menu runs again, so Play starts it), resets the progress (the intro
+        /// leads into level 0 again) and wins the level.
+        /// </summary>
         [Fact]
         public void PauseMenuDebugCanvas()
         {
@@ -190,7 +194,18 @@ namespace Tests
                 game.Run("tap DebugButton", "tap DebugCanvas/AddCoinsButton");
                 Assert.Equal(coins + 1000, GameData.Instance.getCoins());
 
-                game.Run("tap DebugCanvas/WinButton", "wait 5");
+                game.Run("tap DebugCanvas/UnlockLevelButton", "wait 3");
+                Assert.Equal(1f, Time.timeScale);
+                game.Run("tap PlayButton", "wait 12");
+                Assert.Equal("Game", SceneManager.GetActiveScene().name);
+                Assert.Equal(1, GameData.Instance.getSessionLevel());
+
+                game.Run("tap PauseButton", "wait 1", "tap DebugButton", "tap DebugCanvas/ResetProgressButton", "wait 25");
+                Assert.Equal("Game", SceneManager.GetActiveScene().name);
+                Assert.Equal(0, GameData.Instance.getSessionLevel());
+                Assert.Contains("Drag the stick to move", game.Screen);
+
+                game.Run("tap PauseButton", "wait 1", "tap DebugButton", "tap DebugCanvas/WinButton", "wait 5");
                 Assert.Equal(1f, Time.timeScale);
                 Assert.False(GameObject.Find("DebugCanvas"));
                 Assert.Contains("result=success", game.Log);

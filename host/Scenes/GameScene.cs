@@ -427,7 +427,7 @@ namespace Host
 
             results.successScreen = inactive(ui("SuccessScreen", go.transform));
             Transform success = results.successScreen.transform;
-            button("ContinueButton", success, results.continuePressed);
+            Button successContinue = button("ContinueButton", success, results.continuePressed);
             results.resultCols = new TableCol[3];
             string[] columns = { "Rank", "Xp", "Coins" };
             for (int i = 0; i < 3; i++)
@@ -447,14 +447,20 @@ namespace Host
             GameWiring.Fill(results, "TokenChestLottery", "ChestOpeningTutorial");
 
             results.TokenChestLottery = chestLottery(canvasTransform);
-            TutorialChestOpening chestTutorial = inactive(ui<TutorialChestOpening>("ChestOpeningTutorial", go.transform));
+            TutorialKit.Manager(canvasTransform, level.UICamera);
+            TutorialChestOpening chestTutorial = inactive(ui<TutorialChestOpening>("ChestOpeningTutorial", canvasTransform));
             chestTutorial.TokenChestLottery = results.TokenChestLottery;
+            chestTutorial.ContinueButton = successContinue.gameObject;
+            chestTutorial.ContinueLotteryButton = results.TokenChestLottery.ContinueButton;
             GameWiring.Fill(chestTutorial);
             results.ChestOpeningTutorial = chestTutorial;
             level.Controller.resultsScreen = results;
         }
 
-        /// <summary>"TokenChestLottery" (inactive until the results continue): three cards, keys and coins counters.</summary>
+        /// <summary>
+        /// "TokenChestLottery" (inactive until the results continue): eight cards (the reveal-all
+        /// discount table's size), keys and coins counters, and the first lotteries' tutorial rewards.
+        /// </summary>
         private static TokenChestLottery chestLottery(Transform parent)
         {
             GameObject go = inactive(ui("TokenChestLottery", parent));
@@ -469,8 +475,13 @@ namespace Host
             lottery.OpenAllButton = button("OpenAllButton", go.transform, lottery.ContinuePressed).gameObject;
             lottery.RevealAllButton = button("RevealAllButton", go.transform, lottery.OpenAllCardsPressed).gameObject;
             lottery.ChestMaterial = material("ChestMaterial");
+            lottery.HealthPackTutorialReward = tutorialReward("HealthPackIncreaseHeal");
+            lottery.WeaponTutorialReward = tutorialReward("AssaultRifleBody");
+            lottery.PassiveTutorialReward1 = tutorialReward("PassiveIncreasedHealth");
+            lottery.PassiveTutorialReward2 = tutorialReward("PassiveCriticalChance");
+            lottery.PassiveTutorialReward3 = tutorialReward("PassiveFasterMovement");
             GameWiring.Fill(lottery);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 8; i++)
             {
                 GameObject card = ui("Card" + (i + 1), go.transform);
                 TokenChestHandler handler = card.AddComponent<TokenChestHandler>();
@@ -484,6 +495,12 @@ namespace Host
                 GameWiring.Fill(handler);
             }
             return lottery;
+        }
+
+        /// <summary>A tutorial lottery's fixed reward: the skill's token in a common chest, which holds it.</summary>
+        private static ChestReward tutorialReward(string skill)
+        {
+            return new ChestReward { Chest = ConfigAssets.Load<Chest>("Chests/ChestCommon"), Skill = ConfigAssets.Load<Skill>("Skills/" + skill) };
         }
 
         /// <summary>"MissionController": objective colours, the objectives tracker and the boss health bar.</summary>
@@ -515,8 +532,7 @@ namespace Host
             tutorial.tutorialText.uiText = text("Text", tutorial.tutorialText.transform);
             tutorial.tutorialTopStripe = image("TopStripe", tutorial.transform).gameObject;
             tutorial.tutorialBottomStripe = image("BottomStripe", tutorial.transform).gameObject;
-            tutorial.handIndicator = ui("HandIndicator", tutorial.transform, typeof(Image), typeof(TutorialHandHandler)).gameObject;
-            GameWiring.Fill(tutorial.handIndicator.GetComponent<TutorialHandHandler>());
+            tutorial.handIndicator = TutorialKit.Hand(ui("HandIndicator", tutorial.transform, typeof(Image)), level.UICamera).gameObject;
             tutorial.joystickTutorialArrow = image("JoystickTutorialArrow", tutorial.transform).gameObject;
             GameWiring.Fill(tutorial);
         }

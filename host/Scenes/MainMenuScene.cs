@@ -334,22 +334,7 @@ namespace Host
         private static void tutorials(Menu menu)
         {
             Transform canvas = menu.Canvas;
-            TutorialManager manager = ui<TutorialManager>("TutorialManager", canvas);
-            Transform t = manager.transform;
-            manager.BackgroundFade = inactive(ui("BackgroundFade", t, typeof(Image), typeof(Button))).GetComponent<Image>();
-            manager.HighlightLayer = ui("HighlightLayer", t).transform;
-            manager.TutorialHint = ui<RectTransform>("TutorialHint", t);
-            manager.HintText = text("HintText", manager.TutorialHint);
-            manager.UpperHintArrow = image("UpperHintArrow", manager.TutorialHint);
-            manager.TutorialHint.gameObject.SetActive(false);
-
-            TutorialHandHandler hand = obj<TutorialHandHandler>("TutorialHand", null);
-            hand.uiCamera = menu.UICamera;
-            hand.handCam = obj<Camera>("HandCamera", hand.transform);
-            hand.handRoot = obj("HandRoot", hand.transform, typeof(Animator));
-            hand.handModel = obj("HandModel", hand.handRoot.transform);
-            hand.gameObject.SetActive(false);
-            manager.TutorialHandHandler = hand;
+            TutorialKit.Manager(canvas, menu.UICamera);
 
             Transform gearSection = menu.ButtonByName["Gear"].transform;
             Transform play = menu.GalaxyUI.PlayButton.transform;
