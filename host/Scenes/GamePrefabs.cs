@@ -47,16 +47,17 @@ namespace Host
             }
             foreach (string weapon in _weapons)
             {
-                GameObject shot = bullet(weapon, "Prefabs/Weapons/" + weapon, weapon.StartsWith("WEAPON_PLAYER") ? HealthType.TYPE_FRIENDLY : HealthType.TYPE_HOSTILE);
                 if (weapon.StartsWith("WEAPON_PLAYER"))
                 {
-                    // A hit reaction (here one with no effect) tells the shooter of each hit: it charges the special attack.
-                    shot.AddComponent<TargetStatusEffect>().status = StatusEffectIds.STATUS_NONE;
+                    WeaponPrefabs.Bullet(weapon);
+                    continue;
                 }
+                bullet(weapon, "Prefabs/Weapons/" + weapon, HealthType.TYPE_HOSTILE);
             }
             pooled();
             skills();
             objectives();
+            LevelDecor.Register();
         }
 
         // --------------------------------------------------------------------
@@ -205,7 +206,8 @@ namespace Host
             ItemBeacon itemBeacon = beacon.AddComponent<ItemBeacon>();
             itemBeacon.marker = obj("Marker", beacon.transform).transform;
 
-            foreach (string name in new[] { "POOLED_SCALEABLE_EXPLOSION", "POOLED_ELECTRICITY_EFFECT", "POOLED_TESLA_BEAM", "POOLED_HOOK", "POOLED_MECH_PILOT" })
+            WeaponPrefabs.Pooled();
+            foreach (string name in new[] { "POOLED_SCALEABLE_EXPLOSION", "POOLED_HOOK", "POOLED_MECH_PILOT" })
             {
                 GameObject effect = prefab(name, "Prefabs/Pooled/" + name, typeof(ScaleableEffect));
                 effect.AddComponent<TimedDisable>().seconds = 1f;

@@ -67,6 +67,7 @@ namespace Host
             resultsScreen(level);
             mission(level);
             tutorial(level);
+            LevelDecor.Build(level.ControllerObject, level.Player, level.Canvas);
 
             level.CameraFollow.levelGen = level.Generator;
             level.CameraFollow.player = level.Player.transform;

@@ -18,6 +18,12 @@ namespace UnityEngine
 
         private AudioClip() { name = ""; }
 
+        /// <summary>A clip of lengthSamples at frequency (blank: nothing is heard).</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, _samples = lengthSamples, _frequency = frequency };
+        }
+
         public float length { get { return (float)_samples / _frequency; } }
     }
 

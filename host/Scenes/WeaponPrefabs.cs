@@ -1,0 +1,143 @@
+// The host's player-weapon assets: each player gun's bullet prefab (WeaponConfig resource paths) with its own handlers, the muzzle flash, the tesla beams.
+using UnityEngine;
+using static Host.SceneKit;
+
+namespace Host
+{
+    /// <summary>
+    /// The player's bullets, one prefab a gun, each carrying what its gun fires through:
+    /// PlayerBulletHandler on every one; the rifle, launcher and laser tell a hit to the shooter
+    /// (TargetStatusEffect with no effect), the shotgun splits its damage around the hit
+    /// (DamegeShotgun), the hand cannon splashes part of it (DamageSplit), the flamer and the laser
+    /// pass through what they hit, and the tesla gun's "bullet" stands at the muzzle aiming its beam
+    /// (TeslaMovementHandler, TeslaBeamHandler) that forks into the pooled POOLED_TESLA_BEAM.
+    /// The rifle-type bullets take their colours from the planet (BulletLookConfig).
+    /// </summary>
+    internal static class WeaponPrefabs
+    {
+        /// <summary>Resources path of the guns' muzzle flash (WeaponSpecs.muzzleFlashPath).</summary>
+        public const string MuzzleFlashPath = "Effects/Particles/VFX_Muzzle_Flash";
+
+        private static BulletLookConfig _look;
+
+        /// <summary>The bullet prefab of a player gun, registered under its WeaponConfig path.</summary>
+        public static GameObject Bullet(string weapon)
+        {
+            _look = ConfigAssets.Load<BulletLookConfig>("BulletLookConfig");
+            if (Resources.Load(MuzzleFlashPath) == null)
+            {
+                muzzleFlash();
+            }
+            GameObject go = prefab(weapon, "Prefabs/Weapons/" + weapon);
+            go.tag = "Bullet";
+            go.layer = LayerMask.NameToLayer("Ignore Raycast");
+            switch (weapon)
+            {
+                case "WEAPON_PLAYER_TESLA_GUN":
+                    tesla(go);
+                    break;
+                case "WEAPON_PLAYER_FLAMER":
+                    projectile(go, 0.4f, false);
+                    hitReported(go);
+                    break;
+                case "WEAPON_PLAYER_SHOTGUN":
+                    looks(projectile(go, 1f, true));
+                    DamegeShotgun shotgun = go.AddComponent<DamegeShotgun>();
+                    shotgun.radius = 2f;
+                    shotgun.maxTargets = 3;
+                    break;
+                case "WEAPON_PLAYER_HAND_CANNON":
+                    looks(projectile(go, 2f, true));
+                    DamageSplit split = go.AddComponent<DamageSplit>();
+                    split.radius = 3f;
+                    split.maxTargets = 3;
+                    split.damagePercentage = 0.5f;
+                    break;
+                case "WEAPON_PLAYER_LASER_GUN":
+                    looks(projectile(go, 1f, false));
+                    hitReported(go);
+                    break;
+                default:
+                    looks(projectile(go, 2f, true));
+                    hitReported(go);
+                    break;
+            }
+            return go;
+        }
+
+        /// <summary>The tesla gun's hit effect and forked beams (PoolConfig), built with the other pooled objects.</summary>
+        public static void Pooled()
+        {
+            GameObject sparks = prefab("POOLED_ELECTRICITY_EFFECT", "Prefabs/Pooled/POOLED_ELECTRICITY_EFFECT", typeof(ParticleSystem), typeof(ResetParticleSystem), typeof(ScaleableEffect));
+            sparks.AddComponent<TimedDisable>().seconds = 0.5f;
+
+            GameObject fork = prefab("POOLED_TESLA_BEAM", "Prefabs/Pooled/POOLED_TESLA_BEAM", typeof(LineRenderer));
+            fork.AddComponent<TeslaBeamHandler>();
+        }
+
+        /// <summary>A bullet flying straight (LinearMovementHandler) on a kinematic body with a trigger sphere.</summary>
+        private static PlayerBulletHandler projectile(GameObject go, float maxLife, bool removeOnHit)
+        {
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            body.useGravity = false;
+            SphereCollider sphere = go.AddComponent<SphereCollider>();
+            sphere.isTrigger = true;
+            sphere.radius = 0.3f;
+            go.AddComponent<LinearMovementHandler>().speed = 20f;
+            PlayerBulletHandler handler = go.AddComponent<PlayerBulletHandler>();
+            handler.type = HealthType.TYPE_FRIENDLY;
+            handler.maxLife = maxLife;
+            handler.removeOnHit = removeOnHit;
+            handler.hitSound = SoundIds.SOUND_NONE;
+            handler.effectAfterBulletOnGround = PoolIds.POOLED_UNNASSIGNED;
+            handler.BulletEffect = obj<ParticleSystem>("BulletEffect", go.transform);
+            handler.hitFxPrefab = prefab(go.name + "_Hit", null, typeof(ParticleSystem), typeof(TimedDisable)).GetComponent<ParticleSystem>();
+            handler.hitFxPrefab.GetComponent<TimedDisable>().seconds = 0.5f;
+            go.AddComponent<BulletHitSound>();
+            return handler;
+        }
+
+        /// <summary>A hit reaction with no effect: it tells the shooter of each hit, which charges the special attack.</summary>
+        private static void hitReported(GameObject go)
+        {
+            go.AddComponent<TargetStatusEffect>().status = StatusEffectIds.STATUS_NONE;
+        }
+
+        /// <summary>The planet's colours on the bullet's two particle systems and its hit effect.</summary>
+        private static void looks(PlayerBulletHandler handler)
+        {
+            handler.BulletLookConfig = _look;
+            handler.RootParticleSystem = handler.BulletEffect;
+            handler.ChildParticleSystem = obj<ParticleSystem>("Sparks", handler.BulletEffect.transform);
+            handler.ColorHitFxDependingOnPlanet = true;
+        }
+
+        /// <summary>
+        /// The tesla gun's shot: it stays at the muzzle, turned to the target, while its main beam
+        /// hits what lies ahead; no collider, the beam does the damage.
+        /// </summary>
+        private static void tesla(GameObject go)
+        {
+            TeslaMovementHandler aim = go.AddComponent<TeslaMovementHandler>();
+            // Parented first: a component added to the prefab's child does not wake up.
+            aim.mainBeam = obj("MainBeam", go.transform);
+            aim.mainBeam.AddComponent<LineRenderer>();
+            aim.mainBeam.AddComponent<TeslaBeamHandler>();
+            PlayerBulletHandler handler = go.AddComponent<PlayerBulletHandler>();
+            handler.type = HealthType.TYPE_FRIENDLY;
+            // One beam at a time: each shot's beam lasts until the next (WeaponConfig firerate 0.3).
+            handler.maxLife = 0.35f;
+            handler.removeOnHit = false;
+            handler.hitSound = SoundIds.SOUND_NONE;
+            handler.effectAfterBulletOnGround = PoolIds.POOLED_UNNASSIGNED;
+        }
+
+        /// <summary>The flash that ShootingHandler shows at the muzzle for each shot (WeaponSpecs.isWeaponWithMuzzleFlash).</summary>
+        private static void muzzleFlash()
+        {
+            GameObject flash = prefab("VFX_Muzzle_Flash", MuzzleFlashPath, typeof(ParticleSystem), typeof(MuzzleFlash));
+            flash.SetActive(false);
+        }
+    }
+}

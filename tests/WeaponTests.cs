@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// <summary>
+    /// The player's guns (J11, J22): each one the Weapons panel equips fires through its own
+    /// bullet handlers in a level and kills.
+    /// </summary>
+    public class WeaponTests
+    {
+        /// <summary>The Weapons panel's guns in the order of its buttons, each with the handler its shots carry.</summary>
+        private static readonly (WeaponIds Id, Type Handler)[] _weapons =
+        {
+            (WeaponIds.WEAPON_PLAYER_DEFAULT, typeof(PlayerBulletHandler)),
+            (WeaponIds.WEAPON_PLAYER_FLAMER, typeof(PlayerBulletHandler)),
+            (WeaponIds.WEAPON_PLAYER_SHOTGUN, typeof(DamegeShotgun)),
+            (WeaponIds.WEAPON_PLAYER_HAND_CANNON, typeof(DamageSplit)),
+            (WeaponIds.WEAPON_PLAYER_LASER_GUN, typeof(PlayerBulletHandler)),
+            (WeaponIds.WEAPON_PLAYER_TESLA_GUN, typeof(TeslaBeamHandler)),
+        };
+
+        [Fact]
+        public void J22_EachEquippedWeaponFiresThroughItsOwnHandlerAndKills()
+        {
+            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "addXp 100000"))
+            {
+                for (int i = 0; i < _weapons.Length; i++)
+                {
+                    string button = "WeaponButton" + (i + 1);
+                    s.Run("tap WeaponsSectionButton", "tap " + button, "tap " + button + "/EquipButton", "tap PlaySectionButton",
+                        "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6", "god 1", "drag Joystick 0 150 1", "debugswitchcontrolstotype 3", "mobs 4");
+                    // The robo buddy (a rifle of its own) is knocked out, so the kills are the pioneer's.
+                    s.Run("rgod 0");
+                    GameObject.Find("RobotFriend1(Clone)").GetComponent<HealthHandler>().getHit(Vector3.zero, 100000f, DamageType.TYPE_NORMAL);
+                    bool ownHandler = false;
+                    // Off the landing beacon (a shot that starts in it stops there), then auto-attack: the
+                    // pioneer fires on his own while the game runs.
+                    for (int t = 0; t < 80 && GameData.Instance.getSessionKillCount() < 2; t++)
+                    {
+                        s.Run("wait 0.1");
+                        ownHandler |= firing(_weapons[i].Id, _weapons[i].Handler);
+                    }
+                    Assert.Equal(_weapons[i].Id, GameData.Instance.getLastActiveWeapon().id);
+                    Assert.True(ownHandler, _weapons[i].Id + " fires through " + _weapons[i].Handler.Name);
+                    Assert.True(GameData.Instance.getSessionKillCount() >= 2, _weapons[i].Id + " kills");
+                    s.Run("tap PauseButton", "tap ExitButton", "wait 3");
+                }
+                Assert.DoesNotContain("Exception", s.Log);
+            }
+        }
+
+        /// <summary>A shot of the weapon (its pooled copy, or the tesla beam under it) is out, carrying the handler.</summary>
+        private static bool firing(WeaponIds weapon, Type handler)
+        {
+            return Object.FindObjectsOfType(handler).Cast<Component>().Any(c => c.transform.root.name == "PoolContainer_WeaponIds"
+                && (c.name.StartsWith(weapon.ToString()) || c.transform.parent.name.StartsWith(weapon.ToString())));
+        }
+    }
+}
