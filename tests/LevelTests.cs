@@ -175,7 +175,8 @@ namespace Tests
                 Assert.True((buddy.transform.position - player.transform.position).magnitude < 10f);
                 // It fights on its own: the pioneer holds fire (attack-button controls, no press).
                 s.Run("god 1", "debugswitchcontrolstotype 2", "mobs 4", "wait 3");
-                Assert.Contains(Object.FindObjectsOfType<HealthHandler>(), h => h.type == HealthType.TYPE_HOSTILE && h.hasTakenDamage());
+                // An enemy it hit is hurt, or already killed (its pooled copy put away).
+                Assert.True(GameData.Instance.getSessionKillCount() > 0 || Object.FindObjectsOfType<HealthHandler>().Any(h => h.type == HealthType.TYPE_HOSTILE && h.hasTakenDamage()));
                 s.Run("rgod 0");
                 Assert.False(ConsoleManager.Instance.godModeRobo);
             }

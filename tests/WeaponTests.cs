@@ -53,6 +53,36 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void Rule_TheShotgunSplitsItsDamageAndTheHandCannonSplashesHalfOfItOnNonFriendliesOnly()
+        {
+            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6", "mobs 2", "wait 0.5"))
+            {
+                GameObject player = GameObject.Find("Player");
+                HealthHandler[] near = Object.FindObjectsOfType<HealthHandler>().Where(h => h.type == HealthType.TYPE_HOSTILE).Take(2)
+                    .Append(player.GetComponent<HealthHandler>()).ToArray();
+                // Two enemies side by side, right beside the pioneer.
+                near[0].transform.position = player.transform.position + Vector3.forward * 1.5f;
+                near[1].transform.position = near[0].transform.position + Vector3.right;
+                float[] health = near.Select(h => h.getHealth()).ToArray();
+                hit(WeaponIds.WEAPON_PLAYER_SHOTGUN, near[0]);
+                // 10 on the enemy hit, then the shot's 10 split over the two enemies near it.
+                Assert.Equal(new[] { health[0] - 15f, health[1] - 5f, health[2] }, near.Select(h => h.getHealth()));
+                hit(WeaponIds.WEAPON_PLAYER_HAND_CANNON, near[0]);
+                // 10 on the enemy hit, and half of it on each enemy near it.
+                Assert.Equal(new[] { health[0] - 30f, health[1] - 10f, health[2] }, near.Select(h => h.getHealth()));
+            }
+        }
+
+        /// <summary>A 10-damage shot of the weapon, from the pioneer, that strikes the target.</summary>
+        private static void hit(WeaponIds weapon, HealthHandler target)
+        {
+            BulletHandler shot = ListConfig<WeaponSpecs, WeaponIds>.getFromPool(weapon).GetComponent<BulletHandler>();
+            shot.init(10f, 1f, 10f, DamageType.TYPE_NORMAL, GameObject.Find("Player").GetComponent<PlayerShootingHandler>());
+            shot.transform.position = target.transform.position;
+            shot.SendMessage("OnTriggerEnter", target.GetComponent<Collider>());
+        }
+
         /// <summary>A shot of the weapon (its pooled copy, or the tesla beam under it) is out, carrying the handler.</summary>
         private static bool firing(WeaponIds weapon, Type handler)
         {

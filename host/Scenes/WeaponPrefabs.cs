@@ -9,7 +9,7 @@ namespace Host
     /// PlayerBulletHandler on every one; the rifle, launcher and laser tell a hit to the shooter
     /// (TargetStatusEffect with no effect), the shotgun splits its damage around the hit
     /// (DamegeShotgun), the hand cannon splashes part of it (DamageSplit), the flamer and the laser
-    /// pass through what they hit, and the tesla gun's "bullet" stands at the muzzle aiming its beam
+    /// pass through what they hit (the flame swelling as it flies, RollingScaler), and the tesla gun's "bullet" stands at the muzzle aiming its beam
     /// (TeslaMovementHandler, TeslaBeamHandler) that forks into the pooled POOLED_TESLA_BEAM.
     /// The rifle-type bullets take their colours from the planet (BulletLookConfig).
     /// </summary>
@@ -39,6 +39,8 @@ namespace Host
                 case "WEAPON_PLAYER_FLAMER":
                     projectile(go, 0.4f, false);
                     hitReported(go);
+                    // The flame swells as it flies; a pooled copy is handed out at its first size.
+                    go.AddComponent<RollingScaler>();
                     break;
                 case "WEAPON_PLAYER_SHOTGUN":
                     looks(projectile(go, 1f, true));

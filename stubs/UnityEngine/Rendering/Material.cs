@@ -46,6 +46,10 @@ namespace UnityEngine
 
         public static void SetGlobalVector(string name, Vector4 value) { s_globals[name] = value; }
 
+        public static Color GetGlobalColor(string name) { object v; return s_globals.TryGetValue(name, out v) && v is Color ? (Color)v : default(Color); }
+
+        public static Vector4 GetGlobalVector(string name) { object v; return s_globals.TryGetValue(name, out v) && v is Vector4 ? (Vector4)v : default(Vector4); }
+
         public static void EnableKeyword(string keyword) { s_keywords.Add(keyword); }
 
         public static void DisableKeyword(string keyword) { s_keywords.Remove(keyword); }
