@@ -1,4 +1,5 @@
 // The host's level pieces beside the map: the planets' decos, ambient effect and music (LevelConfig), and the Game scene's music, fog, shadow tint and objective arrows.
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -9,8 +10,9 @@ namespace Host
     /// <summary>
     /// Assets that LevelConfig names (deco pieces, the ambient effect that follows the pioneer, the
     /// planets' calm, combat and ambient clips) and the pooled item beacon's ring; and, in the Game
-    /// scene, LevelMusic on "LevelController", FogShaderHelper, ShadowHandler on the player and
-    /// ObjectiveIndicators with its ObjectiveArrows on the in-level canvas.
+    /// scene, LevelMusic on "LevelController", FogShaderHelper, ShadowHandler on the player,
+    /// ObjectiveIndicators with its ObjectiveArrows on the in-level canvas and the chest lottery's
+    /// ParticleAttractor.
     /// </summary>
     internal static class LevelDecor
     {
@@ -71,6 +73,11 @@ namespace Host
             shadow.RayDir = Vector3.up;
             shadow.White = Color.white;
             shadow.ShadowColor = new Color(0.3f, 0.3f, 0.4f, 1f);
+
+            // Once the free keys are spent, a click on a chest sends a spark to the lottery's Continue button.
+            TokenChestLottery lottery = controller.GetComponent<LevelController>().resultsScreen.TokenChestLottery;
+            ParticleAttractor spark = lottery.ContinueButtonParticleSystem.gameObject.AddComponent<ParticleAttractor>();
+            typeof(ParticleAttractor).GetField("_attractorTransform", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(spark, lottery.ContinueButton.transform);
 
             // One arrow a mandatory objective colour, circling the screen's centre.
             ObjectiveIndicators indicators = ui<ObjectiveIndicators>("ObjectiveIndicators", canvas);
