@@ -68,6 +68,7 @@ namespace Host
             mission(level);
             tutorial(level);
             GameWidgets.Build(level.Canvas, level.Controller);
+            LevelDecor.Build(level.ControllerObject, level.Player, level.Canvas);
 
             level.CameraFollow.levelGen = level.Generator;
             level.CameraFollow.player = level.Player.transform;
