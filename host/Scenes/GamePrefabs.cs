@@ -55,6 +55,7 @@ namespace Host
                 }
             }
             pooled();
+            BossPrefabs.Register();
             skills();
             objectives();
         }
@@ -167,8 +168,11 @@ namespace Host
             obj("Body", go.transform).AddComponent<SkinnedMeshRenderer>().material = material(id);
         }
 
-        /// <summary>A bullet: BulletHandler flying straight (LinearMovementHandler), a trigger sphere on a kinematic body.</summary>
-        public static GameObject bullet(string name, string path, HealthType ownType)
+        /// <summary>
+        /// A bullet: BulletHandler flying straight (LinearMovementHandler), a trigger sphere on a kinematic body;
+        /// another movement or bullet handler type when given.
+        /// </summary>
+        public static GameObject bullet(string name, string path, HealthType ownType, System.Type movement = null, System.Type handlerType = null)
         {
             GameObject go = prefab(name, path);
             go.tag = "Bullet";
@@ -179,9 +183,9 @@ namespace Host
             SphereCollider sphere = go.AddComponent<SphereCollider>();
             sphere.isTrigger = true;
             sphere.radius = 0.3f;
-            LinearMovementHandler move = go.AddComponent<LinearMovementHandler>();
+            MovementHandler move = (MovementHandler)go.AddComponent(movement ?? typeof(LinearMovementHandler));
             move.speed = 20f;
-            BulletHandler handler = go.AddComponent<BulletHandler>();
+            BulletHandler handler = (BulletHandler)go.AddComponent(handlerType ?? typeof(BulletHandler));
             handler.type = ownType;
             handler.maxLife = 2f;
             handler.removeOnHit = true;
@@ -192,8 +196,6 @@ namespace Host
         private static void pooled()
         {
             bullet("POOLED_BOSS_DESERT_BULLET", "Prefabs/Pooled/POOLED_BOSS_DESERT_BULLET", HealthType.TYPE_HOSTILE);
-            bullet("POOLED_FREEZING_BULLET", "Prefabs/Pooled/POOLED_FREEZING_BULLET", HealthType.TYPE_HOSTILE);
-            bullet("POOLED_HOMING_BULLET", "Prefabs/Pooled/POOLED_HOMING_BULLET", HealthType.TYPE_HOSTILE);
 
             GameObject floater = prefab("POOLED_CANVAS_FLOATER_TEXT", "Prefabs/Pooled/POOLED_CANVAS_FLOATER_TEXT");
             TextFloatFade fade = floater.AddComponent<TextFloatFade>();
@@ -205,7 +207,7 @@ namespace Host
             ItemBeacon itemBeacon = beacon.AddComponent<ItemBeacon>();
             itemBeacon.marker = obj("Marker", beacon.transform).transform;
 
-            foreach (string name in new[] { "POOLED_SCALEABLE_EXPLOSION", "POOLED_ELECTRICITY_EFFECT", "POOLED_TESLA_BEAM", "POOLED_HOOK", "POOLED_MECH_PILOT" })
+            foreach (string name in new[] { "POOLED_SCALEABLE_EXPLOSION", "POOLED_ELECTRICITY_EFFECT", "POOLED_TESLA_BEAM", "POOLED_MECH_PILOT" })
             {
                 GameObject effect = prefab(name, "Prefabs/Pooled/" + name, typeof(ScaleableEffect));
                 effect.AddComponent<TimedDisable>().seconds = 1f;

@@ -42,6 +42,7 @@ namespace UnityEngine
         private Vector3 _acceleration;
         private bool _hasMove;
         private Vector3 _movePosition;
+        private Vector3 _moveFrom;
 
         public Rigidbody() { Physics.Track(this); }
 
@@ -63,11 +64,15 @@ namespace UnityEngine
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
-        /// <summary>Moves the body to the position at the next physics step.</summary>
+        /// <summary>
+        /// Moves the body to the position at the next physics step; the transform set after the call
+        /// (a teleport) wins, as Unity hands the body the transform's later position.
+        /// </summary>
         public void MovePosition(Vector3 position)
         {
             _hasMove = true;
             _movePosition = position;
+            _moveFrom = transform.position;
         }
 
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
@@ -90,7 +95,10 @@ namespace UnityEngine
             Vector3 start = transform.position;
             if (_hasMove)
             {
-                transform.position = _movePosition;
+                if (transform.position == _moveFrom)
+                {
+                    transform.position = _movePosition;
+                }
                 _hasMove = false;
             }
             if (_isKinematic)
