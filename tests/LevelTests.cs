@@ -136,18 +136,42 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// J23: with the grenade's damage upgraded once in Gear, the health pack heals, counts and cools
+        /// down; the turret drops beside a pioneer facing diagonally and shoots the enemies; the grenade
+        /// blows with its upgraded damage; a ready slot hides its cooldown seconds.
+        /// </summary>
         [Fact]
-        public void J23_Skill_TheHealthPackCountsAndCoolsDown()
+        public void J23_Skill_TheHealthPackHealsTheTurretFiresTheGrenadeBlows()
         {
-            using (GameSession s = level())
+            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tokens 3", "addCoins 150", "tap GearSectionButton",
+                "tap SkillButton1", "tap EquipButton", "tap ActiveSkillButton1", "tap TreeSkill1", "tap TreeSkill1/UpgradeButton", "tap TreeSkill1/UpgradeButton",
+                "tap SkillButton2", "tap EquipButton", "tap ActiveSkillButton2", "tap PlaySectionButton", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
             {
                 SkillSlot slot = GameObject.Find("SkillSlot3").GetComponent<SkillSlot>();
-                s.Run("tap SkillSlot3", "wait 1");
+                Assert.False(slot.cooldownText.gameObject.activeInHierarchy);
+                HealthHandler health = player.GetComponent<HealthHandler>();
+                health.getHit(Vector3.zero, 100f, DamageType.TYPE_DEFAULT, null);
+                float hurt = health.getHealth();
+                s.Run("tap SkillSlot3", "wait 4");
+                Assert.True(health.getHealth() >= hurt + 0.25f * health.getMaxHealth());
                 Assert.Equal(1, GameData.Instance.getItemUsed(2));
                 Assert.True(slot.isInCooldown());
                 Assert.Equal(1, slot.getInstanceCount());
                 s.Run("cooldown 1", "wait 2");
                 Assert.False(GameObject.Find("SkillSlot3").GetComponent<SkillSlot>().isInCooldown());
+
+                // Only the turret shoots: the pioneer holds fire and the buddy is away.
+                player.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
+                GameObject.Find("RobotFriend1(Clone)").SetActive(false);
+                s.Run("god 1", "debugswitchcontrolstotype 2", "tap SkillSlot2", "wait 2", "mobs 3", "wait 6");
+                Assert.Equal(1, GameData.Instance.getItemUsed(1));
+                Assert.True(GameData.Instance.getSessionKillCount() > 0);
+
+                s.Run("tap SkillSlot1", "wait 1");
+                SelfExploder grenade = Object.FindObjectsOfType<SelfExploder>().Single(e => e.name.StartsWith("PLAYER_SKILL_GRENADE"));
+                Assert.Equal(70f, grenade.dmg);
+                Assert.DoesNotContain("Exception", s.Log);
             }
         }
 

@@ -200,17 +200,26 @@ namespace Tests
             }
         }
 
-        /// <summary>J09: a grenade tree token upgrades while coins and tokens suffice: short of coins nothing happens; short of tokens the button goes.</summary>
+        /// <summary>
+        /// J09: a grenade tree token upgrades while coins and tokens suffice: short of coins nothing happens;
+        /// short of tokens the button goes. Each upgrade raises the damage shown (the grenade's, the
+        /// turret's gun's); the strike and the charge show their own damage and radius.
+        /// </summary>
         [Fact]
         public void UpgradesAnActiveSkillsTreeToken()
         {
-            using (GameSession game = menu().Run("tokens 3", "addCoins 150", "tap GearSectionButton", "tap SkillButton1", "tap TreeSkill1"))
+            using (GameSession game = menu().Run("tokens 3", "addCoins 150", "tap GearSectionButton", "tap SkillButton1"))
             {
+                // The damage shown: the skill's, then the next upgrade's beside the selected token.
+                Assert.Equal("120", label("Stat3/StatValue"));
+                game.Run("tap TreeSkill1");
                 Assert.Equal("Grenade", label("GearPanel/SkillName"));
                 Assert.Equal("100", label("TreeSkill1/Price"));
+                Assert.Equal("140", label("Stat3/StatValue"));
                 game.Run("tap TreeSkill1/UpgradeButton", "tap TreeSkill1/UpgradeButton");
                 Assert.Equal(1, GameData.Instance.getSkillLevel("GRENADE_DAMAGE_INCREASE"));
                 Assert.Equal(50, GameData.Instance.getCoins());
+                Assert.Equal("160", label("Stat3/StatValue"));
 
                 game.Run("addCoins 150", "tap TreeSkill1/UpgradeButton");
                 Assert.Equal(2, GameData.Instance.getSkillLevel("GRENADE_DAMAGE_INCREASE"));
@@ -219,6 +228,18 @@ namespace Tests
                 Assert.False(shown("TreeSkill1/UpgradeButton"));
                 Assert.Contains("gears.unlock", game.Log);
                 Assert.Contains("gears.upgrade", game.Log);
+
+                game.Run("tokens 3", "addCoins 150", "tap SkillButton2");
+                Assert.Equal("20", label("Stat3/StatValue"));
+                game.Run("tap TreeSkill1", "tap TreeSkill1/UpgradeButton", "tap TreeSkill1/UpgradeButton");
+                Assert.Equal(1, GameData.Instance.getSkillLevel("TURRET_DAMAGE_INCREASE"));
+                Assert.Equal("28", label("Stat3/StatValue"));
+                game.Run("tap SkillButton3");
+                Assert.Equal("100", label("Stat3/StatValue"));
+                Assert.Equal("6", label("Stat4/StatValue"));
+                game.Run("tap SkillButton4");
+                Assert.Equal("60", label("Stat3/StatValue"));
+                Assert.Equal("3", label("Stat4/StatValue"));
             }
         }
 

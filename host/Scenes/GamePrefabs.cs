@@ -244,36 +244,102 @@ namespace Host
         {
             GameObject grenade = prefab("PLAYER_SKILL_GRENADE", "Prefabs/Skills/PLAYER_SKILL_GRENADE");
             grenade.AddComponent<PlayerSpawned>().setTarget = true;
-            explosive(grenade, 1.5f, 4f, 60f, HealthType.TYPE_HOSTILE, HealthType.TYPE_NEUTRAL);
+            SelfExploder grenadeBlast = explosive(grenade, 1.5f, 4f, 60f, HealthType.TYPE_HOSTILE, HealthType.TYPE_NEUTRAL);
+            grenadeBlast.damageSkill = skill("GrenadeDamageIncrease");
+            grenadeBlast.radiusSkill = skill("GrenadeRadiusIncrease");
 
+            // The strike moves onto the nearest enemy and hits it through the beam, a strike an interval.
             GameObject strike = prefab("PLAYER_SKILL_AIR_STRIKE", "Prefabs/Skills/PLAYER_SKILL_AIR_STRIKE");
             PlayerSpawned strikeSpawn = strike.AddComponent<PlayerSpawned>();
             strikeSpawn.autoTargeting = true;
             strikeSpawn.dropFromOrbit = true;
-            explosive(strike, 1f, 5f, 80f, HealthType.TYPE_HOSTILE, HealthType.TYPE_NEUTRAL);
+            OrbitalStriker striker = strike.AddComponent<OrbitalStriker>();
+            striker.count = 3;
+            striker.explosionDmg = 50f;
+            striker.explosionRadius = 3f;
+            striker.interval = 2f;
+            striker.strikeDelay = 1f;
+            striker.startCooldown = 1f;
+            striker.movementSpeed = 4f;
+            striker.explosionEffect = PoolIds.POOLED_ORBITAL_STRIKE_BEAM;
+            striker.dmgAreaLine = obj<LineRenderer>("DamageArea", strike.transform);
+            striker.strikeLine = obj<LineRenderer>("StrikeArea", strike.transform);
+            striker.targetType = HealthType.TYPE_HOSTILE;
+            striker.damagesTypes = new[] { HealthType.TYPE_HOSTILE, HealthType.TYPE_NEUTRAL };
+            striker.damageIncreaseSkill = skill("OrbitalStrikeDamageIncrease");
+            striker.radiusIncreaseSkill = skill("OrbitalStrikeRadiusIncrease");
+            striker.strikesIncreaseSkill = skill("OrbitalStrikeStrikesIncrease");
+            GameObject beam = prefab("POOLED_ORBITAL_STRIKE_BEAM", "Prefabs/Pooled/POOLED_ORBITAL_STRIKE_BEAM", typeof(VFX_laserBeamSize));
+            beam.AddComponent<TimedDisable>().seconds = 12f;
 
+            // The minefield throws its mines around where it lands; each blows up when an enemy comes near, or at the end of its life.
             GameObject mines = prefab("PLAYER_SKILL_FRAG_MINEFIELD", "Prefabs/Skills/PLAYER_SKILL_FRAG_MINEFIELD");
             mines.AddComponent<PlayerSpawned>();
-            explosive(mines, 10f, 3f, 40f, HealthType.TYPE_HOSTILE);
+            mines.AddComponent<StatusEffectHandler>().effects = new StatusEffect[0];
+            SpawnItems mineThrower = mines.AddComponent<SpawnItems>();
+            mineThrower.spawnIds = new[] { PoolIds.POOLED_MINE };
+            mineThrower.count = 3;
+            mineThrower.chance = 1f;
+            mineThrower.spawnForce = 100f;
+            mineThrower.onTimer = 0.2f;
+            mineThrower.countIncreaseSkill = skill("MinefieldIncreaseMineCount");
+            HealthHandler mineThrowerHealth = mines.GetComponent<HealthHandler>();
+            mineThrowerHealth.type = HealthType.TYPE_FRIENDLY;
+            mineThrowerHealth.healthBase = 10f;
+            GameWiring.Fill(mineThrowerHealth, "hitAnimationBone", "affectedBody");
+            GameObject mine = prefab("PooledMine", "Prefabs/Skills/PooledMine");
+            mine.AddComponent<Rigidbody>();
+            mine.AddComponent<SphereCollider>().radius = 0.3f;
+            ProximityExploder mineBlast = mine.AddComponent<ProximityExploder>();
+            mineBlast.lifeTime = 10f;
+            mineBlast.dmgRadius = 2.5f;
+            mineBlast.damageBase = 50f;
+            mineBlast.targetTypes = new[] { HealthType.TYPE_HOSTILE, HealthType.TYPE_NEUTRAL };
+            mineBlast.explodeEffect = PoolIds.POOLED_SCALEABLE_EXPLOSION;
+            mineBlast.scaleExplodeEffect = true;
+            mineBlast.soundEffect = SoundIds.SOUND_EXPLOSION;
+            mineBlast.detectionRange = 2f;
+            mineBlast.detectionType = HealthType.TYPE_HOSTILE;
+            mineBlast.damageSkill = skill("MinefieldDamageIncrease");
+            mineBlast.radiusSkill = skill("MinefieldRadiusIncrease");
 
             GameObject turret = prefab("PLAYER_SKILL_TURRET_BASIC", "Prefabs/Skills/PLAYER_SKILL_TURRET_BASIC");
             PlayerSpawned turretSpawn = turret.AddComponent<PlayerSpawned>();
             turretSpawn.dropFromOrbit = true;
             friendlyUnit(turret, 60f);
+            turret.GetComponent<HealthHandler>().healthIncreaseSkill = skill("TurretHealthIncrease");
             TurretShootingHandler turretGun = turret.AddComponent<TurretShootingHandler>();
             gun(turretGun, turret, WeaponIds.WEAPON_PLAYER_DEFAULT);
+            turretGun.damageIncreaseSkill = skill("TurretDamageIncrease");
+            turretGun.rangeIncreaseSkill = skill("TurretRangeIncrease");
             TurretAI turretAi = turret.AddComponent<TurretAI>();
             turretAi.targetType = HealthType.TYPE_HOSTILE;
+            turretAi.attackSoundLoop = SoundIds.SOUND_PLAYER_WEAPON;
             turretAi.explosionTargetTypes = new[] { HealthType.TYPE_HOSTILE };
+            turretAi.explosionDamage = 40f;
+            turretAi.explosionRadius = 3f;
             turretAi.spawnEffect = PoolIds.POOLED_UNNASSIGNED;
 
+            // Heals 30% of the pioneer's health over 3 seconds.
             GameObject pack = prefab("PLAYER_SKILL_HEALTH_PACK", "Prefabs/Skills/PLAYER_SKILL_HEALTH_PACK");
             pack.AddComponent<SphereCollider>().isTrigger = true;
-            GameWiring.Fill(pack.AddComponent<SkillHealthPack>());
+            SkillHealthPack healthPack = GameWiring.Fill(pack.AddComponent<SkillHealthPack>());
+            healthPack.baseHealthIncreasePercentage = 0.3f;
+            healthPack.baseHealingTime = 3f;
 
+            // The pioneer dashes ahead for half a second, knocking the enemies in his way aside.
             GameObject charge = prefab("PLAYER_SKILL_CHARGE", "Prefabs/Skills/PLAYER_SKILL_CHARGE");
             charge.AddComponent<SphereCollider>().isTrigger = true;
-            charge.AddComponent<ChargeSkill>();
+            ChargeSkill chargeSkill = charge.AddComponent<ChargeSkill>();
+            chargeSkill.chargingTime = 0.5f;
+            chargeSkill.chargingSpeed = 10f;
+            chargeSkill.chargeDamage = 30f;
+            chargeSkill.chargeRadius = 1.5f;
+            chargeSkill.explosionRadius = 3f;
+            chargeSkill.explosionDamage = 40f;
+            chargeSkill.explosionPrefab = Resources.Load("Prefabs/Particles/ScaleableExplosion") as GameObject;
+            chargeSkill.chargeParticlePrefab = prefab("VFX_Charge", "Effects/Particles/VFX_Charge");
+            chargeSkill.punchTargetTypes = new[] { HealthType.TYPE_HOSTILE, HealthType.TYPE_NEUTRAL };
 
             // The robo buddy: the code finds its pooled copy as "RobotFriend1(Clone)".
             GameObject buddy = prefab("RobotFriend1", "Prefabs/Skills/PLAYER_SKILL_ROBO_BUDDY");
@@ -283,11 +349,19 @@ namespace Host
             TargetChaseHandler buddyChase = buddy.AddComponent<TargetChaseHandler>();
             buddyChase.speed = 3.5f;
             buddyChase.maxAngleDelta = 360f;
+            // It keeps a few steps from the pioneer, clear of where his skills drop (SkillSlot).
+            buddyChase.maxDistance = 3f;
             RobotFriendController robot = buddy.AddComponent<RobotFriendController>();
             robot.randomCommentDelay = 20f;
             robot.isPlayerOwned = true;
             robot.spawnEffect = PoolIds.POOLED_UNNASSIGNED;
             buddy.AddComponent<IngameTextHandler>();
+        }
+
+        /// <summary>An upgrade of a skill's tree (src/Data/Skills), which the skill's classes read their bonus from.</summary>
+        private static Skill skill(string name)
+        {
+            return ConfigAssets.Load<Skill>("Skills/" + name);
         }
 
         /// <summary>Body, box collider, friendly health and status effects of a player-side unit.</summary>

@@ -243,7 +243,8 @@ namespace Host
         private static void beacon(Level level)
         {
             GameObject go = inactive(obj("PlayerBeacon", null));
-            go.AddComponent<SphereCollider>().radius = 1f;
+            // A touch target at the pioneer's feet, clear of the drop points a unit around him (SkillSlot).
+            go.AddComponent<SphereCollider>().radius = 0.4f;
             PlayerBeacon beacon = go.AddComponent<PlayerBeacon>();
             beacon.player = level.Player;
             beacon.collisionEffect = prefab("BeaconImpact", null, typeof(TimedDisable));
@@ -286,6 +287,10 @@ namespace Host
                 SkillSlot slot = slotButton.gameObject.AddComponent<SkillSlot>();
                 slot.skillIndex = i;
                 slot.playerHealthHandler = level.Player.GetComponent<HealthHandler>();
+                // The cooldown's fill and seconds show on the cooldown overlay, hidden with it when the slot is ready.
+                slot.cooldownBase = ui("cooldownBase", slotButton.transform);
+                slot.cooldownImage = image("cooldownImage", slot.cooldownBase.transform);
+                slot.cooldownText = text("cooldownText", slot.cooldownBase.transform);
                 GameWiring.Fill(slot);
                 slotButton.onClick.AddListener(slot.activated);
                 level.SkillButtons[i] = slotButton;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider and TerrainCollider (not Unity): a collider is its world bounds.
+// Stand-in for Unity's Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider and TerrainCollider (not Unity): a collider is its world bounds; a sphere and a capsule are also their true shape.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -31,6 +31,14 @@ namespace UnityEngine
         internal virtual bool IsSphere(out Vector3 center, out float radius)
         {
             center = Vector3.zero;
+            radius = 0f;
+            return false;
+        }
+
+        /// <summary>True world capsule (the segment between its end-sphere centres, and its radius) when the collider is a capsule.</summary>
+        internal virtual bool IsCapsule(out Vector3 a, out Vector3 b, out float radius)
+        {
+            a = b = Vector3.zero;
             radius = 0f;
             return false;
         }
@@ -120,12 +128,33 @@ namespace UnityEngine
 
         public float height { get { return _height; } set { _height = value; ShapeChanged(); } }
 
+        /// <summary>The segment's ends and the radius bound it exactly, however the capsule is turned.</summary>
         internal override Bounds WorldBounds()
         {
-            float d = 2f * _radius;
-            float h = Mathf.Max(_height, d);
-            Vector3 size = _direction == 0 ? new Vector3(h, d, d) : _direction == 2 ? new Vector3(d, d, h) : new Vector3(d, h, d);
-            return BoxBounds(_center, size);
+            Vector3 a, b;
+            float r;
+            IsCapsule(out a, out b, out r);
+            Bounds bounds = new Bounds(a, Vector3.zero);
+            bounds.Encapsulate(b);
+            bounds.Expand(2f * r);
+            return bounds;
+        }
+
+        // As Unity: the height scales with the axis' scale, the radius with the larger of the other two.
+        internal override bool IsCapsule(out Vector3 a, out Vector3 b, out float radius)
+        {
+            Vector3 s = transform.lossyScale;
+            s = new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+            Vector3 axis = _direction == 0 ? Vector3.right : _direction == 2 ? Vector3.forward : Vector3.up;
+            float axisScale = _direction == 0 ? s.x : _direction == 2 ? s.z : s.y;
+            float sideScale = _direction == 0 ? Mathf.Max(s.y, s.z) : _direction == 2 ? Mathf.Max(s.x, s.y) : Mathf.Max(s.x, s.z);
+            radius = Mathf.Abs(_radius) * sideScale;
+            float half = Mathf.Max(0f, Mathf.Abs(_height) * 0.5f * axisScale - radius);
+            Vector3 c = transform.TransformPoint(_center);
+            Vector3 dir = transform.rotation * axis;
+            a = c - dir * half;
+            b = c + dir * half;
+            return true;
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Physics (not Unity): simplified physics over collider bounds (spheres are true spheres, the rest boxes).
+// Stand-in for Unity's UnityEngine.Physics (not Unity): simplified physics over collider bounds (spheres and capsules are their true shapes, the rest boxes).
 using System;
 using System.Collections.Generic;
 
@@ -206,8 +206,21 @@ namespace UnityEngine
             Vector3 sc;
             float sr;
             bool sphere = c.IsSphere(out sc, out sr) && half == Vector3.zero;
+            Vector3 ca, cb;
+            float cr;
+            bool capsule = c.IsCapsule(out ca, out cb, out cr) && half == Vector3.zero;
             Bounds b = c.CachedWorldBounds();
-            if (sphere)
+            if (capsule)
+            {
+                // The capsule widened by the cast's radius: the shape starts inside it, or enters it at tEnter.
+                float R = cr + radius;
+                Vector3 q = ClosestOnSegment(origin, ca, cb);
+                tEnter = (origin - q).sqrMagnitude <= R * R ? -1f : CapsuleEntry(origin, dir, ca, cb, R);
+                if (tEnter == float.PositiveInfinity) return false;
+                tExit = Mathf.Max(tEnter, 0f);
+                normal = Vector3.zero;
+            }
+            else if (sphere)
             {
                 float R = sr + radius;
                 Vector3 m = origin - sc;
@@ -264,7 +277,13 @@ namespace UnityEngine
             }
             if (tEnter > maxDistance) return false;
             Vector3 at = origin + dir * tEnter;
-            if (sphere)
+            if (capsule)
+            {
+                Vector3 q = ClosestOnSegment(at, ca, cb);
+                normal = (at - q).normalized;
+                hit.point = q + normal * cr;
+            }
+            else if (sphere)
             {
                 normal = (at - sc).normalized;
                 hit.point = sc + normal * sr;
@@ -280,19 +299,68 @@ namespace UnityEngine
 
         private static bool SphereTouches(Collider c, Vector3 position, float radius)
         {
-            Vector3 sc;
+            Vector3 sc, ca, cb;
             float sr;
             if (c.IsSphere(out sc, out sr)) return (sc - position).sqrMagnitude <= (sr + radius) * (sr + radius);
+            if (c.IsCapsule(out ca, out cb, out sr)) return SegmentTouches(position, radius, ca, cb, sr);
             return c.CachedWorldBounds().SqrDistance(position) <= radius * radius;
+        }
+
+        /// <summary>Whether the sphere (p, radius) touches the capsule (segment a-b, capsuleRadius), within the contact slack.</summary>
+        private static bool SegmentTouches(Vector3 p, float radius, Vector3 a, Vector3 b, float capsuleRadius)
+        {
+            float reach = radius + capsuleRadius + 1e-3f;
+            return (ClosestOnSegment(p, a, b) - p).sqrMagnitude <= reach * reach;
+        }
+
+        /// <summary>The point of the segment a-b nearest to p.</summary>
+        private static Vector3 ClosestOnSegment(Vector3 p, Vector3 a, Vector3 b)
+        {
+            Vector3 ab = b - a;
+            float len2 = Vector3.Dot(ab, ab);
+            if (len2 < 1e-12f) return a;
+            return a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / len2);
+        }
+
+        /// <summary>
+        /// Where a ray from outside first meets the capsule (segment a-b, radius R): the nearest of its side
+        /// (a cylinder met between the ends) and its two end spheres; PositiveInfinity when it misses.
+        /// </summary>
+        private static float CapsuleEntry(Vector3 o, Vector3 d, Vector3 a, Vector3 b, float R)
+        {
+            float best = Mathf.Min(SphereEntry(o, d, a, R), SphereEntry(o, d, b, R));
+            Vector3 ba = b - a, oa = o - a;
+            float baba = Vector3.Dot(ba, ba), bard = Vector3.Dot(ba, d), baoa = Vector3.Dot(ba, oa);
+            float qa = baba - bard * bard;
+            if (baba < 1e-12f || qa < 1e-12f) return best;
+            float qb = baba * Vector3.Dot(d, oa) - baoa * bard;
+            float qc = baba * Vector3.Dot(oa, oa) - baoa * baoa - R * R * baba;
+            float h = qb * qb - qa * qc;
+            if (h < 0f) return best;
+            float t = (-qb - Mathf.Sqrt(h)) / qa;
+            float y = baoa + t * bard;
+            return t >= 0f && y > 0f && y < baba ? Mathf.Min(best, t) : best;
+        }
+
+        private static float SphereEntry(Vector3 o, Vector3 d, Vector3 c, float R)
+        {
+            Vector3 m = o - c;
+            float bq = Vector3.Dot(m, d);
+            float disc = bq * bq - (Vector3.Dot(m, m) - R * R);
+            if (disc < 0f) return float.PositiveInfinity;
+            float t = -bq - Mathf.Sqrt(disc);
+            return t >= 0f ? t : float.PositiveInfinity;
         }
 
         private static bool Overlaps(Collider a, Bounds ab, Collider b, Bounds bb)
         {
-            Vector3 ac, bc;
-            float ar, br;
+            Vector3 ac, bc, cp, cq;
+            float ar, br, cr;
             if (!ab.Intersects(bb)) return false;
             bool aSphere = a.IsSphere(out ac, out ar), bSphere = b.IsSphere(out bc, out br);
             if (aSphere && bSphere) return (ac - bc).sqrMagnitude <= (ar + br) * (ar + br);
+            if (aSphere && b.IsCapsule(out cp, out cq, out cr)) return SegmentTouches(ac, ar, cp, cq, cr);
+            if (bSphere && a.IsCapsule(out cp, out cq, out cr)) return SegmentTouches(bc, br, cp, cq, cr);
             if (aSphere) return bb.SqrDistance(ac) <= ar * ar;
             if (bSphere) return ab.SqrDistance(bc) <= br * br;
             return ab.Intersects(bb);
