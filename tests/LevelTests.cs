@@ -161,7 +161,8 @@ namespace Tests
                 s.Run("cooldown 1", "wait 2");
                 Assert.False(GameObject.Find("SkillSlot3").GetComponent<SkillSlot>().isInCooldown());
 
-                // Only the turret shoots: the pioneer holds fire and the buddy is away.
+                // A step off the beacon, facing diagonally; only the turret shoots: the pioneer holds fire and the buddy is away.
+                s.Run("drag Joystick 200 0 1");
                 player.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
                 GameObject.Find("RobotFriend1(Clone)").SetActive(false);
                 s.Run("god 1", "debugswitchcontrolstotype 2", "tap SkillSlot2", "wait 2", "mobs 3", "wait 6");

@@ -35,7 +35,8 @@ namespace Tests
                 }
                 s.Run("wait 3");
                 Assert.True(nest.IsFinished());
-                Assert.NotNull(GameObject.Find("bomb(Clone)"));
+                // The planted bomb has gone off with the nest (BombExplosion).
+                Assert.Null(GameObject.Find("bomb(Clone)"));
                 Assert.False(nest.nestPrefab.activeSelf);
 
                 ObjectiveKillElite elite = Object.FindObjectOfType<ObjectiveKillElite>();

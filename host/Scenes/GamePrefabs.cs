@@ -349,8 +349,6 @@ namespace Host
             TargetChaseHandler buddyChase = buddy.AddComponent<TargetChaseHandler>();
             buddyChase.speed = 3.5f;
             buddyChase.maxAngleDelta = 360f;
-            // It keeps a few steps from the pioneer, clear of where his skills drop (SkillSlot).
-            buddyChase.maxDistance = 3f;
             RobotFriendController robot = buddy.AddComponent<RobotFriendController>();
             robot.randomCommentDelay = 20f;
             robot.isPlayerOwned = true;
@@ -590,7 +588,8 @@ namespace Host
             popup.tag = "ObjectivePopup";
             popup.AddComponent<ObjectivePopup>().objectiveName = text("ObjectiveName", popup.transform);
 
-            prefab("bomb", "Prefabs/LevelPieces/Objectives/bomb");
+            // The bomb that an objective plants goes off as the objective's own explosion does, 1.5 s later.
+            prefab("bomb", "Prefabs/LevelPieces/Objectives/bomb").AddComponent<BombExplosion>().explodeDelay = 1.5f;
             prefab("EliteSkullSprite", "Prefabs/LevelPieces/Objectives/EliteSkullSprite");
             prefab("SwarmSkullSprite", "Prefabs/LevelPieces/Objectives/SwarmSkullSprite");
             prefab("ScaleableExplosion", "Prefabs/Particles/ScaleableExplosion").AddComponent<TimedDisable>().seconds = 1f;
