@@ -161,8 +161,7 @@ namespace Tests
                 s.Run("cooldown 1", "wait 2");
                 Assert.False(GameObject.Find("SkillSlot3").GetComponent<SkillSlot>().isInCooldown());
 
-                // A step off the beacon, facing diagonally; only the turret shoots: the pioneer holds fire and the buddy is away.
-                s.Run("drag Joystick 200 0 1");
+                // Facing diagonally; only the turret shoots: the pioneer holds fire and the buddy is away.
                 player.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
                 GameObject.Find("RobotFriend1(Clone)").SetActive(false);
                 s.Run("god 1", "debugswitchcontrolstotype 2", "tap SkillSlot2", "wait 2", "mobs 3", "wait 6");
@@ -183,8 +182,10 @@ namespace Tests
             {
                 s.Run("god 1", "changecoinsrange 30", "mobs 4", "drag AttackButton 0 0 6", "wait 3");
                 Assert.True(GameData.Instance.getSessionEnemyCoins() > 0);
+                // A kill may have dropped a key already.
+                int dropped = LevelController.Instance.getTicketCount();
                 s.Run("keys 2");
-                Assert.Equal("2", text("KeyCount"));
+                Assert.Equal((dropped + 2).ToString(), text("KeyCount"));
                 s.Run("keys 10");
                 Assert.Equal(5, LevelController.Instance.getTicketCount());
             }

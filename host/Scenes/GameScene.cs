@@ -243,7 +243,8 @@ namespace Host
         private static void beacon(Level level)
         {
             GameObject go = inactive(obj("PlayerBeacon", null));
-            go.AddComponent<SphereCollider>().radius = 1f;
+            // A touch target at the pioneer's feet, clear of the drop points a unit around him (SkillSlot).
+            go.AddComponent<SphereCollider>().radius = 0.4f;
             PlayerBeacon beacon = go.AddComponent<PlayerBeacon>();
             beacon.player = level.Player;
             beacon.collisionEffect = prefab("BeaconImpact", null, typeof(TimedDisable));
