@@ -272,7 +272,8 @@ namespace Host
             GameObject beam = prefab("POOLED_ORBITAL_STRIKE_BEAM", "Prefabs/Pooled/POOLED_ORBITAL_STRIKE_BEAM", typeof(VFX_laserBeamSize));
             beam.AddComponent<TimedDisable>().seconds = 12f;
 
-            // The minefield throws its mines around where it lands; each blows up when an enemy comes near, or at the end of its life.
+            // The minefield throws its mines around where it lands; a mine blows up at the end of its life, or, once armed
+            // on a collider of layer Controlpoint (ProximityExploder), when an enemy comes near.
             GameObject mines = prefab("PLAYER_SKILL_FRAG_MINEFIELD", "Prefabs/Skills/PLAYER_SKILL_FRAG_MINEFIELD");
             mines.AddComponent<PlayerSpawned>();
             mines.AddComponent<StatusEffectHandler>().effects = new StatusEffect[0];
