@@ -1,5 +1,5 @@
 /// <summary>
-/// Ids of the EnemyConfig list: one enemy of each EnemyType a planet. ENEMY_NONE (the default)
+/// Ids of the EnemyConfig list: one enemy of each EnemyType a planet, and more infantry on some. ENEMY_NONE (the default)
 /// marks an AI that is not a listed enemy; its kills are not recorded.
 /// </summary>
 public enum EnemyIds
@@ -16,5 +16,7 @@ public enum EnemyIds
     ENEMY_ICE_INFANTRY,
     ENEMY_ICE_SCOUT,
     ENEMY_ICE_TANK,
-    ENEMY_ICE_ELITE
+    ENEMY_ICE_ELITE,
+    ENEMY_DESERT_SPIDER_SHOOTER,
+    ENEMY_JUNGLE_EXPLODER_SPIDER
 }

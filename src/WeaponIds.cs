@@ -1,5 +1,5 @@
 /// <summary>
-/// Ids of the WeaponConfig list: the player's weapons and the enemies' weapon.
+/// Ids of the WeaponConfig list: the player's weapons and the enemies' weapons.
 /// </summary>
 public enum WeaponIds
 {
@@ -10,5 +10,9 @@ public enum WeaponIds
     WEAPON_PLAYER_LASER_GUN,
     WEAPON_PLAYER_TESLA_GUN,
     WEAPON_PLAYER_LAUNCHER,
-    WEAPON_ENEMY_DEFAULT
+    WEAPON_ENEMY_DEFAULT,
+    WEAPON_ENEMY_MELEE,
+    WEAPON_ENEMY_FREEZING,
+    WEAPON_ENEMY_HOMING,
+    WEAPON_ENEMY_SINE
 }

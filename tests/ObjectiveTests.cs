@@ -225,7 +225,7 @@ namespace Tests
         // ---------------------------------------------------------------- helpers
 
         /// <summary>A returning player (tutorial skipped) who unlocks the levels before it and plays the level from the Play panel.</summary>
-        private static GameSession enter(int level)
+        internal static GameSession enter(int level)
         {
             GameSession s = new GameSession().Run("skiptut", "wait 10");
             if (level > 0)

@@ -25,8 +25,6 @@ namespace Host
         /// <summary>The objective prefabs' own spawners: GameScene gives them GameData's wave curves.</summary>
         public static readonly System.Collections.Generic.List<EnemySpawner> Spawners = new System.Collections.Generic.List<EnemySpawner>();
 
-        private static readonly string[] _planets = { "DESERT", "ICE", "JUNGLE" };
-        private static readonly string[] _enemyKinds = { "INFANTRY", "SCOUT", "TANK", "ELITE" };
         private static readonly string[] _weapons =
         {
             "WEAPON_PLAYER_DEFAULT", "WEAPON_PLAYER_FLAMER", "WEAPON_PLAYER_SHOTGUN", "WEAPON_PLAYER_HAND_CANNON",
@@ -38,13 +36,6 @@ namespace Host
             Spawners.Clear();
             misc();
             levelPieces();
-            foreach (string planet in _planets)
-            {
-                foreach (string kind in _enemyKinds)
-                {
-                    enemy("ENEMY_" + planet + "_" + kind, kind);
-                }
-            }
             foreach (string weapon in _weapons)
             {
                 GameObject shot = bullet(weapon, "Prefabs/Weapons/" + weapon, weapon.StartsWith("WEAPON_PLAYER") ? HealthType.TYPE_FRIENDLY : HealthType.TYPE_HOSTILE);
@@ -57,6 +48,7 @@ namespace Host
             pooled();
             skills();
             objectives();
+            EnemyPrefabs.Register();
         }
 
         // --------------------------------------------------------------------
@@ -96,76 +88,8 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // Enemies, bullets, pooled objects
+        // Bullets, pooled objects
         // --------------------------------------------------------------------
-
-        /// <summary>An enemy: AI, chase, gun, health (hostile), loot, on layer Enemy.</summary>
-        private static void enemy(string id, string kind)
-        {
-            GameObject go = prefab(id, "Prefabs/Enemies/" + id);
-            go.tag = "Enemy";
-            go.layer = LayerMask.NameToLayer("Enemy");
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            BoxCollider box = go.AddComponent<BoxCollider>();
-            box.size = new Vector3(1f, 2f, 1f);
-            box.center = new Vector3(0f, 1f, 0f);
-            Animation animation = go.AddComponent<Animation>();
-            foreach (string clipName in new[] { "run", "idle", "spawn", "attack" })
-            {
-                animation.AddClip(clip(id + "_" + clipName), id + "_" + clipName);
-            }
-            go.AddComponent<StatusEffectHandler>().effects = new StatusEffect[0];
-            HealthHandler health = go.AddComponent<HealthHandler>();
-            health.type = HealthType.TYPE_HOSTILE;
-            health.healthBase = kind == "TANK" ? 120f : kind == "ELITE" ? 200f : kind == "SCOUT" ? 25f : 40f;
-            health.healthScalesWithDifficulty = true;
-            health.deathEffect = PoolIds.POOLED_SCALEABLE_EXPLOSION;
-            health.hitColor = Color.red;
-            GameWiring.Fill(health, "hitAnimationBone", "affectedBody");
-            health.affectedBody = body;
-            health.healthBarRoot.SetActive(false);
-
-            ShootingHandler gun = go.AddComponent<ShootingHandler>();
-            gun.weaponId = WeaponIds.WEAPON_ENEMY_DEFAULT;
-            gun.damageBase = kind == "TANK" ? 2f : 1f;
-            gun.damageScalesWithDifficulty = true;
-            gun.dmgModifier = 1f;
-            gun.allowAttack = true;
-            gun.maxAngleDelta = 360f;
-            gun.attackAnimation = animation.GetClip(id + "_attack");
-            gun.bulletSpawn = obj("BulletSpawn", go.transform).transform;
-            gun.bulletSpawn.localPosition = new Vector3(0f, 1f, 0.6f);
-            gun.bulletSpawnShort = gun.bulletSpawn;
-            gun.rotatedTransform = go.transform;
-            gun.bulletSpawns = new Transform[] { gun.bulletSpawn };
-
-            TargetChaseHandler chase = go.AddComponent<TargetChaseHandler>();
-            chase.speed = kind == "SCOUT" ? 3.5f : kind == "TANK" ? 1.5f : 2.5f;
-            chase.maxAngleDelta = 360f;
-            chase.minMovementTime = 0.5f;
-            // Enemies close in to a distance within their gun's range (WEAPON_ENEMY_DEFAULT: 8) and hold it.
-            chase.maxDistance = 5f;
-
-            AIHandler ai = go.AddComponent<AIHandler>();
-            ai.enemyId = (EnemyIds)System.Enum.Parse(typeof(EnemyIds), id);
-            ai.run = animation.GetClip(id + "_run");
-            ai.idle = animation.GetClip(id + "_idle");
-            ai.spawn = animation.GetClip(id + "_spawn");
-            ai.spawnEffect = PoolIds.POOLED_UNNASSIGNED;
-
-            go.AddComponent<AttackTarget>();
-            go.AddComponent<SpawnedEnemyHandler>();
-            CollectibleSource coins = go.AddComponent<CollectibleSource>();
-            coins.minSpawnCount = 1;
-            coins.maxSpawnCount = 2;
-            coins.dropChance = 0.5f;
-            coins.coinSource = CoinsSources.SOURCE_ENEMY;
-            coins.collectablePrefab = Resources.Load("Prefabs/coin_3d") as GameObject;
-            TicketSource tickets = go.AddComponent<TicketSource>();
-            tickets.chance = kind == "ELITE" ? 1f : 0.05f;
-            obj("Body", go.transform).AddComponent<SkinnedMeshRenderer>().material = material(id);
-        }
 
         /// <summary>A bullet: BulletHandler flying straight (LinearMovementHandler), a trigger sphere on a kinematic body.</summary>
         public static GameObject bullet(string name, string path, HealthType ownType)

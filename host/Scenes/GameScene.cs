@@ -174,7 +174,7 @@ namespace Host
             capsule.center = new Vector3(0f, 0.9f, 0f);
             go.AddComponent<Animator>();
             go.AddComponent<ThirdPersonCharacter>();
-            go.AddComponent<StatusEffectHandler>().effects = new StatusEffect[0];
+            go.AddComponent<StatusEffectHandler>().effects = EnemyPrefabs.PioneerEffects();
 
             GameObject mesh = obj("Biped_Shadow:Head", go.transform);
             mesh.AddComponent<SkinnedMeshRenderer>().material = material("Pioneer");
