@@ -58,4 +58,11 @@ public class ExploderSpiderAI : SpiderAI
 
 		base.kill();
 	}
+
+	public override void reset()
+	{
+		base.reset();
+		// A spider handed out again by its pool explodes again.
+		exploded = false;
+	}
 }

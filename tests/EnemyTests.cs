@@ -52,10 +52,16 @@ namespace Tests
                 s.Run("wait 4");
                 Assert.False(status.isEffectActive(StatusEffectIds.STATUS_POISONED));
 
-                GameObject spider = spawn(EnemyIds.ENEMY_JUNGLE_EXPLODER_SPIDER, 6f);
-                waitFor(s, () => !spider.activeSelf, 4f);
-                Assert.True(distance(spider) < 3f, "distance " + distance(spider));
-                Assert.True(status.isEffectActive(StatusEffectIds.STATUS_POISONED));
+                // The pool hands the same spider out again: it blows up in its second life too.
+                for (int life = 0; life < 2; life++)
+                {
+                    GameObject spider = spawn(EnemyIds.ENEMY_JUNGLE_EXPLODER_SPIDER, 6f);
+                    waitFor(s, () => !spider.activeSelf, 4f);
+                    Assert.True(distance(spider) < 3f, "distance " + distance(spider));
+                    // Its poison cloud goes off a moment after it.
+                    waitFor(s, () => status.isEffectActive(StatusEffectIds.STATUS_POISONED), 1f);
+                    s.Run("wait 4.5");
+                }
 
                 GameObject mech = spawn(EnemyIds.ENEMY_JUNGLE_TANK, 7f);
                 s.Run("wait 0.5");
