@@ -50,6 +50,7 @@ namespace Host
             unit<AIHandler>("POOLED_MECH_PILOT", 20f, 3f, shoot(WeaponIds.WEAPON_ENEMY_DEFAULT), "Prefabs/Pooled/POOLED_MECH_PILOT");
             laserExplosion();
             scientist();
+            poisonousPlayerBullets();
         }
 
         /// <summary>The pioneer's status effects that enemy attacks put on it (the poison of the exploding spider and the plant).</summary>
@@ -280,6 +281,28 @@ namespace Host
             blast.explodeEffect = PoolIds.POOLED_SCALEABLE_EXPLOSION;
             blast.soundEffect = SoundIds.SOUND_NONE;
             blast.effect = StatusEffectIds.STATUS_NONE;
+        }
+
+        /// <summary>
+        /// The pioneer's bullets roll its passive poison and stun skills on each hit
+        /// (PlayerPoisonBulletEffect): it takes the place of their plain hit reaction, a
+        /// TargetStatusEffect with no status, which tells the gun of its hits.
+        /// </summary>
+        private static void poisonousPlayerBullets()
+        {
+            foreach (WeaponIds weapon in System.Enum.GetValues(typeof(WeaponIds)))
+            {
+                GameObject shot = Resources.Load("Prefabs/Weapons/" + weapon) as GameObject;
+                TargetStatusEffect plain = shot == null ? null : shot.GetComponent<TargetStatusEffect>();
+                if (weapon.ToString().StartsWith("WEAPON_PLAYER") && plain != null && plain.GetType() == typeof(TargetStatusEffect))
+                {
+                    Object.DestroyImmediate(plain);
+                    PlayerPoisonBulletEffect poison = shot.AddComponent<PlayerPoisonBulletEffect>();
+                    poison.status = StatusEffectIds.STATUS_POISONED;
+                    poison.duration = 3f;
+                    poison.dps = 5f;
+                }
+            }
         }
 
         /// <summary>
