@@ -96,11 +96,12 @@ namespace Tests
         private static GameSession enter(int level)
         {
             GameSession s = ObjectiveTests.enter(level);
-            // The robo buddy would shoot the enemies under test: it is sent away for the test.
-            GameObject buddy = GameObject.Find("RobotFriend1(Clone)");
-            if (buddy != null)
+            // The level's waves and the robo buddy would meddle with the enemies under test: the
+            // waves stop and every unit there is now is sent away.
+            LevelController.Instance.GetComponent<EnemySpawner>().setActive(false);
+            foreach (AIHandler unit in UnityEngine.Object.FindObjectsOfType<AIHandler>())
             {
-                buddy.SetActive(false);
+                unit.gameObject.SetActive(false);
             }
             return s;
         }
