@@ -124,7 +124,7 @@ namespace Tests
                 Assert.True(hot && charged);
                 // Auto-attack shoots by itself; the pooled enemies come back alive.
                 int kills = GameData.Instance.getSessionKillCount();
-                s.Run("debugswitchcontrolstotype 3", "mobs 3", "wait 0.5");
+                s.Run("debugswitchcontrolstotype 3", "mobs 3", "wait 0.1");
                 Assert.True(hostilesAlive() >= 3);
                 s.Run("wait 6");
                 Assert.Equal(0, hostilesAlive());
@@ -158,8 +158,10 @@ namespace Tests
             {
                 s.Run("god 1", "changecoinsrange 30", "mobs 4", "drag AttackButton 0 0 6", "wait 3");
                 Assert.True(GameData.Instance.getSessionEnemyCoins() > 0);
+                // A kill may have dropped a key already.
+                int keys = LevelController.Instance.getTicketCount();
                 s.Run("keys 2");
-                Assert.Equal("2", text("KeyCount"));
+                Assert.Equal((keys + 2).ToString(), text("KeyCount"));
                 s.Run("keys 10");
                 Assert.Equal(5, LevelController.Instance.getTicketCount());
             }

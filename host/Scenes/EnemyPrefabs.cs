@@ -8,9 +8,10 @@ namespace Host
     /// The enemies of EnemyConfig, one prefab an id, each with the AI and the attack that its
     /// class is written for: spiders that bite, shoot or blow up, scouts that keep away and raise
     /// the alarm, the gorilla, the yeti's freezing shots, the plant's poison, the mechs (a pilot
-    /// climbs out, the big one fires its laser). Also the mech pilot (POOLED_MECH_PILOT) and the
-    /// escort objective's scientist's ScientistAI. Registered after the other Game-scene prefabs,
-    /// whose coin and explosion prefabs they use.
+    /// climbs out, the big one fires its laser). Also the mech pilot (POOLED_MECH_PILOT), the
+    /// escort objective's scientist's ScientistAI and the poison roll of the pioneer's bullets.
+    /// Registered after the other Game-scene prefabs, whose coin, explosion, bullet and objective
+    /// prefabs they use.
     /// </summary>
     internal static class EnemyPrefabs
     {
@@ -25,14 +26,14 @@ namespace Host
             // Desert: biting and shooting spiders, the scout, the piloted mech, the gorilla.
             unit<SpiderAI>("ENEMY_DESERT_INFANTRY", 40f, 3f, bite);
             unit<SpiderShooterAI>("ENEMY_DESERT_SPIDER_SHOOTER", 35f, 2.5f, shoot(WeaponIds.WEAPON_ENEMY_DEFAULT));
-            scout<ScoutAI>("ENEMY_DESERT_SCOUT", shoot(WeaponIds.WEAPON_ENEMY_DEFAULT));
+            scout("ENEMY_DESERT_SCOUT", shoot(WeaponIds.WEAPON_ENEMY_DEFAULT));
             unit<PilotedMechAI>("ENEMY_DESERT_TANK", 120f, 2f, shoot(WeaponIds.WEAPON_ENEMY_DEFAULT));
             // The first level's elite: slower until the player has won a level (GorillaAI).
             unit<GorillaAI>("ENEMY_DESERT_ELITE", 200f, 4f, bite).runAnimationSpeed = 1.3f;
 
             // Ice: spiders with homing shots, the scout, yetis (freezing shots, and a biting elite).
             unit<SpiderShooterAI>("ENEMY_ICE_INFANTRY", 40f, 2.5f, shoot(WeaponIds.WEAPON_ENEMY_HOMING));
-            scout<ScoutAI>("ENEMY_ICE_SCOUT", shoot(WeaponIds.WEAPON_ENEMY_DEFAULT));
+            scout("ENEMY_ICE_SCOUT", shoot(WeaponIds.WEAPON_ENEMY_DEFAULT));
             unit<YetiAI>("ENEMY_ICE_TANK", 120f, 2f, shoot(WeaponIds.WEAPON_ENEMY_FREEZING));
             unit<YetiAI>("ENEMY_ICE_ELITE", 200f, 3f, bite);
 
@@ -42,7 +43,7 @@ namespace Host
             exploder.DoTAreaPrefab = dotArea;
             exploder.ExplosionPrefab = explosion;
             exploder.explosionDmg = 15;
-            scout<ScoutAI>("ENEMY_JUNGLE_SCOUT", bite);
+            scout("ENEMY_JUNGLE_SCOUT", bite);
             unit<PilotedMechAI>("ENEMY_JUNGLE_TANK", 120f, 2f, shoot(WeaponIds.WEAPON_ENEMY_DEFAULT));
             bigMech("ENEMY_JUNGLE_ELITE");
 
@@ -51,6 +52,10 @@ namespace Host
             laserExplosion();
             scientist();
             poisonousPlayerBullets();
+            // The nest's swarm, which the player must wipe out, is its infantry and its large
+            // enemies: no scouts, which wander off and keep away until they have spotted the pioneer.
+            GameObject nest = Resources.Load("Prefabs/Objectives/ObjectiveDestroySwarm") as GameObject;
+            nest.GetComponent<EnemySpawner>().spawnTierTwoSmallEnemies = false;
         }
 
         /// <summary>The pioneer's status effects that enemy attacks put on it (the poison of the exploding spider and the plant).</summary>
@@ -143,9 +148,9 @@ namespace Host
         /// spots (backing off when it comes closer) and, after its scouting time, raises the
         /// alarm: it turns hostile and tougher and attacks.
         /// </summary>
-        private static void scout<T>(string id, Attack attack) where T : ScoutAI
+        private static void scout(string id, Attack attack)
         {
-            T ai = unit<T>(id, 25f, 4.5f, attack);
+            ScoutAI ai = unit<ScoutAI>(id, 25f, 4.5f, attack);
             ai.GetComponent<HealthHandler>().type = HealthType.TYPE_NEUTRAL;
             ai.scoutingAngle = 120f;
             ai.scoutingDistance = 15f;
