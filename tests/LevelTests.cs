@@ -186,7 +186,7 @@ namespace Tests
                 Assert.True(hot && charged);
                 // Auto-attack shoots by itself; the pooled enemies come back alive.
                 int kills = GameData.Instance.getSessionKillCount();
-                s.Run("debugswitchcontrolstotype 3", "mobs 3", "wait 0.5");
+                s.Run("debugswitchcontrolstotype 3", "mobs 3", "wait 0.1");
                 Assert.True(hostilesAlive() >= 3);
                 s.Run("wait 6");
                 Assert.Equal(0, hostilesAlive());
