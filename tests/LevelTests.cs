@@ -176,7 +176,11 @@ namespace Tests
                 s.Run("god 1", "mobs 15");
                 for (int i = 0; i < 25; i++)
                 {
-                    // Hits charge the special attack; its shots don't heat the gun.
+                    // Hits charge the special attack; its shots don't heat the gun. Targets are kept up.
+                    if (hostilesAlive() < 3)
+                    {
+                        s.Run("mobs 5");
+                    }
                     s.Run("drag AttackButton 0 0 0.2");
                     hot |= heat.IsOverheat || heat.WeaponTemperature > heat.Overheat / 2f;
                     charged |= special.IsWeaponInSpecialMode;

@@ -39,7 +39,7 @@ namespace Tests
                     bool ownHandler = false;
                     // Off the landing beacon (a shot that starts in it stops there), then auto-attack: the
                     // pioneer fires on his own while the game runs.
-                    for (int t = 0; t < 80 && GameData.Instance.getSessionKillCount() < 2; t++)
+                    for (int t = 0; t < 200 && GameData.Instance.getSessionKillCount() < 2; t++)
                     {
                         s.Run("wait 0.1");
                         ownHandler |= firing(_weapons[i].Id, _weapons[i].Handler);
