@@ -25,6 +25,9 @@ namespace Tests
                 walkTo(s, area.transform.position);
                 s.Run("wait 9");
                 Assert.True(area.IsFinished());
+                // The area's drone (DroneMovement) hovered over it while it was captured; now it flies off.
+                Transform drone = area.transform.Find("Drone");
+                Vector3 hovered = drone.position;
 
                 ObjectiveDestroySwarm nest = Object.FindObjectOfType<ObjectiveDestroySwarm>();
                 walkTo(s, nest.transform.position);
@@ -46,6 +49,8 @@ namespace Tests
                     fight(s, 4);
                 }
                 Assert.True(elite.IsFinished());
+                Assert.True(drone.position.y > hovered.y + 5f, "the drone flew off: " + hovered + " -> " + drone.position);
+                Assert.False(area.gameObject.activeSelf);
 
                 returnToBeacon(s);
                 Assert.Contains("objMainEnd {playerLevel=1, objective name=OBJECTIVE_CAPTURE_AREA", s.Log);

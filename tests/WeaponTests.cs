@@ -17,7 +17,7 @@ namespace Tests
         {
             (WeaponIds.WEAPON_PLAYER_DEFAULT, typeof(PlayerBulletHandler)),
             (WeaponIds.WEAPON_PLAYER_FLAMER, typeof(PlayerBulletHandler)),
-            (WeaponIds.WEAPON_PLAYER_SHOTGUN, typeof(DamegeShotgun)),
+            (WeaponIds.WEAPON_PLAYER_SHOTGUN, typeof(InstantHitHandler)),
             (WeaponIds.WEAPON_PLAYER_HAND_CANNON, typeof(DamageSplit)),
             (WeaponIds.WEAPON_PLAYER_LASER_GUN, typeof(PlayerBulletHandler)),
             (WeaponIds.WEAPON_PLAYER_TESLA_GUN, typeof(TeslaBeamHandler)),

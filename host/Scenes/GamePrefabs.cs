@@ -344,6 +344,7 @@ namespace Host
             captureArea.collidersDisabledOnComplete = new Collider[0];
             rewards(captureArea, 100, 10);
             GameWiring.Fill(captureArea);
+            ObjectiveParts.Drone(capture);
 
             GameObject swarm = objective("ObjectiveDestroySwarm", true);
             ObjectiveDestroySwarm destroySwarm = swarm.AddComponent<ObjectiveDestroySwarm>();

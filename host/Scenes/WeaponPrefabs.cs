@@ -43,7 +43,10 @@ namespace Host
                     go.AddComponent<RollingScaler>();
                     break;
                 case "WEAPON_PLAYER_SHOTGUN":
-                    looks(projectile(go, 1f, true));
+                    looks(projectile(go, 1f, true, typeof(InstantHitHandler)));
+                    // Each pellet does not fly: it fires its fan of rays (hitSpreadAngle 15, as the
+                    // shotgun's spreadOfFire) from the muzzle and hits at once.
+                    go.GetComponent<InstantHitHandler>().weaponId = WeaponIds.WEAPON_PLAYER_SHOTGUN;
                     DamegeShotgun shotgun = go.AddComponent<DamegeShotgun>();
                     shotgun.radius = 2f;
                     shotgun.maxTargets = 3;
@@ -77,8 +80,8 @@ namespace Host
             fork.AddComponent<TeslaBeamHandler>();
         }
 
-        /// <summary>A bullet flying straight (LinearMovementHandler) on a kinematic body with a trigger sphere.</summary>
-        private static PlayerBulletHandler projectile(GameObject go, float maxLife, bool removeOnHit)
+        /// <summary>A bullet flying straight (LinearMovementHandler, or the movement given) on a kinematic body with a trigger sphere.</summary>
+        private static PlayerBulletHandler projectile(GameObject go, float maxLife, bool removeOnHit, System.Type movement = null)
         {
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.isKinematic = true;
@@ -86,7 +89,7 @@ namespace Host
             SphereCollider sphere = go.AddComponent<SphereCollider>();
             sphere.isTrigger = true;
             sphere.radius = 0.3f;
-            go.AddComponent<LinearMovementHandler>().speed = 20f;
+            ((MovementHandler)go.AddComponent(movement ?? typeof(LinearMovementHandler))).speed = 20f;
             PlayerBulletHandler handler = go.AddComponent<PlayerBulletHandler>();
             handler.type = HealthType.TYPE_FRIENDLY;
             handler.maxLife = maxLife;
