@@ -237,6 +237,35 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// J23: the minefield throws its mines around the pioneer; a mine blows up at the end of its
+        /// life and hurts an enemy beside it. (No collider of layer Controlpoint arms its proximity
+        /// trigger: see README.)
+        /// </summary>
+        [Fact]
+        public void J23_Skill_TheMinefieldsMineHitsAnEnemy()
+        {
+            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "unlockSkills", "tap GearSectionButton", "tap SkillButton5", "tap EquipButton",
+                "tap ActiveSkillButton1", "tap PlaySectionButton", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
+            {
+                GameObject.Find("RobotFriend1(Clone)").SetActive(false);
+                s.Run("god 1", "debugswitchcontrolstotype 2", "tap SkillSlot1", "wait 2", "mobs 1", "wait 7.5");
+                ProximityExploder[] mines = Object.FindObjectsOfType<ProximityExploder>();
+                Assert.Equal(3, mines.Length);
+                HealthHandler enemy = Object.FindObjectsOfType<HealthHandler>().First(h => h.type == HealthType.TYPE_HOSTILE && !h.isDead());
+                float health = enemy.getHealth();
+                // Held beside a mine as its life runs out.
+                for (int i = 0; i < 40 && mines[0].gameObject.activeSelf; i++)
+                {
+                    enemy.transform.position = mines[0].transform.position + Vector3.right;
+                    s.Run("wait 0.1");
+                }
+                Assert.Empty(Object.FindObjectsOfType<ProximityExploder>());
+                Assert.True(enemy.isDead() || enemy.getHealth() <= health - mines[0].dmg, "the mine's blast hurt the enemy: " + health + " -> " + enemy.getHealth() + ", " + mines[0].dmg);
+                Assert.DoesNotContain("Exception", s.Log);
+            }
+        }
+
         [Fact]
         public void J24_Collect_CoinsFromKillsAndKeysUpToTheCap()
         {
