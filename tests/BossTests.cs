@@ -121,6 +121,8 @@ namespace Tests
             {
                 _s = new GameSession().Run("skiptut", "wait 10", "unLvl " + level, "wait 3", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6", "god 1");
                 Assert.Equal(level, GameData.Instance.getSessionLevel());
+                // The robo buddy is sent off, so that the boss's health follows the test alone.
+                GameObject.Find("RobotFriend1(Clone)").SetActive(false);
                 Boss = Object.FindObjectOfType<BossBehaviour>().gameObject;
                 Player = GameObject.Find("Player");
                 SpawnedBefore = GameData.Instance.GetSessionEnemySpawnCount();

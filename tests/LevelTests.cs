@@ -489,10 +489,6 @@ namespace Tests
             ObjectiveTests.walkTo(s, point, reach);
             s.Run("wait 2");
             Assert.Contains(hint, s.Screen);
-            // The buddy may have followed the pioneer onto his very spot (the stand-in's bodies don't
-            // push each other apart), where it blocks every drop point around him: it steps aside.
-            Transform buddy = GameObject.Find("RobotFriend1(Clone)").transform;
-            buddy.position += (buddy.position - player.transform.position).magnitude < 1f ? Vector3.back * 3f : Vector3.zero;
             s.Run("tap " + slot, "wait 1");
             Assert.Contains(tutorialEvent, s.Log);
             Assert.Equal(1f, Time.timeScale);

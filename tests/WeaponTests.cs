@@ -56,8 +56,11 @@ namespace Tests
         [Fact]
         public void Rule_TheShotgunSplitsItsDamageAndTheHandCannonSplashesHalfOfItOnNonFriendliesOnly()
         {
-            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6", "mobs 2", "wait 0.5"))
+            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
             {
+                // The robo buddy is sent off, so that only the test's shots hurt the enemies.
+                GameObject.Find("RobotFriend1(Clone)").SetActive(false);
+                s.Run("mobs 2", "wait 0.5");
                 GameObject player = GameObject.Find("Player");
                 HealthHandler[] near = Object.FindObjectsOfType<HealthHandler>().Where(h => h.type == HealthType.TYPE_HOSTILE).Take(2)
                     .Append(player.GetComponent<HealthHandler>()).ToArray();

@@ -278,6 +278,8 @@ namespace Host
             TargetChaseHandler buddyChase = buddy.AddComponent<TargetChaseHandler>();
             buddyChase.speed = 3.5f;
             buddyChase.maxAngleDelta = 360f;
+            // It follows the pioneer to within a few metres, not onto his spot.
+            buddyChase.maxDistance = 2.5f;
             RobotFriendController robot = buddy.AddComponent<RobotFriendController>();
             robot.randomCommentDelay = 20f;
             robot.isPlayerOwned = true;
