@@ -9,7 +9,7 @@ namespace Host
     /// class is written for: spiders that bite, shoot or blow up, scouts that keep away and raise
     /// the alarm, the gorilla, the yeti's freezing shots, the plant's poison, the mechs (a pilot
     /// climbs out, the big one fires its laser). Also the mech pilot (POOLED_MECH_PILOT), the
-    /// escort objective's scientist's ScientistAI and the poison roll of the pioneer's bullets.
+    /// escort objective's scientist's ScientistAI.
     /// Registered after the other Game-scene prefabs, whose coin, explosion, bullet and objective
     /// prefabs they use.
     /// </summary>
@@ -51,7 +51,6 @@ namespace Host
             unit<AIHandler>("POOLED_MECH_PILOT", 20f, 3f, shoot(WeaponIds.WEAPON_ENEMY_DEFAULT), "Prefabs/Pooled/POOLED_MECH_PILOT");
             laserExplosion();
             scientist();
-            poisonousPlayerBullets();
             // The nest's swarm, which the player must wipe out, is its infantry and its large
             // enemies: no scouts, which wander off and keep away until they have spotted the pioneer.
             GameObject nest = Resources.Load("Prefabs/Objectives/ObjectiveDestroySwarm") as GameObject;
@@ -243,16 +242,7 @@ namespace Host
         /// <summary>A variant of the plain hostile bullet with the given handler and movement.</summary>
         private static GameObject bullet<THandler, TMovement>(WeaponIds weapon) where THandler : BulletHandler where TMovement : MovementHandler
         {
-            GameObject go = GamePrefabs.bullet(weapon.ToString(), "Prefabs/Weapons/" + weapon, HealthType.TYPE_HOSTILE);
-            Object.DestroyImmediate(go.GetComponent<BulletHandler>());
-            Object.DestroyImmediate(go.GetComponent<LinearMovementHandler>());
-            go.AddComponent<TMovement>();
-            THandler handler = go.AddComponent<THandler>();
-            handler.type = HealthType.TYPE_HOSTILE;
-            handler.maxLife = 2f;
-            handler.removeOnHit = true;
-            handler.effectAfterBulletOnGround = PoolIds.POOLED_UNNASSIGNED;
-            return go;
+            return GamePrefabs.bullet(weapon.ToString(), "Prefabs/Weapons/" + weapon, HealthType.TYPE_HOSTILE, typeof(TMovement), typeof(THandler));
         }
 
         /// <summary>The exploding spider's poison cloud: one burst that poisons the pioneer's side around it.</summary>
@@ -286,28 +276,6 @@ namespace Host
             blast.explodeEffect = PoolIds.POOLED_SCALEABLE_EXPLOSION;
             blast.soundEffect = SoundIds.SOUND_NONE;
             blast.effect = StatusEffectIds.STATUS_NONE;
-        }
-
-        /// <summary>
-        /// The pioneer's bullets roll its passive poison and stun skills on each hit
-        /// (PlayerPoisonBulletEffect): it takes the place of their plain hit reaction, a
-        /// TargetStatusEffect with no status, which tells the gun of its hits.
-        /// </summary>
-        private static void poisonousPlayerBullets()
-        {
-            foreach (WeaponIds weapon in System.Enum.GetValues(typeof(WeaponIds)))
-            {
-                GameObject shot = Resources.Load("Prefabs/Weapons/" + weapon) as GameObject;
-                TargetStatusEffect plain = shot == null ? null : shot.GetComponent<TargetStatusEffect>();
-                if (weapon.ToString().StartsWith("WEAPON_PLAYER") && plain != null && plain.GetType() == typeof(TargetStatusEffect))
-                {
-                    Object.DestroyImmediate(plain);
-                    PlayerPoisonBulletEffect poison = shot.AddComponent<PlayerPoisonBulletEffect>();
-                    poison.status = StatusEffectIds.STATUS_POISONED;
-                    poison.duration = 3f;
-                    poison.dps = 5f;
-                }
-            }
         }
 
         /// <summary>

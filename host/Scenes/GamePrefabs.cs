@@ -99,9 +99,26 @@ namespace Host
         /// </summary>
         public static GameObject bullet(string name, string path, HealthType ownType, System.Type movement = null, System.Type handlerType = null)
         {
+            GameObject go = bulletObject(name, path);
+            flying(go, ownType, movement, handlerType);
+            return go;
+        }
+
+        /// <summary>A bullet's prefab, registered under path: tagged Bullet, on layer Ignore Raycast.</summary>
+        public static GameObject bulletObject(string name, string path)
+        {
             GameObject go = prefab(name, path);
             go.tag = "Bullet";
             go.layer = LayerMask.NameToLayer("Ignore Raycast");
+            return go;
+        }
+
+        /// <summary>
+        /// A trigger sphere on a kinematic body, moved by LinearMovementHandler (or movement) and handled
+        /// by BulletHandler (or handlerType) of the owner's type, alive 2 s and removed on a hit.
+        /// </summary>
+        public static BulletHandler flying(GameObject go, HealthType ownType, System.Type movement = null, System.Type handlerType = null)
+        {
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.isKinematic = true;
             body.useGravity = false;
@@ -115,7 +132,7 @@ namespace Host
             handler.maxLife = 2f;
             handler.removeOnHit = true;
             handler.effectAfterBulletOnGround = PoolIds.POOLED_UNNASSIGNED;
-            return go;
+            return handler;
         }
 
         private static void pooled()

@@ -6,8 +6,8 @@ namespace Host
 {
     /// <summary>
     /// The player's bullets, one prefab a gun, each carrying what its gun fires through:
-    /// PlayerBulletHandler on every one; the rifle, launcher and laser tell a hit to the shooter
-    /// (TargetStatusEffect with no effect), the shotgun splits its damage around the hit
+    /// PlayerBulletHandler on every one; the rifle, launcher, flamer and laser roll the pioneer's
+    /// passive poison and stun on a hit (PlayerPoisonBulletEffect), the shotgun splits its damage around the hit
     /// (DamegeShotgun), the hand cannon splashes part of it (DamageSplit), the flamer and the laser
     /// pass through what they hit (the flame swelling as it flies, RollingScaler), and the tesla gun's "bullet" stands at the muzzle aiming its beam
     /// (TeslaMovementHandler, TeslaBeamHandler) that forks into the pooled POOLED_TESLA_BEAM.
@@ -28,9 +28,7 @@ namespace Host
             {
                 muzzleFlash();
             }
-            GameObject go = prefab(weapon, "Prefabs/Weapons/" + weapon);
-            go.tag = "Bullet";
-            go.layer = LayerMask.NameToLayer("Ignore Raycast");
+            GameObject go = GamePrefabs.bulletObject(weapon, "Prefabs/Weapons/" + weapon);
             switch (weapon)
             {
                 case "WEAPON_PLAYER_TESLA_GUN":
@@ -83,19 +81,10 @@ namespace Host
         /// <summary>A bullet flying straight (LinearMovementHandler, or the movement given) on a kinematic body with a trigger sphere.</summary>
         private static PlayerBulletHandler projectile(GameObject go, float maxLife, bool removeOnHit, System.Type movement = null)
         {
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.isKinematic = true;
-            body.useGravity = false;
-            SphereCollider sphere = go.AddComponent<SphereCollider>();
-            sphere.isTrigger = true;
-            sphere.radius = 0.3f;
-            ((MovementHandler)go.AddComponent(movement ?? typeof(LinearMovementHandler))).speed = 20f;
-            PlayerBulletHandler handler = go.AddComponent<PlayerBulletHandler>();
-            handler.type = HealthType.TYPE_FRIENDLY;
+            PlayerBulletHandler handler = (PlayerBulletHandler)GamePrefabs.flying(go, HealthType.TYPE_FRIENDLY, movement, typeof(PlayerBulletHandler));
             handler.maxLife = maxLife;
             handler.removeOnHit = removeOnHit;
             handler.hitSound = SoundIds.SOUND_NONE;
-            handler.effectAfterBulletOnGround = PoolIds.POOLED_UNNASSIGNED;
             handler.BulletEffect = obj<ParticleSystem>("BulletEffect", go.transform);
             handler.hitFxPrefab = prefab(go.name + "_Hit", null, typeof(ParticleSystem), typeof(TimedDisable)).GetComponent<ParticleSystem>();
             handler.hitFxPrefab.GetComponent<TimedDisable>().seconds = 0.5f;
@@ -103,10 +92,17 @@ namespace Host
             return handler;
         }
 
-        /// <summary>A hit reaction with no effect: it tells the shooter of each hit, which charges the special attack.</summary>
+        /// <summary>
+        /// The hit reaction that rolls the pioneer's passive poison and stun skills on each hit
+        /// (PlayerPoisonBulletEffect); a hit reaction also tells the shooter of each hit, which
+        /// charges the special attack.
+        /// </summary>
         private static void hitReported(GameObject go)
         {
-            go.AddComponent<TargetStatusEffect>().status = StatusEffectIds.STATUS_NONE;
+            PlayerPoisonBulletEffect poison = go.AddComponent<PlayerPoisonBulletEffect>();
+            poison.status = StatusEffectIds.STATUS_POISONED;
+            poison.duration = 3f;
+            poison.dps = 5f;
         }
 
         /// <summary>The planet's colours on the bullet's two particle systems and its hit effect.</summary>
