@@ -22,14 +22,14 @@ public class AnimationRotator : MonoBehaviour
 		switch (_animState)
 		{
 			// Cycles idle, run after 5 s, attack after 3 s, and idle again once the attack clip
-			// ends; a missing clip skips ahead, though the time checks still run that frame.
+			// ends; a missing clip skips ahead, and the time check is skipped that frame.
 			case 0:
                 if (_aiHandler.run == null)
                 {
                     _animState = 1;
                 }
 
-				if (Time.time - _stamp > 5)
+				else if (Time.time - _stamp > 5)
 				{
 					_stamp = Time.time;
 					_animation.Play(_aiHandler.run.name);
@@ -42,7 +42,7 @@ public class AnimationRotator : MonoBehaviour
                     _animState = 2;
 
                 }
-				if (Time.time - _stamp > 3)
+				else if (Time.time - _stamp > 3)
 				{
 					_stamp = Time.time;
 					_animation.Play(_attackHandler.attackAnimation.name);
@@ -54,7 +54,7 @@ public class AnimationRotator : MonoBehaviour
                 {
                     _animState = 0;
                 }
-				if (_animation.isPlaying == false)
+				else if (_animation.isPlaying == false)
 				{
 					_stamp = Time.time;
 					_animation.Play(_aiHandler.idle.name);
