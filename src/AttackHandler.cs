@@ -86,8 +86,8 @@ public abstract class AttackHandler : MonoBehaviour, IResetable
 		}
 
         _attackStamp = Time.time;
-        // equipWeapon writes the range with the skill bonus into the shared specs object, so range
-        // must be read after this call.
+        // equipWeapon writes the range with the skill bonus into _specs, so range must be read
+        // after this call.
         equipWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(weaponId));
 
         if (rotatedTransform != null)
@@ -99,7 +99,7 @@ public abstract class AttackHandler : MonoBehaviour, IResetable
             accountForTargetMovement = false;
         }
 
-        if (attackAnimation)
+        if (attackAnimation && _animation != null)
         {
             _animation[attackAnimation.name].speed = attackAnimationSpeed;
             // Animation speed shortens the attack, e.g. a 1 s clip at speed 2 lasts 0.5 s, and a
@@ -181,7 +181,7 @@ public abstract class AttackHandler : MonoBehaviour, IResetable
                 
                 if (isAllowedAttackAngle())
                 {
-                    if (attackAnimation)
+                    if (attackAnimation && _animation != null)
                     {
                         if (!attackIsLooping)
                             _animation[attackAnimation.name].time = 0;
@@ -297,7 +297,8 @@ public abstract class AttackHandler : MonoBehaviour, IResetable
 	public virtual void equipWeapon(WeaponSpecs specs)
 	{
         weaponId = specs.id;
-        _specs = specs;
+        // A range skill's bonus goes on a copy, so the shared config specs keep their range.
+        _specs = rangeIncreaseSkill != null ? specs.copy() : specs;
         setRange(specs.range + getRangeIncreaseFromSkill());
 	}
 

@@ -54,6 +54,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Rule_ATurretsRangeSkillLeavesTheRiflesSharedRange()
+        {
+            using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
+            {
+                float range = ListConfig<WeaponSpecs, WeaponIds>.getSpecs(WeaponIds.WEAPON_PLAYER_DEFAULT).range;
+                GameData.Instance.increaseSkillLevel(GameData.Instance.getSkills().TurretRangeIncrease.Id);
+                Object turret = Resources.Load("Prefabs/Skills/PLAYER_SKILL_TURRET_BASIC");
+                Object.Instantiate(turret);
+                Object.Instantiate(turret);
+                s.Run("wait 1");
+                Assert.Equal(range, ListConfig<WeaponSpecs, WeaponIds>.getSpecs(WeaponIds.WEAPON_PLAYER_DEFAULT).range);
+            }
+        }
+
+        [Fact]
         public void Rule_TheShotgunSplitsItsDamageAndTheHandCannonSplashesHalfOfItOnNonFriendliesOnly()
         {
             using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
