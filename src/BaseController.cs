@@ -513,7 +513,7 @@ public class BaseController : MonoBehaviour
                 {
                     // Player Meets Level requirement for this building
                     // Check if player has enough Coins or Resources for the upgrade
-                    bool IsBuildingUpgradeByCoinsAndResourcesAvailable = CheckBuildingUpgradeByCoinsAndResourcesAvailability(CurrentBuilding, SlotList[SlotIndexSelectedByPlayer].Level + 1);
+                    bool IsBuildingUpgradeByCoinsAndResourcesAvailable = CheckBuildingUpgradeByCoinsAndResourcesAvailability(CurrentBuilding, SlotList[SlotIndexSelectedByPlayer].Level);
                     if (IsBuildingUpgradeByCoinsAndResourcesAvailable == false)
                     {
                         // Player doesn't meet materials requirement
@@ -817,13 +817,13 @@ public class BaseController : MonoBehaviour
 
             BaseSlotActivityHandler SlotHandler = CurrentSlot.Object.gameObject.GetComponentInChildren<BaseSlotActivityHandler>();
 
-            SlotHandler.Id = CurrentSlot.Id;
+            SlotHandler.Id = SlotList.IndexOf(CurrentSlot);
 
             if (CurrentSlot.State == BaseSlotState.STATE_BUILDING)
             {
-                // Uses the slot Id as the index into SlotList; this holds only while Ids match
-                // list positions.
-                SlotBeingBuiltIndex = CurrentSlot.Id;
+                // Stores the slot's position in SlotList, since Ids can differ from list
+                // positions.
+                SlotBeingBuiltIndex = SlotList.IndexOf(CurrentSlot);
             }
 
             if (ControllerMode == BaseControllerMode.MODE_MENU)
@@ -1029,7 +1029,7 @@ public class BaseController : MonoBehaviour
                     else
                     {
                         PlayerInProximityOfSlot = true;
-                        SlotIndexSelectedByPlayer = SlotHandler.Id;
+                        SlotIndexSelectedByPlayer = SlotList.IndexOf(CurrentSlot);
                         break;
                     }
                 }
@@ -1382,7 +1382,7 @@ public class BaseController : MonoBehaviour
                     BaseSlotActivityHandler BSActivity = CurrentSlot.Object.gameObject.GetComponentInChildren<BaseSlotActivityHandler>();
                     BSActivity.Reset();
 
-                    if (slotBeingBuiltIndex == IntVal)
+                    if (slotBeingBuiltIndex == SlotList.IndexOf(CurrentSlot))
                     {
                         slotBeingBuiltIndex = -1;
                     }
