@@ -826,9 +826,8 @@ public class BaseSlotActivityHandler : MonoBehaviour {
                                             // Determine the amount of seconds remaining between 
                                             CurrentSlot.IsGrinding = false;
                                             int TimeTotalInSeconds = this.BaseController.TimeUnitToSeconds(val2.TimeUnit, val2.TimeUnitsAmount);
-                                            double GrindDelayForBuilding = SystemTimestamp - (TimeTotalInSeconds * RemainingGrind);
-                                            CurrentSlot.GrindStartOverride = GrindDelayForBuilding;
-                                            CurrentSlot.GrindEndOverride = GrindDelayForBuilding + this.BaseController.TimeUnitToSeconds(val2.TimeUnit, val2.TimeUnitsAmount);
+                                            CurrentSlot.GrindStartOverride = SystemTimestamp;
+                                            CurrentSlot.GrindEndOverride = SystemTimestamp + TimeTotalInSeconds;
 
                                             this.BuildJustHaveCompletedAtTime = -1;
                                             CurrentSlot.LastBuildTimeEnd = -1;

@@ -244,6 +244,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUpgradeFinishedBeforeTheBaseOpensPaysItsTimeOnce()
+        {
+            using (GameSession game = new GameSession())
+            {
+                // A mine whose upgrade to level 2 finished 10 s ago, after 10 s of level-1 grinding.
+                game.Run("skiptut", "wait 1");
+                double now = Utils.getSystemTimestamp();
+                GameData.Instance.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData
+                {
+                    Id = 0, Tier = 1, Level = 2, Type = BaseSlotType.TYPE_BUILDER,
+                    BuildingType = BaseBuildingType.BUILDING_CRYSTAL_MINE, State = BaseSlotState.STATE_COMPLETE,
+                    BuildTimeEnd = -1, LastBuildTimeEnd = now - 10, IsGrinding = true, GrindTimeStart = now - 20,
+                    GrindTimeEnd = now - 19, GrindStartOverride = -1, GrindEndOverride = -1, CurrentHealth = -1,
+                });
+                GameData.Instance.GetBaseBuilderData().PauseStart = -1;
+                GameData.Instance.GetBaseBuilderData().PauseEnd = -1;
+
+                game.Run("openBaseBuilding", "wait 3");
+
+                // 10 s at 2 a second, then 10 s at 5 a second, and the few seconds since.
+                Assert.InRange(GameData.Instance.getCrystals(), 70, 90);
+            }
+        }
+
+        [Fact]
         public void InstanceLimitHidesTheMineFromTheOtherSlot()
         {
             using (GameSession game = enterBase())
