@@ -66,7 +66,7 @@ public class BigMechAI : PilotedMechAI {
 	protected override void Update() {
 		// Only fires when the turret is within 2.5 degrees of the target and the cooldown has
 		// passed.
-		if( !_attackHandler.isAttacking() && _attackHandler.getTarget() != null && ( Time.time - _laserStamp ) > laserAttackCooldown && _attackHandler.getCurrentAngle() < 2.5f ) {
+		if( !_laserAttackActive && !_attackHandler.isAttacking() && _attackHandler.getTarget() != null && ( Time.time - _laserStamp ) > laserAttackCooldown && _attackHandler.getCurrentAngle() < 2.5f ) {
 			startLaserAttack();
 			_laserStamp = Time.time;
 		}
