@@ -14,6 +14,9 @@ public class BossEnemyHandler : MonoBehaviour {
     private Material _initialMaterial;
     private CollectibleSource _collectibleSource;
     private TicketSource _ticketSource;
+    private bool _addedTicketSource;
+    private float _initialTicketChance;
+    private int _initialTicketAmount;
     private GameObject _bossAuraEfect;
     private PoolIds _initialDeathEffect;
     private float _initialDeathEffectScale;
@@ -56,9 +59,12 @@ public class BossEnemyHandler : MonoBehaviour {
         _bossAuraEfect.transform.parent = transform;
 
         _ticketSource = GetComponent<TicketSource>();
+        _addedTicketSource = _ticketSource == null;
         if(_ticketSource == null) {
             _ticketSource = gameObject.AddComponent<TicketSource>();
         }
+        _initialTicketChance = _ticketSource.chance;
+        _initialTicketAmount = _ticketSource.amount;
         // Every boss drops tickets: one when this level was completed before, six on the first
         // clear.
         if(_ticketSource) {
@@ -89,7 +95,12 @@ public class BossEnemyHandler : MonoBehaviour {
         GetComponentInChildren<Renderer>(true).material = _initialMaterial;
         Destroy(_bossAuraEfect);
         Destroy(_collectibleSource);
-        Destroy(_ticketSource);
+        if(_addedTicketSource) {
+            Destroy(_ticketSource);
+        } else {
+            _ticketSource.chance = _initialTicketChance;
+            _ticketSource.amount = _initialTicketAmount;
+        }
         if(_shakeComponent) {
             Destroy(_shakeComponent);
         }

@@ -180,6 +180,8 @@ namespace Tests
                 _s.Run("wait 2");
                 Assert.Contains("objective name=OBJECTIVE_KILL_BOSS", _s.Log);
                 Assert.DoesNotContain("Exception", _s.Log);
+                // The pooled enemy that served as the boss keeps its own ticket drops.
+                Assert.NotNull(Boss.GetComponent<TicketSource>());
             }
 
             public void Dispose() => _s.Dispose();
