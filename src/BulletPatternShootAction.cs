@@ -103,18 +103,19 @@ public class BulletPatternShootAction : BossAction
 			}
 			else if (BulletsSpeed > 0)
 			{
-				// Needs a non-null target with a MovementHandler; the null fallback is not applied
-				// here.
-				MovementHandler targetMovementHandler = target.GetComponent<MovementHandler> ();
+				// A null target falls back to the level player here; the target needs a
+				// MovementHandler.
+				GameObject aimTarget = target != null ? target : LevelController.Instance.player;
+				MovementHandler targetMovementHandler = aimTarget.GetComponent<MovementHandler> ();
 				Vector3 position = ShootInterception.FirstOrderIntercept (
 					parent.transform.position, 
 					Vector3.zero, 
 					BulletsSpeed, 
-					target.transform.position,
+					aimTarget.transform.position,
 					targetMovementHandler.speed * targetMovementHandler.getDirectionVector ()
 				);
 
-				Vector3 predictedTargetPosition = target.transform.position;
+				Vector3 predictedTargetPosition = aimTarget.transform.position;
 
 				// Random blend between the lead point and the current position, e.g. 0.5 aims
 				// halfway, so shots are not all perfectly led.

@@ -34,8 +34,8 @@ public class GrenadeThrowAction : BossAction
 			// Collider is off for 0.5 seconds so the grenade does not hit the thrower at launch.
 			coll.enabled = false;
 
-			// Needs a non-null target; there is no fallback here.
-			Vector3 grenadeTarget = target.transform.position;
+			// A null target falls back to the level player here.
+			Vector3 grenadeTarget = (target != null ? target : LevelController.Instance.player).transform.position;
 
 			grenade.GetComponent<PhysicsLauncher>().setTarget(grenadeTarget);
 

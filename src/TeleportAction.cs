@@ -22,7 +22,8 @@ public class TeleportAction : BossAction
 		Vector3 boxCastSize = parent.GetComponent<BoxCollider>().size / 2f;
 		boxCastSize.Scale(parent.transform.localScale * 1.2f);
 
-		// Needs a target; null here fails, unlike the other actions.
+		// A null target falls back to the level player here, as in the other actions.
+		target = target != null ? target : LevelController.Instance.player;
 		Vector3 teleportPosition = getTeleportPosition(target.transform, boxCastSize, parent.gameObject);
 		
 		GameObject effectInstance = null;
