@@ -174,10 +174,11 @@ public class DroneMovement : MonoBehaviour {
                     _targetPosition.y = _rigidbody.position.y;
                 }
                 _targetDir =_targetPosition - _rigidbody.transform.position;
+                float remainingAngle = Vector3.Angle(_rigidbody.transform.forward, _targetDir);
                 _rigidbody.transform.rotation = Quaternion.LookRotation(Vector3.RotateTowards(_rigidbody.transform.forward, _targetDir, Time.deltaTime, 0.0f));
-                // Exact zero angle is required; RotateTowards lands exactly once the step covers
-                // the remaining angle.
-                if (Vector3.Angle(_rigidbody.transform.forward, _targetPosition - _rigidbody.transform.position) == 0) {
+                // The turn ends once this frame's step covers the remaining angle, where
+                // RotateTowards lands on the target direction.
+                if (remainingAngle <= Time.deltaTime * Mathf.Rad2Deg) {
                     if (_flyPhase == FlyPhase.ROTATING_Y_TARGET) {
                         _flyPhase = FlyPhase.ROTATING_XZ_TARGET;
                     } else {
