@@ -25,6 +25,7 @@ public class FailureScreenHandler : MonoBehaviour {
     public void restartMission()
     {
         gameObject.SetActive(false);
+        Time.timeScale = 1.0f;
         TransitionManager.Instance.transitionTo("Game");
 
         SWRVE.EventBuilder builder = new SWRVE.EventBuilder();

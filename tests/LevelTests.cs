@@ -338,6 +338,17 @@ namespace Tests
         }
 
         [Fact]
+        public void J28_Fail_PausedThenRetryRunsTheNewMissionInNormalTime()
+        {
+            using (GameSession s = level())
+            {
+                s.Run("killPlayer", "wait 6", "tap PauseButton", "tap RetryButton", "wait 6");
+                Assert.Equal(1f, Time.timeScale);
+                Assert.True(player.activeSelf);
+            }
+        }
+
+        [Fact]
         public void J29_Results_AddTheSessionsXpCoinsAndRank()
         {
             using (GameSession s = level())
