@@ -26,7 +26,7 @@ public class FreezingBulletHandler : BulletHandler
         {
             // A second hit stops the running freeze and starts a new one that reuses the existing
             // effect and timer instead of stacking.
-            if (freezingCoroutine != null)
+            if (freezingCoroutine != null && freezeEffectGameobject != null && durationElement != null)
             {
                 LevelController.Instance.StopCoroutine(freezingCoroutine);
                 freezingCoroutine = LevelController.Instance.StartCoroutine(this.freezePlayer(obj, true));
@@ -34,6 +34,10 @@ public class FreezingBulletHandler : BulletHandler
             }
             else
             { 
+                if (freezingCoroutine != null)
+                {
+                    LevelController.Instance.StopCoroutine(freezingCoroutine);
+                }
                 freezingCoroutine = LevelController.Instance.StartCoroutine(this.freezePlayer(obj, false));                
             }
             

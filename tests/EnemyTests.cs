@@ -91,19 +91,42 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void Ice_AFreezeCutShortByLeavingTheLevelLeavesTheNextLevelsFreezeWhole()
+        {
+            using (GameSession s = enter(4))
+            {
+                spawn(EnemyIds.ENEMY_ICE_TANK, 6f);
+                waitFor(s, () => !player.GetComponent<TapToMove>().enabled, 8f);
+                s.Run("tap PauseButton", "tap ExitButton", "wait 3", "tap PlaySectionButton", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6");
+                quieten();
+                spawn(EnemyIds.ENEMY_ICE_TANK, 6f);
+                waitFor(s, () => !player.GetComponent<TapToMove>().enabled, 8f);
+                Assert.NotNull(player.transform.Find("VFX_Freeze(Clone)"));
+                Assert.DoesNotContain("Exception", s.Log);
+            }
+        }
+
         // ---------------------------------------------------------------- helpers
 
         private static GameSession enter(int level)
         {
             GameSession s = ObjectiveTests.enter(level);
-            // The level's waves and the robo buddy would meddle with the enemies under test: the
-            // waves stop and every unit there is now is sent away.
+            quieten();
+            return s;
+        }
+
+        /// <summary>
+        /// The level's waves and the robo buddy would meddle with the enemies under test: the
+        /// waves stop and every unit there is now is sent away.
+        /// </summary>
+        private static void quieten()
+        {
             LevelController.Instance.GetComponent<EnemySpawner>().setActive(false);
             foreach (AIHandler unit in UnityEngine.Object.FindObjectsOfType<AIHandler>())
             {
                 unit.gameObject.SetActive(false);
             }
-            return s;
         }
 
         /// <summary>An enemy from the level's pool, set down that far in front of the pioneer.</summary>
