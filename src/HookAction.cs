@@ -47,6 +47,7 @@ public class HookAction : BossAction
 			hookMovement.SetShrinkingDuration (this.ShrinkDuration);
 			hookMovement.SetGrabDistance (this.GrabDistance);
 			hookMovement.StartSpreading (parent, rotatedDirection);
+			hookMovement.OnPlayerGrab = null;
 			// The handler clears itself after the first grab, so one hook starts the pull only
 			// once.
 			hookMovement.OnPlayerGrab += (LineRenderer renderer) => {
