@@ -118,10 +118,10 @@ public class HookMovement : MonoBehaviour
 	{
 		startTimestamp = Time.time;
 		endNum = lineRenderer.numPositions;
-		// The endNum terms cancel, so stopNum is grabDistance rounded, counted in line points
-		// rather than world units; for example grabDistance 3.4 gives 3. If endNum is zero this
-		// divides zero by zero and yields NaN.
-		stopNum = Mathf.RoundToInt((endNum * grabDistance) / endNum);
+		// stopNum is grabDistance converted from world units to line points using the tip's
+		// distance along z, and never exceeds endNum so shrinking only removes points.
+		float tipDistance = endNum > 0 ? lineRenderer.GetPosition(endNum - 1).z : 0f;
+		stopNum = tipDistance > 0f ? Mathf.Min(endNum, Mathf.RoundToInt((endNum * grabDistance) / tipDistance)) : 0;
 		isSpreading = false;
 		isShrinking = true;
     }
