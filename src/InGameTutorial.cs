@@ -68,7 +68,7 @@ public class InGameTutorial : MonoBehaviour {
         	// Hide the objectives tracker
         	objectivesTracker.anchoredPosition = new Vector2(500, 0);
         }
-        else if (!GameData.Instance.tutorialMedkitGameplayCompleted && _medkitSkillIndex > 0)
+        else if (!GameData.Instance.tutorialMedkitGameplayCompleted && _medkitSkillIndex >= 0)
         {
 			_tutorialState = 100;
 			// Record the current use count so a later increase shows that the medkit has been
