@@ -48,6 +48,7 @@ public class LeaderboardsHandler : MonoBehaviour
 
     void executeGhostProfiles()
     {
+        _leagueId = LeaderboardsManager.Instance.getPlayerLeague();
         // Ids 1 to 9 are the rivals; id 0 is the player, whose log keeps profileId -1 and is
         // skipped.
         for (int i = 0; i < 10; i++)
