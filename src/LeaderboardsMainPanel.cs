@@ -253,8 +253,8 @@ public class LeaderboardsMainPanel : MonoBehaviour {
 					_rewardContainers[i].coinsIconGroup.SetActive(true);
 					_rewardContainers[i].coinsIconValue.text = reward.coins.ToString();
 					// Earlier bands get later icons: with 4 icons, band 0 uses icon 3 and band 1
-					// uses icon 2. Once i reaches the icon count the index goes negative.
-					int iconId = Mathf.Min(coinsIconInfo.Length - i - 1, coinsIconInfo.Length-1);
+					// uses icon 2. Once i reaches the icon count the first icon is reused.
+					int iconId = Mathf.Max(0, Mathf.Min(coinsIconInfo.Length - i - 1, coinsIconInfo.Length-1));
 					_rewardContainers[i].coinsIcon.sprite = coinsIconInfo[iconId].icon;
 				}
 				else{
