@@ -260,10 +260,10 @@ public class LevelGenerator : MonoBehaviour {
 		}
 	}
 
-	public bool hasSpace(int x, int y, int size) {
+	public bool hasSpace(int x, int y, int width, int height) {
 		
-		for(int i = x; i < x + size; i++) {
-			for(int j = y; j < y + size; j++) {
+		for(int i = x; i < x + width; i++) {
+			for(int j = y; j < y + height; j++) {
 				if(!_openMap[i, j]) {
 					return false;
 				}
@@ -331,7 +331,7 @@ public class LevelGenerator : MonoBehaviour {
 				LevelPiece replacement = possiblePieces[pieceIndex];
 				
 				// Verify if it fits anywhere.
-				if(_openMap[i, j] && hasSpace(i, j, replacement.width)) {
+				if(_openMap[i, j] && hasSpace(i, j, replacement.width, replacement.height)) {
 
 					// Clear the space and update the map.
 					for(int x = i; x < i + replacement.width; x++) {
