@@ -179,10 +179,10 @@ public class LevelInfo : MonoBehaviour {
 		}
 		else
 		{
-			// Re-registering assumes the object has a Collider.
+			// Re-registering refreshes the radius from the Collider; without one it is 0.
 			Collider collider = _objs[index].obj.GetComponent<Collider>();
 			ObjectInfo o = _objs[index];
-			o.colliderRadius = collider.bounds.extents.x;
+			o.colliderRadius = collider ? collider.bounds.extents.x : 0;
 			_objs[index] = o;
 		}
 	}
