@@ -142,6 +142,7 @@ public class InstantHitHandler : MovementHandler
             return;
         }
         Vector3 targetPos = target.transform.position;
+        _targetCollider = null;
         if (target.GetComponent<Collider>() != null)
         {
             _targetCollider = target.GetComponent<Collider>();

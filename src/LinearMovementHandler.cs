@@ -90,6 +90,7 @@ public class LinearMovementHandler : MovementHandler
             return;
         }
         Vector3 targetPos = target.transform.position;
+        _targetCollider = null;
         if (target.GetComponent<Collider>() != null)
         {
             _targetCollider = target.GetComponent<Collider>();
@@ -122,9 +123,9 @@ public class LinearMovementHandler : MovementHandler
     {
         if (this.target)
         {
-            // Measures to the target's pivot, while movement aims at the collider's centre, so
-            // this can stay false while sitting on the centre.
-            return (Vector3.Distance(transform.position, target.transform.position) < 0.1f);
+            // Measures to the collider's centre when there is one, matching where movement aims.
+            Vector3 targetPos = _targetCollider ? _targetCollider.bounds.center : target.transform.position;
+            return (Vector3.Distance(transform.position, targetPos) < 0.1f);
         }
         else if (movementVector.HasValue)
         {
