@@ -5,13 +5,13 @@ public class LinkActiveState: MonoBehaviour
     public GameObject[] linkedObjects;
 
     /// <summary>
-    /// Start matches the linked objects to this object's state; unlike the handlers below, it does
-    /// not skip null entries.
+    /// Start matches the linked objects to this object's state; like the handlers below, it
+    /// skips null entries.
     /// </summary>
     void Start()
     {
         for (int i = 0; i < linkedObjects.Length; i++) {
-            linkedObjects[i].SetActive(gameObject.activeInHierarchy);
+            if (linkedObjects[i] != null) linkedObjects[i].SetActive(gameObject.activeInHierarchy);
         }
     }
 	
