@@ -27,8 +27,8 @@ public class MeshCombine : MonoBehaviour
             // Add Lists if dictionary is missing material item
             foreach (Material material in meshRenderer.sharedMaterials)
             {
-                // Only non-null materials from any slot become keys; a child whose first material
-                // is null or missing throws at the lookup below.
+                // Only non-null materials from any slot become keys; submeshes whose material
+                // is null or missing are skipped below.
                 if (material != null && !combinesByMaterial.ContainsKey(material))
                 {
                     combinesByMaterial.Add(material, new List<CombineInstance>());
@@ -48,14 +48,36 @@ public class MeshCombine : MonoBehaviour
                 continue;
             }
 
+            Renderer renderer = filter.GetComponent<Renderer>();
+            if (renderer == null)
+            {
+                continue;
+            }
+
             // Create combine instances from children
-            CombineInstance ci = new CombineInstance();
-            ci.mesh = filter.sharedMesh;
-            ci.transform = worldToLocal * filter.transform.localToWorldMatrix;
-            // Only the first material is used, so extra submeshes of a multi-material child are
-            // merged under that one material.
-            combinesByMaterial[filter.GetComponent<Renderer>().sharedMaterial].Add(ci);
-            filter.GetComponent<Renderer>().enabled = false;
+            // Each submesh is merged under the material of its own slot.
+            Material[] materials = renderer.sharedMaterials;
+            bool combined = false;
+            for (int i = 0; i < filter.sharedMesh.subMeshCount; i++)
+            {
+                Material material = i < materials.Length ? materials[i] : null;
+                if (material == null || !combinesByMaterial.ContainsKey(material))
+                {
+                    continue;
+                }
+
+                CombineInstance ci = new CombineInstance();
+                ci.mesh = filter.sharedMesh;
+                ci.subMeshIndex = i;
+                ci.transform = worldToLocal * filter.transform.localToWorldMatrix;
+                combinesByMaterial[material].Add(ci);
+                combined = true;
+            }
+
+            if (combined)
+            {
+                renderer.enabled = false;
+            }
         }
 
         // Add new "Combined Mesh" and add all meshes combined 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Wraps Mesh.CombineMeshes; subMeshIndex is carried in MeshInstance but never passed on.
+/// Wraps Mesh.CombineMeshes, passing on each MeshInstance's subMeshIndex.
 /// </summary>
 public class MeshCombineUtility {
 	public struct MeshInstance {
@@ -17,6 +17,7 @@ public class MeshCombineUtility {
 		for (int i=0;i<_combines.Length;i++) {
 			combines[i].mesh = _combines[i].mesh;
 			combines[i].transform = _combines[i].transform;
+			combines[i].subMeshIndex = _combines[i].subMeshIndex;
 		}
 		
 		// The default call merges everything into one submesh and applies each transform.

@@ -8,6 +8,9 @@ namespace UnityEngine
         public Mesh mesh { get; set; }
 
         public Matrix4x4 transform { get; set; }
+
+        /// <summary>The submesh to combine; the stand-in's meshes have one.</summary>
+        public int subMeshIndex { get; set; }
     }
 
     public sealed class Mesh : Object
@@ -60,6 +63,9 @@ namespace UnityEngine
         public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = value != null ? (Color[])value.Clone() : new Color[0]; } }
 
         public Bounds bounds { get { return _bounds; } set { _bounds = value; } }
+
+        /// <summary>The stand-in keeps one triangle list: one submesh.</summary>
+        public int subMeshCount { get { return 1; } }
 
         public void Clear() { Clear(true); }
 
