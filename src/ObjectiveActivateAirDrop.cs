@@ -169,17 +169,18 @@ public class ObjectiveActivateAirDrop : MonoBehaviour, IObjectiveHandler {
         for (int i = 0; i < RobotsToSpawn; i++)
         {
             GameObject robot = Instantiate(RoboBuddy) as GameObject;
-            // Spawns are taken at every other index and each one is removed after use, so later
-            // indices skip over more of the list.
-            robot.transform.position = spawns[i * 2];
+            // Spawns are taken at every other index, wrapping around the remaining list, and each
+            // one is removed after use, so later indices skip over more of the list.
+            int index = (i * 2) % spawns.Count;
+            robot.transform.position = spawns[index];
             RobotFriendController controller = robot.GetComponent<RobotFriendController>();
             controller.spawnEffect = PoolIds.POOLED_UNNASSIGNED;
             
             GameObject instance = Instantiate(SpawnEffect) as GameObject;
             instance.transform.localScale = Vector3.one * 2;
-            instance.transform.position = spawns[i * 2];
+            instance.transform.position = spawns[index];
             robot.SetActive(true);
-            spawns.RemoveAt(i * 2);
+            spawns.RemoveAt(index);
         }
     }
     IEnumerator activateRoboBuddy(GameObject go, float delay) {
