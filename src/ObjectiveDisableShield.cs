@@ -225,15 +225,15 @@ public class ObjectiveDisableShield : MonoBehaviour, IObjectiveHandler
     }
 
     /// <summary>
-    /// The disablers make up 75% and planting makes up 25% of progress. The divide by 3 assumes
-    /// three disablers, so with any other count the total is not 1 when all are done.
+    /// The disablers make up 75% and planting makes up 25% of progress. Each disabler's share is
+    /// divided by the disabler count, so the disablers together reach 1 when all are done.
     /// </summary>
     public float GetProgress()
     {
         float progress = 0;
         for (int i = 0; i < shieldDisablers.Length; i++)
         {
-            progress += shieldDisablers[i].GetProgress()/3f;
+            progress += shieldDisablers[i].GetProgress()/shieldDisablers.Length;
         }
         progress *= 0.75f;
         progress += ((_currentPlantBombTime/plantBombTime)*0.25f);
