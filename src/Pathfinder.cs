@@ -244,8 +244,8 @@ public class Pathfinder : MonoBehaviour
             position += nodes[i].position;
             for (int t = 0; t < nodes[i].neighbours.Length; t++)
             {
-                // Keeps neighbours outside the block and drops duplicates. Outside nodes still
-                // list the four old nodes, not the merged one, so links are one-way.
+                // Keeps neighbours outside the block and drops duplicates. Outside nodes are
+                // relinked to the merged node once it is built.
                 if (nodes.IndexOf(nodes[i].neighbours[t]) < 0 && neighbours.IndexOf(nodes[i].neighbours[t]) < 0)
                 {
                     neighbours.Add(nodes[i].neighbours[t]);
@@ -256,6 +256,16 @@ public class Pathfinder : MonoBehaviour
 
         PathNode node = new PathNode()
         { neighbours = neighbours.ToArray(), position = position, isCombined = true };
+        for (int i = 0; i < neighbours.Count; i++)
+        {
+            List<PathNode> links = new List<PathNode>();
+            foreach (PathNode link in neighbours[i].neighbours)
+            {
+                PathNode target = nodes.IndexOf(link) >= 0 ? node : link;
+                if (links.IndexOf(target) < 0) links.Add(target);
+            }
+            neighbours[i].neighbours = links.ToArray();
+        }
         return node;
     }
 
