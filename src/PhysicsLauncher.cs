@@ -65,9 +65,9 @@ public class PhysicsLauncher : MovementHandler
         _arcHeight = minArcHeight + ((targetDistance / maxDistance) * (maxArcHeight - minArcHeight));
 
         float firstPhaseDuration = Mathf.Sqrt(2f * _arcHeight / Mathf.Abs(Physics.gravity.y));
-        // Includes the y difference before normalizing, so XZ speed shrinks when the target is
+        // Drops the y difference before normalizing, so XZ speed does not change when the target is
         // higher or lower.
-        Vector3 dirXZ = (target - transform.position).normalized;
+        Vector3 dirXZ = Vector3.ProjectOnPlane(target - transform.position, Vector3.up).normalized;
         float totalTime = getTimeToTarget();
         float velocityXZ = targetDistance / totalTime;
 

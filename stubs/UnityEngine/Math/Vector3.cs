@@ -161,6 +161,17 @@ namespace UnityEngine
             return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
         }
 
+        /// <summary>The vector less its part along the plane's normal.</summary>
+        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
+        {
+            float sqrMag = Dot(planeNormal, planeNormal);
+            if (sqrMag < kEpsilon * kEpsilon)
+            {
+                return vector;
+            }
+            return vector - planeNormal * (Dot(vector, planeNormal) / sqrMag);
+        }
+
         public static Vector3 Normalize(Vector3 value)
         {
             float mag = Magnitude(value);
