@@ -27,6 +27,7 @@ public class PlayerHealthHandler : HealthHandler
 	private float _healTimestamp;
 	private bool _soundPlayed;
 	private bool _setBloodOnce;
+	private bool _bloodPuddleStarted;
 	private float _underAttackStamp;
 	
 	private float _passiveHealthRegenPercentage;
@@ -100,14 +101,18 @@ public class PlayerHealthHandler : HealthHandler
 		}
 		if (isDead() == true)
 		{
-			// Runs every frame while dead, restarting the puddle coroutine each frame;
+			// Runs every frame while dead, starting the puddle coroutine only once;
 			// healthBarRoot must be assigned.
 			healthBarRoot.SetActive(false);
 			if (isBloodDeathEffectVisible == true)
 			{
 				deathBloodEffect.gameObject.SetActive(true);
 				deathBloodEffect.transform.position = bodyPosition.transform.position;
-				StartCoroutine(ShowBloodPuddle());
+				if (!_bloodPuddleStarted)
+				{
+					_bloodPuddleStarted = true;
+					StartCoroutine(ShowBloodPuddle());
+				}
 			}
 		}
 		
