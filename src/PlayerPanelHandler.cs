@@ -105,7 +105,7 @@ public class PlayerPanelHandler:MonoBehaviour
 
 			// A label opens while its angle is within 45 degrees of the target's Y rotation and
 			// shrinks otherwise.
-			if (Mathf.Abs(infos[i].angle - angle) < 45)	// show raycasting messages only if in angles 45 and -45
+			if (Mathf.Abs(Mathf.DeltaAngle(infos[i].angle, angle)) < 45)	// show raycasting messages only if in angles 45 and -45
 			{
                 // adds width to increase width of the raycasting container
                 float width;
