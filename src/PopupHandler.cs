@@ -26,6 +26,7 @@ public class PopupHandler : MonoBehaviour {
 	private System.Action OnOk;
 	private System.Action OnBack;
 	private System.Action OnAdditional;
+	private int showCount;
 	private Color backgroundColour;
 	public Image BackgroundImage;
 	public GameObject CloseButton;
@@ -90,9 +91,8 @@ public class PopupHandler : MonoBehaviour {
 
 		// set buttons visibility
 		BackButton.gameObject.SetActive(!_onlyOkButton);
-		// The extra button is never hidden here, so it stays visible from an earlier call.
-		if (_addAdditionalButton)
-			AdditionalButton.gameObject.SetActive(!_onlyOkButton);
+		// The extra button is shown only when requested and the popup is not ok-only.
+		AdditionalButton.gameObject.SetActive(_addAdditionalButton && !_onlyOkButton);
 
 		// set info text
 		if(_headerText != null)
@@ -118,6 +118,7 @@ public class PopupHandler : MonoBehaviour {
 		OnOk = _ok;
 		OnBack = _back;
 		OnAdditional = _additional;
+		showCount++;
 
 		BackgroundImage.color = backgroundColour;
 	}
@@ -138,10 +139,11 @@ public class PopupHandler : MonoBehaviour {
 	/// active.
 	/// </summary>
 	public void OnOkClick() {
+		int shownBefore = showCount;
 		if (OnOk != null)
 			OnOk();
 
-		if (AutoCloseOnButtonClick) ClosePopup ();
+		if (AutoCloseOnButtonClick && shownBefore == showCount) ClosePopup ();
 	}
 
 	public void OnBackClick() {
