@@ -56,9 +56,10 @@ public class ProgressIndicatorElement : MonoBehaviour, IBrowsableElement
     IEnumerator blinkIn()
     {
         // Only the first image's red channel drives the blink, so all images fade by its value.
-        while (ImageReferences[0].color.r < 1)
+        var currentValue = ImageReferences[0].color.r;
+        while (currentValue < 1)
         {
-            var currentValue = ImageReferences[0].color.r + Time.deltaTime * 1.3f;
+            currentValue += Time.deltaTime * 1.3f;
             for (var index = 0; index < ImageReferences.Count; index++)
             {
                 // Tints the base Color, which is not greyscale, down to as little as 0.3 of its
