@@ -69,6 +69,7 @@ public class ProximityExploder : SelfExploder {
 			hits = Physics.RaycastAll(this.transform.position, Vector3.down, 10f);
 			
 		if(hits !=null){
+			this.GetComponent<Collider>().enabled = true;
 			foreach (RaycastHit hit in hits)
 			{
 				
