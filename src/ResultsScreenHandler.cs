@@ -164,6 +164,7 @@ public class ResultsScreenHandler : MonoBehaviour
         bounceArgs.Add("time", 0.5f);
         bounceArgs.Add("islocal", true);
         bounceArgs.Add("movetopath", false);
+        bounceArgs.Add("ignoretimescale", true);
 
         _isShown = true;
 
@@ -222,6 +223,7 @@ public class ResultsScreenHandler : MonoBehaviour
         bounceArgs.Add("time", 0.5f);
         bounceArgs.Add("islocal", true);
         bounceArgs.Add("movetopath", false);
+        bounceArgs.Add("ignoretimescale", true);
 
         successScreen.transform.localScale = new Vector3(1.35f, 1.35f, 1.35f);
         iTween.ScaleFrom(successScreen, bounceArgs);
@@ -392,8 +394,8 @@ public class ResultsScreenHandler : MonoBehaviour
         scaleHash.Add("ignoretimescale", true);
         scaleHash.Add("easytype", "spring");
         iTween.ScaleFrom(item, scaleHash);
-        iTween.FadeFrom(item, 0f, 0.15f);
-        iTween.MoveFrom(item, item.transform.position + Vector3.up * 4f, 0.15f);
+        iTween.FadeFrom(item, iTween.Hash("alpha", 0f, "time", 0.15f, "ignoretimescale", true));
+        iTween.MoveFrom(item, iTween.Hash("position", item.transform.position + Vector3.up * 4f, "time", 0.15f, "ignoretimescale", true));
 
     }
 

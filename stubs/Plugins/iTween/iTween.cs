@@ -68,6 +68,14 @@ public class iTween : MonoBehaviour
     public static void ColorFrom(GameObject target, Hashtable args) { Launch(target, "color", args, true, false); }
     public static void ValueTo(GameObject target, Hashtable args) { Launch(target, "value", args, false, false); }
 
+    /// <summary>Fades the object's graphics from the "alpha" argument to their current alpha.</summary>
+    public static void FadeFrom(GameObject target, Hashtable args)
+    {
+        Hashtable color = new Hashtable(args);
+        color["a"] = args["alpha"];
+        ColorFrom(target, color);
+    }
+
     /// <summary>Stops (and removes) every tween running on the object.</summary>
     public static void Stop(GameObject target)
     {
