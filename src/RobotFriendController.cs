@@ -94,7 +94,10 @@ public class RobotFriendController : AIHandler
 			{
 				// Takes the player's target; needs _playerAttackHandler, which is set only once
 				// the player was found.
-				_attackHandler.setTarget(_playerAttackHandler.getTarget());
+				if(_playerAttackHandler)
+				{
+					_attackHandler.setTarget(_playerAttackHandler.getTarget());
+				}
 				_allowRetargeting = true;
 			}
 		}
