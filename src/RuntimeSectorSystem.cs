@@ -344,7 +344,7 @@ public class RuntimeSectorSystem : MonoBehaviour, IGalaxyObject, IHideable, IZoo
         if(!ExpandedState)
         {
             ExpandedStateObject.SetActive(false);
-            CollapsedStateObject.SetActive(true);
+            CollapsedStateObject.SetActive(Info.Planets.Count > 0);
             RuntimePlanets.ForEach(x => x.gameObject.SetActive(false));
         }
     }
