@@ -123,7 +123,7 @@ public class ScientistAI : MonoBehaviour, IResetable
 
         // This runs every frame while dead, so kill() and its kill recording repeat until the
         // health handler or deactivation stops Update.
-        if (!_healthHandler || _healthHandler.isDead()) // dead
+        if (_healthHandler && _healthHandler.isDead()) // dead
         {
             kill();
         }
