@@ -32,7 +32,7 @@ public class ShadowHandler : MonoBehaviour {
         RaycastHit HitStuff;
 
         Vector3 dy = new Vector3(0f, 0.5f, 0f);
-        if (Physics.Raycast(_playerCollider.bounds.center, (EndRay + dy), out HitStuff, 20f, _layerMask))
+        if (Physics.Raycast(_playerCollider.bounds.center, (EndRay + dy - _playerCollider.bounds.center), out HitStuff, 20f, _layerMask))
         {
             float Dist = Vector3.Distance(_playerCollider.bounds.center, HitStuff.point);
             // The distance is replaced by a fixed 0.4 brightening of the shadow colour.
