@@ -25,7 +25,7 @@ public class StatusEffect {
 	/// shortens one that is already running. Resistance 0.5 halves the duration.
 	/// </summary>
 	public void start(float duration, float dps) {
-		if (dps > _dps) {
+		if (dps > _dps || !isActive()) {
 			_dps = dps;
 		}
 		if (_timestamp < Time.time + duration * (1f - resistance)) {
@@ -134,6 +134,9 @@ public class StatusEffectHandler : MonoBehaviour, IResetable {
 		switch (effect) {
 		case StatusEffectIds.STATUS_STUNNED:
 		case StatusEffectIds.STATUS_STAGGERED:
+			if (isEffectActive(StatusEffectIds.STATUS_STUNNED) || isEffectActive(StatusEffectIds.STATUS_STAGGERED)) {
+				break;
+			}
 			if (attackHandler) {
 				attackHandler.enabled = true;
 			}
