@@ -269,7 +269,7 @@ public class TapToMove : MovementHandler {
                 _movementIndicator.transform.position = movementVector.Value + Vector3.up * 0.1f;
             }
 
-            Move(move, true);
+            Move(move, _sprinting);
         } else if (_joystickHandler && _joystickHandler.stickDirection != Vector2.zero) {
             // we are using the joystick to move!
             Vector3 dir = Quaternion.Euler(0, 0, -45f) * _joystickHandler.stickDirection;

@@ -177,7 +177,7 @@ namespace Tests
                 walkTo(s, scientist.transform.position);
                 s.Run("wait 1");
                 Assert.True(scientist.IsTargetedByEnemies());
-                walkTo(s, LevelController.Instance.playerBeacon.transform.position, 2f);
+                walkTo(s, LevelController.Instance.playerBeacon.transform.position, 2f, true);
                 // Stick with auto-attack: the pioneer shoots the enemies that chase the scientist.
                 s.Run("debugswitchcontrolstotype 3");
                 for (int i = 0; i < 30 && !scientist.IsFinished() && !scientist.isFailed(); i++)
@@ -247,7 +247,7 @@ namespace Tests
         /// Tap-to-move: touches the ground at the point's screen position until the pioneer stands
         /// within reach of it, or a tutorial step stops the game.
         /// </summary>
-        internal static void walkTo(GameSession s, Vector3 point, float reach = 1f)
+        internal static void walkTo(GameSession s, Vector3 point, float reach = 1f, bool sprint = false)
         {
             s.Run("debugswitchcontrolstotype 1");
             for (int i = 0; i < 100 && player != null && (player.transform.position - point).magnitude > reach && Time.timeScale > 0f; i++)
@@ -258,11 +258,15 @@ namespace Tests
                 leg = leg.magnitude > 3f ? leg.normalized * 3f : leg;
                 Vector3 before = player.transform.position;
                 Vector3 screen = Camera.main.WorldToScreenPoint(before + leg);
-                s.Run("touch " + (int)screen.x + " " + (int)screen.y, "wait 0.8");
-                if (player != null && (player.transform.position - before).magnitude < 0.5f)
+                if (!sprint)
                 {
-                    // The touch fell on an enemy in the way: push the stick instead (it turns the
-                    // ground's x/z by -45 degrees, so the stick is the leg turned by +45).
+                    s.Run("touch " + (int)screen.x + " " + (int)screen.y, "wait 1.6");
+                }
+                if (player != null && (sprint || (player.transform.position - before).magnitude < 0.5f))
+                {
+                    // A tap walks; to sprint, or where the touch fell on an enemy in the way, push
+                    // the stick instead (it turns the ground's x/z by -45 degrees, so the stick is
+                    // the leg turned by +45).
                     Vector3 stick = Quaternion.Euler(0f, 0f, 45f) * new Vector3(leg.x, leg.z, 0f).normalized;
                     s.Run("debugswitchcontrolstotype 2", "drag Joystick " + (int)(stick.x * 150f) + " " + (int)(stick.y * 150f) + " 0.7", "debugswitchcontrolstotype 1");
                 }
