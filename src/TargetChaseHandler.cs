@@ -134,7 +134,9 @@ public class TargetChaseHandler : MovementHandler {
                             _defendObject = null;
                         }
                     } else {
-                        setTarget(_defendPosition.Value);
+                        if (movementVector != _defendPosition.Value) {
+                            setTarget(_defendPosition.Value);
+                        }
                     }
                 }
             } else {
@@ -203,9 +205,8 @@ public class TargetChaseHandler : MovementHandler {
         // check if we are at the next node, then move along to the next
         if (_path != null && _path.Count > 0) {
             Debug.DrawRay(_path[0] + Vector3.up * 5, Vector3.down * 5, Color.yellow, 0.1f);
-            // This reads _collider before the null check below. A unit without a collider that
-            // follows a path would fail here.
-            Debug.DrawRay(_collider.bounds.center + Vector3.up * 5, Vector3.down * 5, Color.green, 0.1f);
+            // This falls back to the transform position when the unit has no collider.
+            Debug.DrawRay((_collider ? _collider.bounds.center : transform.position) + Vector3.up * 5, Vector3.down * 5, Color.green, 0.1f);
 
             if (_collider) {
                 Bounds expandedBounds = _collider.bounds;
@@ -228,6 +229,7 @@ public class TargetChaseHandler : MovementHandler {
         if (target != null) {
             _targetMovementHandler = target.GetComponent<MovementHandler>();
             _targetCollider = target.GetComponent<Collider>();
+            movementVector = null;
         }
 
         if (_movementTarget == null) {
@@ -285,11 +287,10 @@ public class TargetChaseHandler : MovementHandler {
                 return _movementTarget.transform.position;
             }
 
-            // Prediction time is capped, yet it is never multiplied in below. The offset is one
-            // second of the target's velocity.
+            // Prediction time is capped, then scales the target's velocity below.
             timeToTarget = Mathf.Min(timeToTarget, maxTimeCompensation);
             // get vector from current position to where the target is headed
-            Vector3 timedMovement = _targetMovementHandler.speed * _targetMovementHandler.getDirectionVector();
+            Vector3 timedMovement = _targetMovementHandler.speed * _targetMovementHandler.getDirectionVector() * timeToTarget;
 
             // prevent rapid changes in prediction accuracy
             if (Mathf.Sign(transform.forward.x) != Mathf.Sign(timedMovement.x)) {
