@@ -62,8 +62,8 @@ public class TerrainGenerator : MonoBehaviour {
 		int minPosX = newSize / 2 - x / 2;
 		int minPosY = newSize / 2 - y / 2;
 
-		int maxPosX = newSize / 2 + x / 2;
-		int maxPosY = newSize / 2 + y / 2;
+		int maxPosX = minPosX + x;
+		int maxPosY = minPosY + y;
 
 		float[,] paddedTerrain = new float[newSize, newSize];
 
@@ -139,8 +139,8 @@ public class TerrainGenerator : MonoBehaviour {
 				// stays empty. Weights are then normalised to sum to 1. At least four splat
 				// textures are required.
 				splatWeights[0] = .5f;
-				splatWeights[1] = Mathf.Clamp01((terrainData.heightmapHeight - height));
-				splatWeights[2] = 1f - height;
+				splatWeights[1] = Mathf.Clamp01((terrainData.size.y - height));
+				splatWeights[2] = 1f - height / terrainData.size.y;
 				splatWeights[3] = 0.0f;
 				float sum = splatWeights.Sum();
 
