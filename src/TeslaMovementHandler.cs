@@ -65,9 +65,9 @@ public class TeslaMovementHandler : MovementHandler
             return;
         }
         Vector3 targetVector = target.transform.position;
-        if (target.GetComponent<Collider>() != null)
+        _targetCollider = target.GetComponent<Collider>();
+        if (_targetCollider != null)
         {
-            _targetCollider = target.GetComponent<Collider>();
             targetVector = _targetCollider.bounds.center;
         }
 
