@@ -101,6 +101,14 @@ public class TokenChestLottery : MonoBehaviour {
 		// With no keys, the reveal-all offer is shown at once, since onChestRevealed never reaches
 		// the keys-used-up branch.
 		RevealAllButton.SetActive(keysAmount == 0);
+		if (keysAmount == 0)
+		{
+			for (var index = 0; index < tokenChestHandlers.Count; index++)
+			{
+				tokenChestHandlers[index].SetRevealCoinCost(chestRevealCost);
+			}
+			ContinueButton.SetActive(true);
+		}
 	}
 
 	protected virtual void OnEnable() {
