@@ -91,6 +91,7 @@ public class WeaponSpecs : IListItem<WeaponIds>
         copy.critModifier = critModifier;
         copy.firerate = firerate;
         copy.range = range;
+        copy.radius = radius;
         copy.projectileSpeed = projectileSpeed;
         copy.reloadTime = reloadTime;
         copy.clipSize = clipSize;
