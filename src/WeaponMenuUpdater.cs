@@ -182,6 +182,7 @@ public class WeaponMenuUpdater : MonoBehaviour
         upgradeableSkillHandlers [i].deselect ();
       }
 
+      selectedSkillHandler = null;
       selectedWeaponIndex = weaponIndex;
       updateStatBars ();
       for (int i = 0; i < weaponSelectionButtons.Length; i++) {
