@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The BaseBuilding jobs (J32-J36) through the host, and the rules they rest on. Build and grind
+    /// The BaseBuilding jobs through the host, and the rules they rest on. Build and grind
     /// times run on the system clock (Utils.getSystemTimestamp), so the tests that wait for one sleep
     /// for real; the config (src/Data/BaseController.json) keeps those times to a few seconds.
     /// </summary>
@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J32_WalkingToASlotSelectsIt()
+        public void WalkingToASlotSelectsIt()
         {
             using (GameSession game = enterBase())
             {
@@ -59,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J33_BuildingTakesThePriceAndCompletesWhenItsTimeIsUp()
+        public void BuildingTakesThePriceAndCompletesWhenItsTimeIsUp()
         {
             string saveFolder;
             using (GameSession game = enterBase())
@@ -93,7 +93,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J34_UpgradingBuildsTheNextLevel()
+        public void UpgradingBuildsTheNextLevel()
         {
             using (GameSession game = enterBase())
             {
@@ -115,7 +115,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J35_CancelRefundsAndCompleteNowFinishes()
+        public void CancelRefundsAndCompleteNowFinishes()
         {
             using (GameSession game = enterBase())
             {
@@ -140,7 +140,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J36_TheMineProducesCrystalsAndADefenceCanBeDestroyed()
+        public void TheMineProducesCrystalsAndADefenceCanBeDestroyed()
         {
             using (GameSession game = enterBase())
             {

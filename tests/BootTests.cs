@@ -6,7 +6,7 @@ namespace Tests
 {
     public class BootTests
     {
-        /// <summary>J01: the boot scene waits for the connection probe and Swrve, then loads the main menu.</summary>
+        /// <summary>The boot scene waits for the connection probe and Swrve, then loads the main menu.</summary>
         [Fact]
         public void BootReachesTheMainMenuAndSavesCoins()
         {

@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
     /// <summary>
-    /// J25's boss fights on each planet (Campaign.BossFights): the boss of the first desert, jungle and
+    /// The boss fights on each planet (Campaign.BossFights): the boss of the first desert, jungle and
     /// ice systems (levels 2, 9 and 12) runs its own actions, seen in the world, and its conditions
     /// gate them: the distance to the pioneer, the boss's and the pioneer's health, the use count.
     /// </summary>

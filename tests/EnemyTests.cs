@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// J20/J22: each planet's enemies as their own AI and attack play them: the desert's scout
+    /// Each planet's enemies as their own AI and attack play them: the desert's scout
     /// keeps away then raises the alarm and its gorilla is slow before the first win; the
     /// jungle's plant stays rooted and poisons, its exploding spider blows up beside the pioneer
     /// and poisons it, its mech leaves a pilot; the ice yeti's shot freezes the pioneer's controls.

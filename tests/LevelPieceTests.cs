@@ -5,13 +5,13 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The level's pieces beside the map (J20): the planet's decos, ambient effect, music and fog,
+    /// The level's pieces beside the map: the planet's decos, ambient effect, music and fog,
     /// and the objective arrows, in a level started from the Play panel.
     /// </summary>
     public class LevelPieceTests
     {
         [Fact]
-        public void J20_LevelPieces_DecosAmbienceMusicFogAndTheObjectiveArrow()
+        public void LevelPieces_DecosAmbienceMusicFogAndTheObjectiveArrow()
         {
             using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
             {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The in-level jobs (J03, J07, J20-J31) played from the host as a player plays them, and the
+    /// The in-level jobs played from the host as a player plays them, and the
     /// rules they rest on (damage and health types, objective completion and failure, the XP and
     /// coin sums, the key cap).
     /// </summary>
@@ -28,7 +28,7 @@ namespace Tests
         // ---------------------------------------------------------------- jobs
 
         [Fact]
-        public void J03_FirstRun_PlaysTheIntroThenTheTutorialMission()
+        public void FirstRun_PlaysTheIntroThenTheTutorialMission()
         {
             using (GameSession s = new GameSession().Run("wait 25"))
             {
@@ -42,12 +42,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// J31: a new player's first mission walks every step: the stick, the ambush's attack-button
+        /// A new player's first mission walks every step: the stick, the ambush's attack-button
         /// hint, the turret at the nest, the nest, the grenade at the second ambush, the elite and the
         /// warp; each hint stops the game and points the hand until the player does it.
         /// </summary>
         [Fact]
-        public void J31_Tutorial_EveryStepOfTheFirstMission()
+        public void Tutorial_EveryStepOfTheFirstMission()
         {
             using (GameSession s = new GameSession().Run("wait 25"))
             {
@@ -96,12 +96,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// J31's medkit lesson, on the level after the ability tutorial (which puts the health pack in
+        /// The medkit lesson, on the level after the ability tutorial (which puts the health pack in
         /// slot 3): below 80 % health the game stops on the health pack's hint, and using it clears
         /// the hint and resumes.
         /// </summary>
         [Fact]
-        public void J31_MedkitLesson_HintsBelowFourFifthsHealthAndClearsOnUse()
+        public void MedkitLesson_HintsBelowFourFifthsHealthAndClearsOnUse()
         {
             using (GameSession s = new GameSession().Run("wait 10", "unLvl 1", "wait 3"))
             {
@@ -118,7 +118,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J07_PlayPanel_StartsTheSessionLevelOnItsPlanet()
+        public void PlayPanel_StartsTheSessionLevelOnItsPlanet()
         {
             using (GameSession s = level())
             {
@@ -131,7 +131,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_Level_LandsPlacesObjectivesAndEndsOnTheResults()
+        public void Level_LandsPlacesObjectivesAndEndsOnTheResults()
         {
             using (GameSession s = level())
             {
@@ -149,7 +149,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J21_Move_TheJoystickDragAndTapToMove()
+        public void Move_TheJoystickDragAndTapToMove()
         {
             using (GameSession s = level())
             {
@@ -166,7 +166,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_Shoot_TheAttackButtonKillsOverheatsChargesTheSpecialAttackAutoAttackAndTheConsoleTunesIt()
+        public void Shoot_TheAttackButtonKillsOverheatsChargesTheSpecialAttackAutoAttackAndTheConsoleTunesIt()
         {
             using (GameSession s = level())
             {
@@ -203,12 +203,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// J23: with the grenade's damage upgraded once in Gear, the health pack heals, counts and cools
+        /// With the grenade's damage upgraded once in Gear, the health pack heals, counts and cools
         /// down; the turret drops beside a pioneer facing diagonally and shoots the enemies; the grenade
         /// blows with its upgraded damage; a ready slot hides its cooldown seconds.
         /// </summary>
         [Fact]
-        public void J23_Skill_TheHealthPackHealsTheTurretFiresTheGrenadeBlows()
+        public void Skill_TheHealthPackHealsTheTurretFiresTheGrenadeBlows()
         {
             using (GameSession s = new GameSession().Run("skiptut", "wait 10", "tokens 3", "addCoins 150", "tap GearSectionButton",
                 "tap SkillButton1", "tap EquipButton", "tap ActiveSkillButton1", "tap TreeSkill1", "tap TreeSkill1/UpgradeButton", "tap TreeSkill1/UpgradeButton",
@@ -242,12 +242,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// J23: the minefield throws its mines around the pioneer; a mine blows up at the end of its
+        /// The minefield throws its mines around the pioneer; a mine blows up at the end of its
         /// life and hurts an enemy beside it. (No collider of layer Controlpoint arms its proximity
         /// trigger: see README.)
         /// </summary>
         [Fact]
-        public void J23_Skill_TheMinefieldsMineHitsAnEnemy()
+        public void Skill_TheMinefieldsMineHitsAnEnemy()
         {
             using (GameSession s = new GameSession().Run("skiptut", "wait 10", "unlockSkills", "tap GearSectionButton", "tap SkillButton5", "tap EquipButton",
                 "tap ActiveSkillButton1", "tap PlaySectionButton", "tap ChooseMissionPanel/SystemView/PlayButton", "wait 6"))
@@ -271,7 +271,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J24_Collect_CoinsFromKillsAndKeysUpToTheCap()
+        public void Collect_CoinsFromKillsAndKeysUpToTheCap()
         {
             using (GameSession s = level())
             {
@@ -287,7 +287,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J26_RoboBuddy_LandsBesideThePioneerAndFights()
+        public void RoboBuddy_LandsBesideThePioneerAndFights()
         {
             using (GameSession s = level())
             {
@@ -304,7 +304,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J27_Pause_ResumeSoundMusicAndExit()
+        public void Pause_ResumeSoundMusicAndExit()
         {
             using (GameSession s = level())
             {
@@ -321,7 +321,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J28_Fail_ThenRetryThenBackToTheMenu()
+        public void Fail_ThenRetryThenBackToTheMenu()
         {
             using (GameSession s = level())
             {
@@ -338,7 +338,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J28_Fail_PausedThenRetryRunsTheNewMissionInNormalTime()
+        public void Fail_PausedThenRetryRunsTheNewMissionInNormalTime()
         {
             using (GameSession s = level())
             {
@@ -349,7 +349,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J29_Results_AddTheSessionsXpCoinsAndRank()
+        public void Results_AddTheSessionsXpCoinsAndRank()
         {
             using (GameSession s = level())
             {
@@ -368,12 +368,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// J30: a new player's first lottery (after level 0, three keys): its tutorial points at
+        /// A new player's first lottery (after level 0, three keys): its tutorial points at
         /// Continue, then the cards; the first card holds the health pack's token; back on the menu
-        /// the ability tutorial (J04) starts.
+        /// the ability tutorial starts.
         /// </summary>
         [Fact]
-        public void J30_ChestLottery_KeysRevealCardsAndGiveTokens()
+        public void ChestLottery_KeysRevealCardsAndGiveTokens()
         {
             using (GameSession s = new GameSession().Run("wait 25", "debugcompletemissions", "wait 10"))
             {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The main-menu jobs (J04-J06, J08-J19), each from the host's input (tap, drag, type, key, the
+    /// The main-menu jobs, each from the host's input (tap, drag, type, key, the
     /// developer console) through the MainMenu builder, then the rules they rest on: prices and
     /// required tokens by level, the free chests' timers and the league's promotion.
     /// </summary>
@@ -53,10 +53,10 @@ namespace Tests
         }
 
         // ------------------------------------------------------------------------
-        // J04: the guided menu tutorials
+        // The guided menu tutorials
         // ------------------------------------------------------------------------
 
-        /// <summary>J04: after level 0 the ability tutorial walks Gear, the health pack's token, Upgrade, Play.</summary>
+        /// <summary>After level 0 the ability tutorial walks Gear, the health pack's token, Upgrade, Play.</summary>
         [Fact]
         public void AbilityTutorialUpgradesTheHealthPackAndStartsLevelTwo()
         {
@@ -76,7 +76,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J04: after level 1 the weapon tutorial gives the rifle barrel's token and upgrades it; its hint speaks of the weapon.</summary>
+        /// <summary>After level 1 the weapon tutorial gives the rifle barrel's token and upgrades it; its hint speaks of the weapon.</summary>
         [Fact]
         public void WeaponTutorialUpgradesTheRifleBarrel()
         {
@@ -96,7 +96,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J04: the daily reward tutorial opens the ready chest, asks for pushes, and completes the tutorial.</summary>
+        /// <summary>The daily reward tutorial opens the ready chest, asks for pushes, and completes the tutorial.</summary>
         [Fact]
         public void DailyRewardTutorialOpensAChestAllowsPushesAndFinishes()
         {
@@ -122,10 +122,10 @@ namespace Tests
         }
 
         // ------------------------------------------------------------------------
-        // J05, J06: sections, back key, quit; the galaxy map
+        // Sections, back key, quit; the galaxy map
         // ------------------------------------------------------------------------
 
-        /// <summary>J05: a section, Back to the main panel, Back out of the system, Back again asks to quit, OK quits.</summary>
+        /// <summary>A section, Back to the main panel, Back out of the system, Back again asks to quit, OK quits.</summary>
         [Fact]
         public void SectionsBackKeyAndQuit()
         {
@@ -150,7 +150,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J06: the map opens on level 1 of Nilus; a locked level or sector doesn't browse; back to the
+        /// The map opens on level 1 of Nilus; a locked level or sector doesn't browse; back to the
         /// sector and in again; after a won level the map moves on and the progress row browses back.
         /// </summary>
         [Fact]
@@ -188,7 +188,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J05: the Profile panel opens the pioneer menu at a page (its event); its tabs and a vertical
+        /// The Profile panel opens the pioneer menu at a page (its event); its tabs and a vertical
         /// swipe switch the pages; the XP bar shows the saved XP, the coins label follows addCoins; the
         /// bestiary's 3D model shows with its page; Close wipes the menu out. The coming-soon Base
         /// section shows its panel, sends its event and hides the panel again.
@@ -231,10 +231,10 @@ namespace Tests
         }
 
         // ------------------------------------------------------------------------
-        // J08-J12: Gear, Skills, Weapons
+        // Gear, Skills, Weapons
         // ------------------------------------------------------------------------
 
-        /// <summary>J08: an unlocked skill equips into a slot; a skill above the player's level shows no Equip.</summary>
+        /// <summary>An unlocked skill equips into a slot; a skill above the player's level shows no Equip.</summary>
         [Fact]
         public void EquipsAnActiveSkillWhenTheLevelAllows()
         {
@@ -253,7 +253,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J09: a grenade tree token upgrades while coins and tokens suffice: short of coins nothing happens;
+        /// A grenade tree token upgrades while coins and tokens suffice: short of coins nothing happens;
         /// short of tokens the button goes. Each upgrade raises the damage shown (the grenade's, the
         /// turret's gun's); the strike and the charge show their own damage and radius.
         /// </summary>
@@ -295,7 +295,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J10: a passive skill upgrades; a tab shows the next category; a skill above the level is locked.</summary>
+        /// <summary>A passive skill upgrades; a tab shows the next category; a skill above the level is locked.</summary>
         [Fact]
         public void UpgradesAPassiveSkill()
         {
@@ -316,7 +316,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J11: the shotgun equips only once the player reaches its level.</summary>
+        /// <summary>The shotgun equips only once the player reaches its level.</summary>
         [Fact]
         public void EquipsAWeaponWhenTheLevelAllows()
         {
@@ -331,7 +331,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J12: the rifle's barrel upgrades for its price and the stat bars refresh.</summary>
+        /// <summary>The rifle's barrel upgrades for its price and the stat bars refresh.</summary>
         [Fact]
         public void UpgradesAWeaponPart()
         {
@@ -348,10 +348,10 @@ namespace Tests
         }
 
         // ------------------------------------------------------------------------
-        // J13, J14: the store
+        // The store
         // ------------------------------------------------------------------------
 
-        /// <summary>J13: the ready chest pays 100-150 coins and is replaced by a 15-minute one; the other waits 5 minutes.</summary>
+        /// <summary>The ready chest pays 100-150 coins and is replaced by a 15-minute one; the other waits 5 minutes.</summary>
         [Fact]
         public void OpensAFreeChest()
         {
@@ -376,7 +376,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J14: no pack shows Buy until selected, then the selected one only; Buy sells nothing (no store); the tabs switch.</summary>
+        /// <summary>No pack shows Buy until selected, then the selected one only; Buy sells nothing (no store); the tabs switch.</summary>
         [Fact]
         public void StoreSelectsPacksButSellsNothing()
         {
@@ -401,11 +401,11 @@ namespace Tests
         }
 
         // ------------------------------------------------------------------------
-        // J15, J16: the tournament
+        // The tournament
         // ------------------------------------------------------------------------
 
         /// <summary>
-        /// J15: the board lists the player and nine simulated rivals, whose scores are played and saved;
+        /// The board lists the player and nine simulated rivals, whose scores are played and saved;
         /// Back hides the board, and the Tournament section shows it again.
         /// </summary>
         [Fact]
@@ -430,7 +430,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J16: with EndOfTournaments on, a first place at the season's end pays 600 coins and promotes to Silver;
+        /// With EndOfTournaments on, a first place at the season's end pays 600 coins and promotes to Silver;
         /// three more seasons won in the same run, each ended from the board (which shows again after each),
         /// climb to Platinum and stay there, each new league with nine rivals.
         /// </summary>
@@ -475,10 +475,10 @@ namespace Tests
         }
 
         // ------------------------------------------------------------------------
-        // J17-J19: name, settings, profile
+        // Name, settings, profile
         // ------------------------------------------------------------------------
 
-        /// <summary>J17: a name under three letters falls back to the old one; a longer one is trimmed and shown.</summary>
+        /// <summary>A name under three letters falls back to the old one; a longer one is trimmed and shown.</summary>
         [Fact]
         public void ChangesThePlayersName()
         {
@@ -505,7 +505,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J18: sound and music switch off and stay off in the save; the links go to the log.</summary>
+        /// <summary>Sound and music switch off and stay off in the save; the links go to the log.</summary>
         [Fact]
         public void SettingsSaveSoundAndMusicAndOpenTheLinks()
         {
@@ -528,7 +528,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J19: the profile shows the stats; credits open and Back closes them; the privacy link goes to the log.</summary>
+        /// <summary>The profile shows the stats; credits open and Back closes them; the privacy link goes to the log.</summary>
         [Fact]
         public void ProfileShowsStatsCreditsAndPrivacy()
         {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// J25: every objective type the missions use, played as a player plays it (tap-to-move to the
+    /// Every objective type the missions use, played as a player plays it (tap-to-move to the
     /// objective, the attack button to shoot), on the authored levels 0-2 and on the generated
     /// levels 3, 4, 6 and 8 (Campaign's random objective lists), and the completion and failure
     /// rules the level tests don't cover.

@@ -9,12 +9,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The cross-cutting services and the developer tools (J02, J37-J43), each from the host's input,
+    /// The cross-cutting services and the developer tools, each from the host's input,
     /// then the rules they rest on: the console's argument parsing and the language fallback.
     /// </summary>
     public class ServiceTests
     {
-        /// <summary>J02: the boot camera's CameraSettings picks the quality from the GPU name; only low changes anything.</summary>
+        /// <summary>The boot camera's CameraSettings picks the quality from the GPU name; only low changes anything.</summary>
         [Theory]
         [InlineData("Adreno (TM) 306", 0)]
         [InlineData("Adreno (TM) 510", 1)]
@@ -48,7 +48,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J37: sign-in at start saves its flags; achievements are kept; signing out opts out of the next start's sign-in.</summary>
+        /// <summary>Sign-in at start saves its flags; achievements are kept; signing out opts out of the next start's sign-in.</summary>
         [Fact]
         public void PlayGamesSignsInKeepsAchievementsAndRemembersTheOptOut()
         {
@@ -75,7 +75,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J38: the boot's FBHandler initialises Facebook, whose callback activates the app.</summary>
+        /// <summary>The boot's FBHandler initialises Facebook, whose callback activates the app.</summary>
         [Fact]
         public void FacebookIsInitialisedThenActivated()
         {
@@ -87,7 +87,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J39: nothing is scheduled until the player says Yes in the daily-reward tutorial's popup (J04);
+        /// Nothing is scheduled until the player says Yes in the daily-reward tutorial's popup;
         /// then `push` schedules, and the menu's free chests cancel and schedule their own.
         /// </summary>
         [Fact]
@@ -118,7 +118,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J40: `setLang` with a file loads it (a missing key shows marked), the scenes' fixed labels too; without
+        /// `setLang` with a file loads it (a missing key shows marked), the scenes' fixed labels too; without
         /// one, the device language's file; a changed value of en shows on the labels after `setLang en`.
         /// </summary>
         [Fact]
@@ -150,7 +150,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J41: the boot and menu singletons' commands, each where it is registered; an unknown one is answered.</summary>
+        /// <summary>The boot and menu singletons' commands, each where it is registered; an unknown one is answered.</summary>
         [Fact]
         public void ConsoleCommandsOfTheBootAndMenuScenes()
         {
@@ -188,7 +188,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// J42: in a debug build the pause menu shows the debug button; its canvas adds coins, unlocks
+        /// In a debug build the pause menu shows the debug button; its canvas adds coins, unlocks
         /// the next level (the menu runs again, so Play starts it), resets the progress (the intro
         /// leads into level 0 again) and wins the level.
         /// </summary>
@@ -222,7 +222,7 @@ namespace Tests
             }
         }
 
-        /// <summary>J43: `stats` shows the FPS counter (kept across scenes) and hides it; key D fires skill slot 3.</summary>
+        /// <summary>`stats` shows the FPS counter (kept across scenes) and hides it; key D fires skill slot 3.</summary>
         [Fact]
         public void StatsAndDebugHotkeys()
         {

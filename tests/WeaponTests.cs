@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
     /// <summary>
-    /// The player's guns (J11, J22): each one the Weapons panel equips fires through its own
+    /// The player's guns: each one the Weapons panel equips fires through its own
     /// bullet handlers in a level and kills.
     /// </summary>
     public class WeaponTests
@@ -24,7 +24,7 @@ namespace Tests
         };
 
         [Fact]
-        public void J22_EachEquippedWeaponFiresThroughItsOwnHandlerAndKills()
+        public void EachEquippedWeaponFiresThroughItsOwnHandlerAndKills()
         {
             using (GameSession s = new GameSession().Run("skiptut", "wait 10", "addXp 100000"))
             {

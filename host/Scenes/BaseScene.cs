@@ -38,7 +38,7 @@ namespace Host
     }
 
     /// <summary>
-    /// BaseBuilding (J32-J36), reached by the console's openBaseBuilding. PlayerBeacon drops, lands
+    /// BaseBuilding, reached by the console's openBaseBuilding. PlayerBeacon drops, lands
     /// the player and calls ActivateBaseSlots on "BaseController" (its values: src/Data/BaseController.json).
     /// The player walks with the joystick (JoystickPlacer over the lower left of the screen, TapToMove,
     /// ThirdPersonCharacter); a slot within its ProximityValue is selected and the base canvas shows

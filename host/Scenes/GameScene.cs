@@ -17,7 +17,7 @@ namespace Host
     }
 
     /// <summary>
-    /// Game (J20-J31): "LevelController" (LevelGenerator, LevelController, EnemySpawner,
+    /// Game: "LevelController" (LevelGenerator, LevelController, EnemySpawner,
     /// RoboBuddySpawner) builds the map from the session's level and planet and runs the level;
     /// "MissionController" places and activates the mission's objectives; "Player" (tagged and
     /// layered Player) lands from the PlayerBeacon; "Main Camera" (MainCamera, CameraFollow),

@@ -6,7 +6,7 @@ using static Host.SceneKit;
 namespace Host
 {
     /// <summary>
-    /// The boot scene (J01): LoadSceneChange waits for the connection check (probing the host's
+    /// The boot scene: LoadSceneChange waits for the connection check (probing the host's
     /// loopback responder) and the Swrve SDK, then loads MainMenu. It also holds the singletons the
     /// game keeps across scenes (GameData with its config components, Localizer, AudioManager,
     /// ConsoleManager with the FPS counter's container, TransitionManager, SocialManager, FBHandler, LevelInfo,
@@ -25,7 +25,7 @@ namespace Host
             obj<AudioManager>("AudioManager", null);
             ConsoleManager console = obj<ConsoleManager>("ConsoleManager", null);
             // Under the persistent console object, so the FPS counter its Start parents under it
-            // (and the `stats` command) lives across scenes (J43).
+            // (and the `stats` command) lives across scenes.
             obj<AFPSCounterContainer>("AFPSCounterContainer", console.transform);
             transitionManager();
             obj<SocialManager>("SocialManager", null);

@@ -7,7 +7,7 @@ using static Host.SceneKit;
 namespace Host
 {
     /// <summary>
-    /// The panels of the menu jobs J06-J16: each object named and wired as its script finds or is
+    /// The panels of the menu jobs: each object named and wired as its script finds or is
     /// handed it, blank art. Tiles of upgradeable skills share one layout (UpgradeableSkillHandler).
     /// </summary>
     internal static partial class MainMenuScene
@@ -48,7 +48,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // Gear (J08, J09)
+        // Gear
         // --------------------------------------------------------------------
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // Weapons (J11, J12)
+        // Weapons
         // --------------------------------------------------------------------
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // Skills (J10)
+        // Skills
         // --------------------------------------------------------------------
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // Tournament (J15, J16)
+        // Tournament
         // --------------------------------------------------------------------
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // Store (J14) and the galaxy's progress indicator (J06)
+        // Store and the galaxy's progress indicator
         // --------------------------------------------------------------------
 
         /// <summary>

@@ -7,7 +7,7 @@ using static Host.SceneKit;
 namespace Host
 {
     /// <summary>
-    /// MainMenu (J03-J19): MenuStateManager picks the first-run path; MenuNavigationBar and
+    /// MainMenu: MenuStateManager picks the first-run path; MenuNavigationBar and
     /// MenuPanelsManager switch the panels (Play = "ChooseMissionPanel" over the galaxy map, Gear,
     /// Weapons, Skills, Store, Profile, Tournament); "TopBar" shows coins, level and league;
     /// the guided tutorials and the intro sequence wait inactive until MenuStateManager starts them.

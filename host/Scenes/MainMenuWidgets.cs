@@ -9,8 +9,8 @@ namespace Host
 {
     /// <summary>
     /// The first commit's menu widgets, each on the object its fields and comments name: the galaxy
-    /// map's boss holograms (J06); the pioneer menu (TabbedMenu) with its pages, tabs, swipe, XP bar,
-    /// currency labels and bestiary, opened from the Profile panel (J05); the coming-soon Base
+    /// map's boss holograms; the pioneer menu (TabbedMenu) with its pages, tabs, swipe, XP bar,
+    /// currency labels and bestiary, opened from the Profile panel; the coming-soon Base
     /// section (FakeMenuSection); the credits' auto-scroll, the Gear stats' containers, the galaxy
     /// grid's combined mesh, the screen fader. Art is a blank placeholder.
     /// </summary>
@@ -41,7 +41,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // J06: the boss holograms
+        // The boss holograms
         // --------------------------------------------------------------------
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // J05: the pioneer menu's tabbed pages
+        // The pioneer menu's tabbed pages
         // --------------------------------------------------------------------
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace Host
         }
 
         // --------------------------------------------------------------------
-        // J05: the coming-soon section
+        // The coming-soon section
         // --------------------------------------------------------------------
 
         /// <summary>
