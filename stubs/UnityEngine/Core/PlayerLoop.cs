@@ -574,8 +574,11 @@ namespace UnityEngine
             }
         }
 
+        // The app's end: the scene's objects go first, as at a scene change, then those kept by
+        // DontDestroyOnLoad, so a scene object's OnDisable still finds the kept singletons.
         internal static void Reset()
         {
+            DestroySceneObjects();
             foreach (GameObject go in s_objects.ToArray()) if (!go._destroyed && go.transform._parent == null) DestroyGameObject(go);
             foreach (ScriptableObject so in ScriptableObjects.ToArray()) so._destroyed = true;
             ScriptableObjects.Clear();
