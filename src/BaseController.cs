@@ -821,9 +821,9 @@ public class BaseController : MonoBehaviour
 
             if (CurrentSlot.State == BaseSlotState.STATE_BUILDING)
             {
-                // Stores the slot's position in SlotList, since Ids can differ from list
-                // positions.
-                SlotBeingBuiltIndex = SlotList.IndexOf(CurrentSlot);
+                // The handler's Id is the slot's position in SlotList, since slot Ids can differ
+                // from list positions.
+                SlotBeingBuiltIndex = SlotHandler.Id;
             }
 
             if (ControllerMode == BaseControllerMode.MODE_MENU)
@@ -1029,7 +1029,7 @@ public class BaseController : MonoBehaviour
                     else
                     {
                         PlayerInProximityOfSlot = true;
-                        SlotIndexSelectedByPlayer = SlotList.IndexOf(CurrentSlot);
+                        SlotIndexSelectedByPlayer = SlotHandler.Id;
                         break;
                     }
                 }

@@ -14,6 +14,14 @@ public abstract class BossAction : ScriptableObject // base BossAction class for
 	public abstract void StartAction(GameObject parent, GameObject target = null);
 	public abstract void StopAction();
 
+	/// <summary>
+	/// The target an action aims at: the one given, or the level player when none is.
+	/// </summary>
+	protected static GameObject targetOrPlayer(GameObject target)
+	{
+		return target != null ? target : LevelController.Instance.player;
+	}
+
 	protected void callActionEnded()
 	{
 		if(ActionEnded != null)

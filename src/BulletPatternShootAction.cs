@@ -103,9 +103,8 @@ public class BulletPatternShootAction : BossAction
 			}
 			else if (BulletsSpeed > 0)
 			{
-				// A null target falls back to the level player here; the target needs a
-				// MovementHandler.
-				GameObject aimTarget = target != null ? target : LevelController.Instance.player;
+				// The target needs a MovementHandler.
+				GameObject aimTarget = targetOrPlayer(target);
 				MovementHandler targetMovementHandler = aimTarget.GetComponent<MovementHandler> ();
 				Vector3 position = ShootInterception.FirstOrderIntercept (
 					parent.transform.position, 

@@ -78,7 +78,7 @@ public class BulletsSplitShootAction : BossAction
 	
 	public override void StartAction(GameObject parent, GameObject target = null)
 	{
-		target = target != null ? target : LevelController.Instance.player;
+		target = targetOrPlayer(target);
 		scaledBulletDamage = BulletDamage * GameData.Instance.getDamageDifficultyMultiplier();
 		// The coroutine is not kept, so StopAction cannot halt the splitting.
 		LevelController.Instance.StartCoroutine (actionCoroutine (parent, target));

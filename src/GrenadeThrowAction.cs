@@ -11,6 +11,7 @@ public class GrenadeThrowAction : BossAction
 
 	public override void StartAction(GameObject parent, GameObject target = null)
 	{
+		target = targetOrPlayer(target);
 		grenadeThrowCoroutine = LevelController.Instance.StartCoroutine (actionCoroutine (parent, target));
 	}
 
@@ -34,8 +35,7 @@ public class GrenadeThrowAction : BossAction
 			// Collider is off for 0.5 seconds so the grenade does not hit the thrower at launch.
 			coll.enabled = false;
 
-			// A null target falls back to the level player here.
-			Vector3 grenadeTarget = (target != null ? target : LevelController.Instance.player).transform.position;
+			Vector3 grenadeTarget = target.transform.position;
 
 			grenade.GetComponent<PhysicsLauncher>().setTarget(grenadeTarget);
 

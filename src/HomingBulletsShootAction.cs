@@ -44,7 +44,7 @@ public class HomingBulletsShootAction : BossAction
 	
 	public override void StartAction(GameObject parent, GameObject target = null)
 	{
-		target = target != null ? target : LevelController.Instance.player;
+		target = targetOrPlayer(target);
 		scaledBulletDamage = BulletDamage * GameData.Instance.getDamageDifficultyMultiplier();
 		bulletShootCoroutine = LevelController.Instance.StartCoroutine (actionCoroutine (parent, target));
 	}

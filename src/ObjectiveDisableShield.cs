@@ -226,7 +226,7 @@ public class ObjectiveDisableShield : MonoBehaviour, IObjectiveHandler
 
     /// <summary>
     /// The disablers make up 75% and planting makes up 25% of progress. Each disabler's share is
-    /// divided by the disabler count, so the disablers together reach 1 when all are done.
+    /// divided by the disabler count, so the disablers give their whole 75% when all are done.
     /// </summary>
     public float GetProgress()
     {

@@ -22,8 +22,7 @@ public class TeleportAction : BossAction
 		Vector3 boxCastSize = parent.GetComponent<BoxCollider>().size / 2f;
 		boxCastSize.Scale(parent.transform.localScale * 1.2f);
 
-		// A null target falls back to the level player here, as in the other actions.
-		target = target != null ? target : LevelController.Instance.player;
+		target = targetOrPlayer(target);
 		Vector3 teleportPosition = getTeleportPosition(target.transform, boxCastSize, parent.gameObject);
 		
 		GameObject effectInstance = null;
