@@ -37,6 +37,23 @@ namespace Tests
             return controller().SlotList[id];
         }
 
+        /// <summary>
+        /// Puts a complete crystal mine of that level in the save's slot 0, its grind begun at
+        /// grindTimeStart, and the base out of any pause.
+        /// </summary>
+        private static void saveGrindingMine(int level, double lastBuildTimeEnd, double grindTimeStart)
+        {
+            GameData.Instance.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData
+            {
+                Id = 0, Tier = 1, Level = level, Type = BaseSlotType.TYPE_BUILDER,
+                BuildingType = BaseBuildingType.BUILDING_CRYSTAL_MINE, State = BaseSlotState.STATE_COMPLETE,
+                BuildTimeEnd = -1, LastBuildTimeEnd = lastBuildTimeEnd, IsGrinding = true, GrindTimeStart = grindTimeStart,
+                GrindTimeEnd = grindTimeStart + 1, GrindStartOverride = -1, GrindEndOverride = -1, CurrentHealth = -1,
+            });
+            GameData.Instance.GetBaseBuilderData().PauseStart = -1;
+            GameData.Instance.GetBaseBuilderData().PauseEnd = -1;
+        }
+
         private static void buildFromList(GameSession game)
         {
             game.Run("tap " + BuildButton, "tap " + ListEntryButton);
@@ -225,15 +242,7 @@ namespace Tests
                 // A level-1 mine that started grinding an hour ago (2 crystals a second).
                 game.Run("skiptut", "wait 1");
                 double now = Utils.getSystemTimestamp();
-                GameData.Instance.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData
-                {
-                    Id = 0, Tier = 1, Level = 1, Type = BaseSlotType.TYPE_BUILDER,
-                    BuildingType = BaseBuildingType.BUILDING_CRYSTAL_MINE, State = BaseSlotState.STATE_COMPLETE,
-                    BuildTimeEnd = -1, LastBuildTimeEnd = -1, IsGrinding = true, GrindTimeStart = now - 3600,
-                    GrindTimeEnd = now - 3599, GrindStartOverride = -1, GrindEndOverride = -1, CurrentHealth = -1,
-                });
-                GameData.Instance.GetBaseBuilderData().PauseStart = -1;
-                GameData.Instance.GetBaseBuilderData().PauseEnd = -1;
+                saveGrindingMine(1, -1, now - 3600);
 
                 game.Run("openBaseBuilding", "wait 3");
 
@@ -251,15 +260,7 @@ namespace Tests
                 // A mine whose upgrade to level 2 finished 10 s ago, after 10 s of level-1 grinding.
                 game.Run("skiptut", "wait 1");
                 double now = Utils.getSystemTimestamp();
-                GameData.Instance.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData
-                {
-                    Id = 0, Tier = 1, Level = 2, Type = BaseSlotType.TYPE_BUILDER,
-                    BuildingType = BaseBuildingType.BUILDING_CRYSTAL_MINE, State = BaseSlotState.STATE_COMPLETE,
-                    BuildTimeEnd = -1, LastBuildTimeEnd = now - 10, IsGrinding = true, GrindTimeStart = now - 20,
-                    GrindTimeEnd = now - 19, GrindStartOverride = -1, GrindEndOverride = -1, CurrentHealth = -1,
-                });
-                GameData.Instance.GetBaseBuilderData().PauseStart = -1;
-                GameData.Instance.GetBaseBuilderData().PauseEnd = -1;
+                saveGrindingMine(2, now - 10, now - 20);
 
                 game.Run("openBaseBuilding", "wait 3");
 
