@@ -250,8 +250,8 @@ public class DroneMovement : MonoBehaviour {
         }
 
         // Fades audio when the game is not running, using unscaled time so the fade works even
-        // when time is paused. This requires a LevelController object to have been found at Start.
-        if (!_levelController.gameRunning) {
+        // when time is paused. Without a LevelController found at Start the game counts as running.
+        if (_levelController && !_levelController.gameRunning) {
             if (_audioSource) {
                 if (GameData.Instance.isSoundEnabled()) {
                     if (_audioSource.volume > 0) {

@@ -50,10 +50,10 @@ public class SkillConfig : ListConfig<SkillSpecs, SkillIds> {
         // Calculate total weight
         List<SkillSpecs> upgradeSpecs = new List<SkillSpecs>(getSpecsList());
         float totalWeight = 0;
-        // Walks backwards so RemoveAt does not shift entries not yet visited. Skills above the
-        // player's level are dropped and add no weight.
+        // Walks backwards so RemoveAt does not shift entries not yet visited. Skills locked above
+        // the player's level, by their own or their price list's levelLock, are dropped and add no weight.
         for(int i = upgradeSpecs.Count - 1; i >= 0; i--) {
-            if(GameData.Instance.getPlayerLevel() >= upgradeSpecs[i].levelLock) {
+            if(GameData.Instance.getPlayerLevel() >= Mathf.Max(upgradeSpecs[i].levelLock, PriceListConfig.getSpecs(upgradeSpecs[i].prices).levelLock)) {
                 totalWeight += upgradeSpecs[i].dropWeight;
             }
             else {

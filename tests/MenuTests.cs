@@ -565,6 +565,25 @@ namespace Tests
             }
         }
 
+        /// <summary>Skill drops leave out a skill whose price list is level-locked above the player, though its own levelLock is 0.</summary>
+        [Fact]
+        public void SkillDropsHonourThePriceListsLevelLock()
+        {
+            using (new GameSession())
+            {
+                PriceListSpecs common = ListConfig<PriceListSpecs, PriceListIds>.getSpecs(PriceListIds.LIST_PRICE_COMMON);
+                common.levelLock = 99;
+                try
+                {
+                    Assert.All(SkillConfig.getRandomDrops(40), drop => Assert.Equal(SkillIds.PLAYER_SKILL_NONE, drop));
+                }
+                finally
+                {
+                    common.levelLock = 0;
+                }
+            }
+        }
+
         /// <summary>Upgrade XP: a percentage of the XP between the player's level and the next.</summary>
         [Fact]
         public void UpgradeXpIsAShareOfTheNextLevel()
